@@ -1,0 +1,10 @@
+using System;
+
+namespace Flutter.Data {
+[Serializable]
+public class CapybaraData
+{
+	public int FriendshipLevel;
+	public bool HasPettedBabies;
+}
+}

@@ -1,0 +1,6 @@
+namespace Flutter.Characters.Toucan
+{
+	public class ToucanClickTarget : AnimalClickTarget<ToucanController>
+	{
+	}
+}

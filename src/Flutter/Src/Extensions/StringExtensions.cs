@@ -1,0 +1,27 @@
+using System;
+using System.Text;
+
+public static class StringExtensions
+{
+    public static bool CaseInsensitiveContains(this string text, string value,
+        StringComparison stringComparison = StringComparison.CurrentCultureIgnoreCase)
+    {
+        return text.IndexOf(value, stringComparison) >= 0;
+    }
+
+    public static string AddSpacesToSentence(this string text, bool preserveAcronyms)
+    {
+        if (string.IsNullOrEmpty(text))
+            return string.Empty;
+        var newText = new StringBuilder(text.Length * 2);
+        newText.Append(text[0]);
+        for (var i = 1; i < text.Length; i++)
+        {
+            if (char.IsUpper(text[i]) && text[i - 1] != ' ' && !char.IsUpper(text[i - 1]))
+                newText.Append(' ');
+            newText.Append(text[i]);
+        }
+
+        return newText.ToString();
+    }
+}

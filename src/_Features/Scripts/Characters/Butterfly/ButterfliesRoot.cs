@@ -1,0 +1,8 @@
+using UnityEngine;
+
+namespace Flutter.Characters.Butterfly
+{
+    public class ButterfliesRoot : MonoBehaviour
+    {
+    }
+}

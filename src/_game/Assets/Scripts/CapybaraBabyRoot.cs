@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace Flutter.Characters.Capybara
+{
+  public class CapybaraBabyRoot : MonoBehaviour
+  {
+
+
+  }
+
+}
