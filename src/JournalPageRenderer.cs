@@ -8,7 +8,6 @@ using Flutter.Enums;
 using Flutter.Extensions;
 using Flutter.Interaction;
 using Flutter.Managers;
-using Flutter.UI.PuzzleBox;
 using UnityEngine;
 using UnityEngine.UI;
 using Zenject;

@@ -229,7 +229,7 @@ public class JournalPhoto : ClickableObject
         StartCoroutine(MoveIntoDisplayPositionCoroutine(vector3));
     }
 
-    public void MoveOffScreen(bool left, float time)
+    public void MoveOffScreen(bool left, float time = 0.25f)
     {
         if (isActiveAndEnabled)
         {
@@ -248,7 +248,7 @@ public class JournalPhoto : ClickableObject
         yield return new WaitForSeconds(time + 0.1f);
     }
 
-    public void MoveOnScreen(bool left, float time)
+    public void MoveOnScreen(bool left, float time = 0.25f)
     {
         if (isActiveAndEnabled)
         {

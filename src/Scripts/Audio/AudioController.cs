@@ -51,7 +51,7 @@ namespace Flutter.Managers
             FadeMusicLevel(delay, 6.0f);
             _audioManager.PlayOneShot("event:/Music/Stingers/GameFinish", (delay + 0.5f));
         }
-        public void PlayDiscoveryStinger(bool isComplete, float delay = 0.0f)
+        public void PlayDiscoveryStinger(bool isComplete = false, float delay = 0.0f)
         {
             string soundEvent = string.Empty;
             if (isComplete)

@@ -6,7 +6,6 @@ using Flutter.Data;
 using Flutter.Objects;
 using UnityEngine;
 using Zenject;
-using Flutter.Data.Interfaces;
 using Flutter.Enums;
 using Flutter.Quest;
 using Random = UnityEngine.Random;

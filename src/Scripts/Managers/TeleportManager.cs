@@ -201,12 +201,12 @@ namespace Flutter.Managers
 
         #region Rotation
 
-        public void RotatePlayer(bool left)
+        public void RotatePlayer(bool isLeft)
         {
             _audioManager.PlayOneShot("event:/UI/TeleportChangeRotation", 
                 _player.transform.position);
             _player.transform.rotation = _player.transform.rotation *
-                                         Quaternion.Euler(0, (left ? -StutterRotationAngle : StutterRotationAngle), 0);
+                                         Quaternion.Euler(0, (isLeft ? -StutterRotationAngle : StutterRotationAngle), 0);
             if (OnRotate != null)
             {
                 OnRotate.Invoke();

@@ -98,7 +98,7 @@ namespace Flutter.Managers
 			}
 		}
 
-		public void RegisterButterfly(ButterflyController butterfly, bool isAttached)
+		public void RegisterButterfly(ButterflyController butterfly, bool isAttached = false)
 		{
 			Debug.LogFormat("Stick.RegisterButterfly {0}", (butterfly != null) ? butterfly.name : "NULL");
 			

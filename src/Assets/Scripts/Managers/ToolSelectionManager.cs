@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using Flutter.Enums;
+using Flutter.Extensions;
 using Flutter.Objects;
 using Flutter.UI;
 using UnityEngine;

@@ -4,7 +4,7 @@ namespace Flutter.Extensions
 {
     public static class MathExtensions
     {
-        public static float LimitExtreme(float value, float maximum)
+        public static float LimitExtreme(this float value, float maximum)
         {
             var limited = maximum * (1.0f - Mathf.Pow(10.0f, -.5f * value));
             return limited;

@@ -143,7 +143,7 @@ namespace Runaway
             return delegate () { return defaultValue; };
         }
 
-        public static Func<MonoBehaviour, IEnumerator> RandomWeightedCoroutine(params WeightedCoroutine[] args)
+        public static Func<MonoBehaviour, IEnumerator> RandomWeightedCoroutine(this WeightedCoroutine[] args)
         {
             //get total
             int total = 0;

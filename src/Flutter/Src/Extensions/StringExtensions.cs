@@ -9,7 +9,7 @@ public static class StringExtensions
         return text.IndexOf(value, stringComparison) >= 0;
     }
 
-    public static string AddSpacesToSentence(this string text, bool preserveAcronyms)
+    public static string AddSpacesToSentence(this string text, bool preserveAcronyms = true)
     {
         if (string.IsNullOrEmpty(text))
             return string.Empty;

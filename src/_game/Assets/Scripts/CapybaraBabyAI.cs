@@ -1,7 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using Runaway.RandomExtensions;
+using static Runaway.RandomExtensions;
 using Flutter.AI;
 using Flutter.Data;
 using Flutter.Enums;

@@ -24,6 +24,7 @@ namespace Flutter.Characters.Capybara
 
     // Public
     public Animator Animator => _animator;
+    public new CapybaraAI AI { get { return (CapybaraAI)base.AI; } private set { base.AI = value; } }
     public bool Interrupt { get; set; }
     public bool InterruptMove { get; set; }
     public Vector3 FeedbackPosition => transform.position + Vector3.up;

@@ -2,7 +2,7 @@ using Flutter.Data;
 using Flutter.Enums;
 using Flutter.Objects;
 using Flutter.UI;
-using Flutter.UI.FeedbackEffect;
+using static Flutter.UI.FeedbackEffect;
 using Flutter.UI.Journal;
 using System;
 using System.Collections.Generic;

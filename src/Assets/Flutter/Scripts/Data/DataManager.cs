@@ -125,7 +125,7 @@ namespace Flutter.Data
             return data;
         }
 
-        public List<JournalToDoItemTextData> GetToDoItemTextForDay(int day, bool daytime)
+        public List<JournalToDoItemTextData> GetToDoItemTextForDay(int day, bool daytime = true)
         {
             return ToDoItemTextData.Where(i => i.Day == day && i.Daytime == daytime).ToList();
         }

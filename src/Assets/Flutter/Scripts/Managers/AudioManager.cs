@@ -115,7 +115,7 @@ namespace Flutter.Managers
             return false;
         }
 
-        public void PlayEliasPreset(string presetName, bool allowRequiredThemeMissmatch)
+        public void PlayEliasPreset(string presetName, bool allowRequiredThemeMissmatch = false)
         {
             Debug.LogFormat("Playing <color=#0000ffff>Elias</color> preset: \"{0}\"", presetName);
 

@@ -1,7 +1,6 @@
 using System;
 using Flutter.Characters;
 using Flutter.Data;
-using Flutter.Events;
 using UnityEngine;
 using Flutter.Characters.Butterfly;
 using Flutter.Enums;

@@ -24,7 +24,7 @@ namespace Flutter.UI
             _pointerLine.enabled = true;
         }
 
-        public void SetPointerLine(Vector3 rotationCentrePoint, Quaternion pointerAngle, float pointerDistance, Vector3? actualTargetPosition)
+        public void SetPointerLine(Vector3 rotationCentrePoint, Quaternion pointerAngle, float pointerDistance, Vector3? actualTargetPosition = null)
         {
             if (_pointerLine != null && _pointerLine.enabled)
             {

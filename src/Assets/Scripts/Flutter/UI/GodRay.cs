@@ -71,7 +71,7 @@ namespace Flutter.UI
         
         public class Factory : Factory<GodRay>
         {
-            public GodRay Create(Vector3 position, Transform parent)
+            public GodRay Create(Vector3 position, Transform parent = null)
             {
                 GodRay godRay = base.Create();
                 godRay.transform.position = position;

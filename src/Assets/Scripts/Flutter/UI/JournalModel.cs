@@ -188,12 +188,12 @@ namespace Flutter.UI
 
         }
 
-        public void FlipPage(bool left, bool closeCover = false, bool displayPhotoSelection = false)
+        public void FlipPage(bool left, bool triggerEvent = false, bool displayPhotoSelection = false)
         {
             if (_isFlipping)
                 return;
 
-            if (closeCover)
+            if (triggerEvent)
             {
                 DisablePages();
                 StartCoroutine(CloseInnerJournal(displayPhotoSelection));

@@ -70,7 +70,7 @@ namespace Flutter.Characters.Capybara
 			return foundInterest;
 		}
 
-		public PointOfInterestLocation GetPointOfInterestLocation (MapLocations[] mapLocations)
+		public PointOfInterestLocation GetPointOfInterestLocation (params MapLocations[] mapLocations)
 		{
 			var foundInterests = _pointsOfInterest.Where (i => mapLocations.Contains (i.MapLocation));
 			if (!foundInterests.Any ()) {

@@ -669,7 +669,7 @@ namespace Flutter.Characters.Butterfly
             _controller.EnableCollider(true);
         }
 
-        public IEnumerator FlyToPoint(Vector3 point, bool requireTakeoff, bool ignoreCollisions)
+        public IEnumerator FlyToPoint(Vector3 point, bool requireTakeoff = true, bool ignoreCollisions = false)
         {
             return FlyOnPath(new List<Vector3> { point }, requireTakeoff, ignoreCollisions);
         }
@@ -737,13 +737,13 @@ namespace Flutter.Characters.Butterfly
             SetCurrentAction(ButterflyActions.FlyingRandom);
         }
 
-        public void AddCustomAction(string actionName, bool allowInterrupts, bool startImmediately, Func<ButterflyController, bool> triggerFunction, Func<ButterflyController, IEnumerator> customCoroutine, Action<ButterflyController> onExitFunction)
+        public void AddCustomAction(string actionName, bool allowInterrupts, bool startImmediately, Func<ButterflyController, bool> triggerFunction = null, Func<ButterflyController, IEnumerator> customAction = null, Action<ButterflyController> onExitFunction = null)
         {
             _customActionName = string.IsNullOrEmpty(actionName) ? "Unnamed" : actionName;
             
             _customAllowInterrupts = allowInterrupts;
             _customTriggerFunction = triggerFunction;
-            _customCoroutineFunction = customCoroutine;
+            _customCoroutineFunction = customAction;
             _customOnExitFunction = onExitFunction;
             
             if (startImmediately)

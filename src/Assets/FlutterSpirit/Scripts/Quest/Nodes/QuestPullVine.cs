@@ -2,7 +2,6 @@
 using Flutter.Enums;
 using Flutter.Extensions;
 using Flutter.Interaction;
-using Flutter.Internal;
 using Flutter.UI;
 using UnityEngine;
 #endregion

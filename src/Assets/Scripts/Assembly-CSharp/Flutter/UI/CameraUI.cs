@@ -436,7 +436,7 @@ namespace Flutter.UI
             _mainReticleOutline.gameObject.SetActive(show);
         }
 
-        public void ShowPopInPhoto (Sprite image, bool newSpecies, float delay = 0)
+        public void ShowPopInPhoto (Sprite image, bool newSpecies = false, float delay = 0)
         {
             if(image != null)
             {

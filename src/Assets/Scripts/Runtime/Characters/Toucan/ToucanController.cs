@@ -1,7 +1,6 @@
 using Flutter.Data;
 using Flutter.Extensions;
 using Flutter.Interaction;
-using Flutter.Math;
 using Flutter.Objects;
 using UnityEngine;
 using Zenject;

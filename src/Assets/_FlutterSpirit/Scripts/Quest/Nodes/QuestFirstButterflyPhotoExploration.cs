@@ -1,5 +1,4 @@
 #region usings
-using Flutter.Internal;
 using Flutter.Enums;
 using Flutter.Extensions;
 using Flutter.Managers;

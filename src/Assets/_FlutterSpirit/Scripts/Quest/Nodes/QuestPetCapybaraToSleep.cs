@@ -1,6 +1,5 @@
 using UnityEngine;
 using Flutter.Characters.Capybara;
-using Flutter.Characters.Capybara.Constants;
 
 namespace Flutter.Quest
 {

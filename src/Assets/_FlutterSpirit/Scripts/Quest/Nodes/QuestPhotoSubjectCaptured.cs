@@ -1,6 +1,5 @@
 using UnityEngine;
 using Flutter.Managers;
-using Flutter.Constants;
 using Flutter.Enums;
 
 namespace Flutter.Quest

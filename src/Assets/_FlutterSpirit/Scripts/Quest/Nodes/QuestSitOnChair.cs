@@ -1,4 +1,3 @@
-using Flutter.Characters.Player.Components;
 using Flutter.Data;
 using Flutter.Enums;
 using Flutter.Managers;

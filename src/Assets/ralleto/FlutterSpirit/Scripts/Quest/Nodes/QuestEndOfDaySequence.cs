@@ -1,7 +1,6 @@
 #region usings
 #region usings
 using Flutter.Managers;
-using Flutter.Characters.Player.Components;
 using Flutter.Enums;
 using System.Collections;
 using UnityEngine;

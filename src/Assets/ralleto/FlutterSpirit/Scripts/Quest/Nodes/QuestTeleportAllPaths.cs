@@ -1,9 +1,6 @@
 using UnityEngine;
-using Flutter.Characters.Player;
 using Flutter.Enums;
 using Flutter.Managers;
-using Flutter.Constants;
-using Flutter.Characters.Player.Components;
 
 namespace Flutter.Quest
 {

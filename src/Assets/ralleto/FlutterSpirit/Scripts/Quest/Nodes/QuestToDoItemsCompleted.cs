@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using Flutter.Characters.Player.Components;
 using Flutter.Data;
 using Flutter.Managers;
 using Flutter.Enums;

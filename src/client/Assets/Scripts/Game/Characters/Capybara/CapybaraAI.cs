@@ -4,13 +4,12 @@ using System.Collections.Generic;
 using System.Linq;
 using FMOD.Studio;
 using Flutter.AI;
-using Flutter.Audio;
 using Flutter.Enums;
 using Flutter.Interaction;
 using Flutter.Managers;
 using Flutter.Objects;
 using Flutter.UI;
-using Flutter.UI.FeedbackEffect;
+using static Flutter.UI.FeedbackEffect;
 using Runaway;
 using UnityEngine;
 
@@ -85,7 +84,7 @@ namespace Flutter.Characters.Capybara {
     private bool _debugAI = false;
 
     public CapybaraAI(CapybaraController controller, CharacterManager characterManager, CapybaraRoot capybaraRoot, PlayerRoot playerRoot,
-      Data.WorldData worldData, AudioManager audioManager, AudioController audioController, Factory feedbackEffectFactory, PointerManager pointerManager, bool isBaby)
+      Data.WorldData worldData, AudioManager audioManager, AudioController audioController, Factory feedbackEffectFactory, PointerManager pointerManager, bool isBaby = false)
     {
       _controller = controller;
       _characterManager = characterManager;
@@ -761,7 +760,7 @@ namespace Flutter.Characters.Capybara {
       DebugLog("Switch to Unsure finished");
     }
 
-    public void SetFriendshipLevel(int level, bool showFeedback, bool force) {
+    public void SetFriendshipLevel(int level, bool showFeedback = false, bool force = false) {
       if (_worldData.CapybaraStats.FriendshipLevel <= level || force) {
         if (showFeedback) {
           _audioController.PlayFriendshipLevelUpStinger();
@@ -912,7 +911,7 @@ namespace Flutter.Characters.Capybara {
         action = _nextDesiredAction.Value;
         _nextDesiredAction = null;
       } else {
-        action = _nextActionDetermination.RandomWeightedAction()();
+        action = RandomExtensions.RandomWeightedAction(_nextActionDetermination)();
       }
       _sittingIndefinite = false;
       SetCurrentAction(action);

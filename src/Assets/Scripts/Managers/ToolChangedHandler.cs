@@ -1,0 +1,6 @@
+using Flutter.Enums;
+
+namespace Flutter.Managers
+{
+    public delegate void ToolChangedHandler(UITool tool);
+}

@@ -1,0 +1,9 @@
+namespace Flutter.Characters.Toucan
+{
+	public enum ToucanPosture
+	{
+		Stand,
+		Sit,
+		Sleep
+	}
+}

@@ -1,0 +1,4 @@
+namespace Flutter.Interaction
+{
+    public delegate void OnViewFocusedHandler(IViewObservable observedObject, float focusTime);
+}

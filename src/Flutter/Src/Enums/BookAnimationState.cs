@@ -1,0 +1,9 @@
+namespace Flutter.Enums
+{
+    public enum BookAnimationState
+    {
+        CoverClosed,
+        CoverOpen,
+        JournalOpen
+    }
+}

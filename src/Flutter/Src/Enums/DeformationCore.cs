@@ -1,0 +1,8 @@
+namespace Flutter.Enums
+{
+    public enum DeformationCore
+    {
+        Calculated,
+        Explicit
+    }
+}

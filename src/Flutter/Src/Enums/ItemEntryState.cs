@@ -1,0 +1,7 @@
+namespace Flutter.Enums
+{
+    public enum ItemEntryState
+    {
+        DrawnInBook
+    }
+}

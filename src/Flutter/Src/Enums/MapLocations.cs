@@ -1,0 +1,15 @@
+namespace Flutter.Enums
+{
+    public enum MapLocations
+    {
+        Undefined,
+        Camp,
+        CavePath,
+        CaveEntrance,
+        WaterfallPath,
+        Waterfall,
+        BigTreePath,
+        BigTree,
+        CapybaraHome
+    }
+}

@@ -1,0 +1,10 @@
+namespace Flutter.Enums
+{
+    public enum PointerCursorType
+    {
+        Icon,
+        Dot,
+        ColoredDot,
+        None
+    }
+}

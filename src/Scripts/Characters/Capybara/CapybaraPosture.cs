@@ -1,0 +1,12 @@
+namespace Flutter.Characters.Capybara
+{
+    public enum CapybaraPosture
+    {
+        Stand,
+        Walk,
+        Sit,
+        Lie,
+        Sleep,
+        Hungry
+    }
+}

@@ -1,0 +1,32 @@
+// Stand-in for Unity (UnityEngine): Ray (origin and unit direction). Written for the camera's ray maths and the physics queries.
+using System;
+
+namespace UnityEngine
+{
+    [Serializable]
+    public struct Ray
+    {
+        private Vector3 _origin;
+        private Vector3 _direction;
+
+        public Ray(Vector3 origin, Vector3 direction)
+        {
+            _origin = origin;
+            _direction = direction.normalized;
+        }
+
+        public Vector3 origin
+        {
+            get => _origin;
+            set => _origin = value;
+        }
+
+        public Vector3 direction
+        {
+            get => _direction;
+            set => _direction = value.normalized;
+        }
+
+        public Vector3 GetPoint(float distance) => _origin + _direction * distance;
+    }
+}
