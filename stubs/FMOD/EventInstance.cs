@@ -44,6 +44,8 @@ namespace FMOD.Studio
         {
             if (!IsValid)
                 return RESULT.ERR_INVALID_HANDLE;
+            if (_state.Playing)
+                return RESULT.OK;   // a restart: logged once, as it sounds
             _state.Playing = true;
             string parameters = _state.Parameters.Count == 0 ? ""
                 : " (" + string.Join(", ", _state.Parameters.Select(p => p.Key + "=" + p.Value.ToString(CultureInfo.InvariantCulture))) + ")";

@@ -20,7 +20,7 @@ namespace Flutter.Managers
         private WeatherManager _weatherManager;
         private string _cursorSound;
 
-        private StudioEventEmitter[] _ambiencePoints;
+        private StudioEventEmitter[] _ambiencePoints = new StudioEventEmitter[0];
 
         public AudioController()
         {

@@ -1,0 +1,52 @@
+using System;
+using System.IO;
+using Flutter.Play;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Flutter.Tests
+{
+    /// <summary>Starts the game the way play/ does, unpaced, with its own FLUTTER_DATA, and keeps what it logs.</summary>
+    public sealed class Session : IDisposable
+    {
+        public readonly Game Game;
+        public readonly string DataPath;
+        private readonly StringWriter _log = new StringWriter();
+        private readonly TextWriter _console = Console.Out;
+        private readonly bool _ownsData;
+
+        public Session(string dataPath = null)
+        {
+            _ownsData = dataPath == null;
+            DataPath = dataPath ?? Path.Combine(Path.GetTempPath(), "flutter-test-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(DataPath);
+            Environment.SetEnvironmentVariable("FLUTTER_DATA", DataPath);
+            Console.SetOut(_log);
+            Game = new Game { Paced = false, Out = _log };
+        }
+
+        public string Log => _log.ToString();
+
+        public void Run(params string[] commands)
+        {
+            foreach (var command in commands)
+                Game.Run(command);
+        }
+
+        /// <summary>From the entry screen, a click on to MainScene, until the day has begun.</summary>
+        public Session StartMainScene()
+        {
+            Game.Start();
+            Run("wait 3", "click", "wait 12");
+            return this;
+        }
+
+        public void Dispose()
+        {
+            Console.SetOut(_console);
+            if (_ownsData)
+                Directory.Delete(DataPath, true);
+        }
+    }
+}
