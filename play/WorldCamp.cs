@@ -54,7 +54,7 @@ namespace Flutter.Play
             tent.With<Animator>(TentAnimations);
             var rig = tent.Child("Tent_RIG");
             Look(rig.Child("Tent_GEO").Child("Tent"), "Tent").sharedMaterial.SetColor("_EmissionColor", Color.black);
-            Look(rig.Child("TentBag"), "TentBag");
+            rig.Child("TentBag");
             installer.TentInstance = tent.With<TentObject>(t => t.OpenAudioEvent = "event:/SFX/World Sounds/TentSetup");
 
             // The chair faces the fire; sitting in it moves the player there.
@@ -64,7 +64,6 @@ namespace Flutter.Play
             chair.With<Animator>(a => GearAnimations(a, "Chair"));
             chair.With<MoveTarget>(m => m.MoveRotation = 54f);
             chair.With<DragableObject>();
-            Look(chair, "CampChair");
             chair.With<Chair>();
             Place(camp, "ChairNormalPosition", -1.8f, 0.6f, -0.3f, 54f);
             Place(camp, "ChairTippedPosition", -2.6f, 0.25f, -0.9f).transform.localRotation = Quaternion.Euler(85f, 54f, 0f);
@@ -75,7 +74,6 @@ namespace Flutter.Play
             table.With<HingeJoint>();
             table.With<DragableObject>(d => d.IsHeavy = true);
             table.With<Animator>(a => GearAnimations(a, "Table"));
-            Look(table, "CampTable");
             table.With<Table>();
             Place(camp, "TableNormalPosition", 2.5f, 0f, 2.5f, 20f);
             Place(camp, "TableTippedPosition", 3.3f, 0.35f, 3.1f).transform.localRotation = Quaternion.Euler(0f, 20f, 80f);
@@ -110,7 +108,6 @@ namespace Flutter.Play
             });
             knife.With<ReturnableObject>(r => r.ReturnIfNotPlaced = true);
             knife.With<SoundCollisionObject>(s => s.ObjectMaterial = ObjectMaterial.Metal);
-            Look(knife, "Knife");
         }
 
         // The lantern: hung on the hanger from day 2; picked up, it goes out, hung up, it is lit again.
@@ -221,7 +218,6 @@ namespace Flutter.Play
             });
             go.With<ReturnableObject>(r => r.ReturnIfNotPlaced = true);
             go.With<SoundCollisionObject>(s => s.ObjectMaterial = material);
-            Look(go, material == ObjectMaterial.Rock ? "Rock" : "Branch");
         }
     }
 }

@@ -88,7 +88,6 @@ namespace Flutter.Play
                 c.FocusTimer = 2f;
             });
             var model = go.Child(baby ? "CapybaraBaby Animation" : "CapybaraAnimation");
-            Look(model, baby ? "CapybaraBaby" : "Capybara");
             model.With<Animator>(CapybaraAnimations);
         }
 
@@ -132,7 +131,6 @@ namespace Flutter.Play
             go.With<ToucanClickTarget>();
             go.With<ToucanController>(c => c.FocusTimer = 2f);
             var model = go.Child("ToucanAnimations");
-            Look(model, "Toucan");
             model.With<Animator>(a => a.SetStateTable("Base Layer.Toucan_Sit",
                 ("*", "Stand", "Base Layer.Toucan_Stand"),
                 ("*", "Sit", "Base Layer.Toucan_Sit"),
@@ -150,7 +148,7 @@ namespace Flutter.Play
             Attraction(root, "FruitPile", "Fruit", -12.5f, 0f, 3.5f, 0.4f);
             Attraction(root, "WaterfallPuddle", "Puddle", 19.5f, 0f, 1.5f, 0.1f);
             Attraction(root, "CampfireGlow", "Light", 0f, 0.5f, 1f, 0.6f);
-            Attraction(root, "LanternGlow", "Light", -0.8f, 1.5f, 3.2f, 0.4f);
+            Attraction(root, "LanternGlow", "Light", -0.8f, 2f, 3.2f, 0.3f);
             Attraction(root, "RottingFruit_Nightfighter", "Nightfighter", -3.5f, 0f, 6.5f, 0.4f);
             var passion = Attraction(root, "PassionFlower", "DidoAttraction", 17f, 0.8f, 6f, 0.6f);
             Subject(passion.gameObject, CameraSubject.PassionFlower);

@@ -143,7 +143,6 @@ namespace Flutter.Play
         {
             var waterfall = Kit.Obj("Waterfall", null, 24f, 0f, 6f);
             Box(waterfall, 3f, 8f, 1.5f, true);
-            Look(waterfall, "Waterfall");
             Subject(waterfall, CameraSubject.Waterfall);
             waterfall.layer = WaterLayer;
 
@@ -157,7 +156,6 @@ namespace Flutter.Play
         {
             var go = Kit.Obj(name, null, x, y, z);
             Box(go, size.x, size.y, size.z, true);
-            Look(go, name);
             Subject(go, subject);
         }
     }

@@ -31,18 +31,15 @@ namespace Flutter.Play
             first.Child("StumpAttachPoint", -1.2f, 0.45f, 1.6f);
             var camera = Place(first, "Camera", 2.8f, 0.76f, 2.3f, 200f);
             Box(camera, 0.15f, 0.1f, 0.1f);
-            Look(camera, "CameraModel");
             camera.With<CameraModel>();
             var stick = Place(first, "InspectStick", 0.8f, 0f, -0.8f);
             Box(stick, 0.15f, 1.2f, 0.15f);
             stick.Child("BeamPosition", 0f, 1.1f, 0f);
             stick.Child("HintPosition", 0f, 1.5f, 0f);
-            Look(stick, "InspectStick");
             stick.With<InspectStickSceneObject>();
             var shoes = Place(first, "Shoes", 0f, 0f, -1.4f);
             Box(shoes, 0.35f, 0.15f, 0.3f);
             shoes.Child<ParticleSystem>("Particle System", null, 0f, 0.1f, 0f);
-            Look(shoes, "Boots");
             shoes.With<Boots>();
             FlightPath(first, "FlightPath0", new Vector3(6f, 3f, 9f), new Vector3(4f, 2.5f, 5f), new Vector3(2f, 2f, 1f), new Vector3(0.8f, 1.4f, -1.6f));
             FlightPath(first, "FlightPath1", new Vector3(0.6f, 1.2f, -2f), new Vector3(1.5f, 1.6f, 0.5f), new Vector3(2.4f, 1.1f, 2.4f));
@@ -70,7 +67,6 @@ namespace Flutter.Play
                 Body(flower, 0.3f);
                 Box(flower, 0.25f, 0.3f, 0.25f);
                 flower.With<DragableObject>(d => d.IsAttached = true);
-                Look(flower, "Bromeliad");
             }
             SpawnPoints(saffron, new Vector3(0f, 1.6f, 0f), new Vector3(0.8f, 1.8f, 0.3f));
 
@@ -150,7 +146,6 @@ namespace Flutter.Play
             var nest = Place(day, "NestAnimation", 9.5f, 0f, -11.3f, 30f);
             Box(nest, 1.2f, 0.6f, 1.2f);
             nest.With<Animator>(a => GearAnimations(a, "Nest"));
-            Look(nest, "Nest");
             nest.With<CampingGear>();
 
             // The green-banded moth rests above a liana: pulled down, it breaks away and the moth is seen.
@@ -172,7 +167,6 @@ namespace Flutter.Play
                 if (i == 1)
                     piece.With<BreakableJointObject>();
                 piece.With<DragableObject>();
-                Look(piece, "Liana");
                 above = body;
             }
             greenBanded.Child("StartRestingSpot", 0.2f, 4.2f, 0.2f);
@@ -192,13 +186,6 @@ namespace Flutter.Play
         private static void BuildOrangeTree()
         {
             var tree = Kit.Obj("OrangeTree", null, -13f, 0f, 4.5f);
-            tree.With<CapsuleCollider>(c =>
-            {
-                c.radius = 0.2f;
-                c.height = 3f;
-                c.center = new Vector3(0f, 1.5f, 0f);
-            });
-            Look(tree, "OrangeTree");
             for (int i = 0; i < 3; i++)
             {
                 float angle = i * 2.1f;
@@ -217,7 +204,6 @@ namespace Flutter.Play
                     s.AttachRotationVector = new Vector3(0f, 0f, 90f);
                 });
                 orange.With<SoundCollisionObject>(s => s.ObjectMaterial = ObjectMaterial.Fruit);
-                Look(orange, "Orange");
             }
         }
 
@@ -236,15 +222,13 @@ namespace Flutter.Play
             });
             trunk.With<DragableObject>();
             trunk.With<SoundCollisionObject>(s => s.ObjectMaterial = ObjectMaterial.Wood);
-            Look(trunk, "TreeTrunk");
 
             var prop = root.Child("TreeTrunkProp", -2.2f, 0.5f, 0.3f);
             prop.transform.localRotation = Quaternion.Euler(0f, 0f, 60f);
             Body(prop, 5f);
             prop.With<BoxCollider>(b => b.size = new Vector3(0.3f, 1.2f, 0.3f));
-            Look(prop, "TreeTrunkProp");
 
-            Look(root.Child("TrunkVines", 0f, 2.8f, 0f), "Vines");
+            root.Child("TrunkVines", 0f, 2.8f, 0f);
             root.Child<ParticleSystem>("Dust_cloud", null, 0f, 0.2f, 0f);
             root.Child("TreeTrunkTargetPosition", 3f, 0.3f, 0.5f).transform.localRotation = Quaternion.Euler(90f, 0f, 0f);
             root.Child("TreeTrunkPropTargetPosition", -2.8f, 0.2f, 0.8f).transform.localRotation = Quaternion.Euler(0f, 0f, 90f);
@@ -279,7 +263,6 @@ namespace Flutter.Play
                 plant.With<MeshCollider>();
                 Body(plant, 1f, true);
                 plant.Child<ParticleSystem>("ShakeParticles", null, 0f, 1.1f, 0f);
-                Look(plant, "ShakeablePlant");
                 plant.With<DeformableObject>(d =>
                 {
                     d.IsAttached = true;
