@@ -106,9 +106,16 @@ namespace Flutter.Play
 
         private void Swipe(string direction)
         {
-            var from = new Vector2(0.5f, 0.5f);
-            var delta = direction == "left" ? new Vector2(-0.5f, 0) : direction == "right" ? new Vector2(0.5f, 0)
-                : direction == "up" ? new Vector2(0, -0.5f) : new Vector2(0, 0.5f);
+            // Across most of the pad: PointerManager takes a swipe only beyond 0.6 of it (SwipeLimit).
+            var delta = direction == "left" ? new Vector2(-0.8f, 0) : direction == "right" ? new Vector2(0.8f, 0)
+                : direction == "up" ? new Vector2(0, -0.8f) : new Vector2(0, 0.8f);
+            var from = new Vector2(0.5f, 0.5f) - delta / 2;
+            if (GvrControllerInput.IsTouching)
+            {
+                // The finger lifts first (as after a `touch`): a swipe starts with a new touch.
+                GvrControllerInput.SetTouch(null);
+                Frames(1);
+            }
             for (int i = 0; i <= 4; i++)
             {
                 GvrControllerInput.SetTouch(from + delta * (i / 4f));
@@ -181,6 +188,13 @@ namespace Flutter.Play
 
         private void Show(string name)
         {
+            var sky = RenderSettings.skybox;
+            if (name == "skybox" && sky != null)
+            {
+                Out.WriteLine("skybox " + sky.name + " _Skybox1=" + sky.GetTexture("_Skybox1")?.name + " _Skybox2=" + sky.GetTexture("_Skybox2")?.name
+                    + " _Blend=" + sky.GetFloat("_Blend") + " _Exposure=" + sky.GetFloat("_Exposure") + " ambient=" + RenderSettings.ambientSkyColor + " fog=" + RenderSettings.fogColor);
+                return;
+            }
             var target = Find(name);
             if (target == null)
             {
@@ -195,13 +209,23 @@ namespace Flutter.Play
             var line = indent + t.name + (t.gameObject.activeSelf ? "" : " (inactive)") + " " + t.position;
             var text = t.GetComponent<Text>();
             if (text != null)
-                line += " text=\"" + text.text + "\"";
+                line += " text=\"" + text.text + "\"" + (text.enabled ? "" : " (hidden)");
             var image = t.GetComponent<Image>();
             if (image != null && image.sprite != null)
-                line += " sprite=" + image.sprite.name;
+                line += " sprite=" + image.sprite.name + (image.enabled ? "" : " (hidden)");
             var sprite = t.GetComponent<SpriteRenderer>();
             if (sprite != null && sprite.sprite != null)
                 line += " sprite=" + sprite.sprite.name + (sprite.enabled ? "" : " (hidden)");
+            var light = t.GetComponent<Light>();
+            if (light != null)
+                line += " light=" + light.color + " x" + light.intensity + (light.enabled ? "" : " (off)");
+            var particles = t.GetComponent<ParticleSystem>();
+            if (particles != null)
+                line += " rate=" + particles.emission.rateOverTime.constant + (particles.isPlaying ? " (playing)" : "");
+            var animator = t.GetComponent<Animator>();
+            var state = animator?.runtimeAnimatorController?.animationClips.FirstOrDefault(c => animator.GetCurrentAnimatorStateInfo(0).IsName(c.name));
+            if (state != null)
+                line += " state=" + state.name;
             Out.WriteLine(line);
             foreach (Transform child in t)
                 Show(child, indent + "  ");

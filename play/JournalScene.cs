@@ -52,22 +52,24 @@ namespace Flutter.Play
         }
 
         // The states JournalAnimator waits on and the triggers it sets. Raising the book asks to open the case and the
-        // journal in one frame; here a trigger lasts one update, so that pair goes to a case-opening state (in a
-        // sub-state machine, same short name) that carries on to the open journal once the case is open.
+        // journal in one frame: that pair goes to a case-opening state (in a sub-state machine, same short name) that
+        // carries on to the open journal once the case is open. A trigger waits until a transition takes it, so CloseAll
+        // (also set when the book is put away closed) is taken from any state.
         private static void BookAnimations(Animator animator)
         {
             const string OpeningBoth = "Base Layer.Opening.Journal Open Case";
             animator.SetStateTable("Journal Close",
                 ("Journal Close", "OpenJournal", OpeningBoth),
                 ("Journal Close Cover", "OpenJournal", OpeningBoth),
+                (OpeningBoth, "OpenCase", OpeningBoth),
                 (OpeningBoth, null, "Journal Open Cover"),
                 ("Journal Close", "OpenCase", "Journal Open Case"),
                 ("Journal Close Cover", "OpenCase", "Journal Open Case"),
                 ("Journal Open Case", "OpenJournal", "Journal Open Cover"),
                 ("Journal Open Case", "CloseCase", "Journal Close"),
-                ("Journal Open Case", "CloseAll", "Journal Close"),
                 ("Journal Open Cover", "CloseJournal", "Journal Open Case"),
                 ("Journal Open Cover", "CloseAll", "Journal Close Cover"),
+                ("*", "CloseAll", "Journal Close"),
                 ("Journal Open Cover", "PageFlipLeft1", "Journal Page 1 Turn Left"),
                 ("Journal Open Cover", "PageFlipLeft2", "Journal Page 2 Turn Left"),
                 ("Journal Open Cover", "PageFlipRight1", "Journal Page 1 Turn Right"),
@@ -166,9 +168,15 @@ namespace Flutter.Play
                 var photo = Parts.Image(go, "Photo" + i, (i - 2.5f) * 20f, 0f, -10f * i).gameObject;
                 photo.With<BoxCollider>(b => b.size = new Vector3(600f, 600f, 10f));
                 photo.With<JournalPhoto>();
-                var delete = Parts.Image(photo, "Delete", 250f, 250f, -5f).gameObject;
-                delete.With<BoxCollider>(b => b.size = new Vector3(150f, 150f, 10f));
-                delete.With<DeleteJournalPhotoButton>();
+                // The delete buttons start as the game leaves them (EnableDelete(false)): no unseen photo is deleted.
+                var delete = Parts.Image(photo, "Delete", 250f, 250f, -5f);
+                delete.enabled = false;
+                delete.gameObject.With<BoxCollider>(b =>
+                {
+                    b.size = new Vector3(150f, 150f, 10f);
+                    b.enabled = false;
+                });
+                delete.gameObject.With<DeleteJournalPhotoButton>();
             }
             var dots = go.Child("PageDots", 0f, -900f);
             for (int i = 0; i < 10; i++)

@@ -122,9 +122,9 @@ namespace Flutter.Play
             Parts.Image(go, "ExistingPhoto", -400f);
             Parts.Image(go, "NewPhoto", 400f);
             Parts.Image(go, "ReplacePhotoPolaroid", 400f);
-            Parts.Text(go, "ExistingPhotoText", "", -400f, -350f);
-            Parts.Text(go, "NewPhotoText", "", 400f, -350f);
-            Parts.Text(go, "KeepPhotoText", "", 0f, 400f);
+            Parts.Text(go, "ExistingPhotoText", "Keep the journal's photo", -400f, -350f);
+            Parts.Text(go, "NewPhotoText", "Use the new photo", 400f, -350f);
+            Parts.Text(go, "KeepPhotoText", "Point at the photo to keep and click", 0f, 400f);
             Parts.Text(go, "CompletionText", "", 0f, 400f);
             go.With<PhotoSelectionUI>();
         }

@@ -68,15 +68,16 @@ namespace Flutter.Play
             Place(camp, "ChairNormalPosition", -1.8f, 0.6f, -0.3f, 54f);
             Place(camp, "ChairTippedPosition", -2.6f, 0.25f, -0.9f).transform.localRotation = Quaternion.Euler(85f, 54f, 0f);
 
-            var table = Place(camp, "CampTableAnimation", 2.5f, 0f, 2.5f, 20f);
+            var table = Place(camp, "CampTableAnimation", 1.6f, 0f, 0.8f, 20f);
             Body(table, 5f);
             Box(table, 1.2f, 0.75f, 0.7f);
-            table.With<HingeJoint>();
+            // A hard pull frees the tipped table from its hinge (here a hinge holds its body still), to be dragged back.
+            table.With<HingeJoint>(j => j.breakForce = 300f);
             table.With<DragableObject>(d => d.IsHeavy = true);
             table.With<Animator>(a => GearAnimations(a, "Table"));
             table.With<Table>();
-            Place(camp, "TableNormalPosition", 2.5f, 0f, 2.5f, 20f);
-            Place(camp, "TableTippedPosition", 3.3f, 0.35f, 3.1f).transform.localRotation = Quaternion.Euler(0f, 20f, 80f);
+            Place(camp, "TableNormalPosition", 1.6f, 0f, 0.8f, 20f);
+            Place(camp, "TableTippedPosition", 2.4f, 0.35f, 1.4f).transform.localRotation = Quaternion.Euler(0f, 20f, 80f);
 
             // The pole by the tent that the lantern hangs from.
             var hanger = Place(camp, "Hanger", -0.8f, 0f, 3.2f);
@@ -97,7 +98,7 @@ namespace Flutter.Play
             installer.LanternDragableInstance = BuildLantern(lanternStart);
 
             // The knife on the table cuts the oranges from the tree by the cave.
-            var knife = Place(camp, "Knife", 2.3f, 0.78f, 2.3f, 30f);
+            var knife = Place(camp, "Knife", 1.4f, 0.78f, 0.6f, 30f);
             Body(knife, 0.2f);
             knife.With<BoxCollider>(b => b.size = new Vector3(0.03f, 0.02f, 0.25f));
             knife.With<DragableObject>(d =>

@@ -93,8 +93,11 @@ namespace Flutter.Play
 
         // The base postures that CapybaraPostureHandler waits for (by full path), the triggers that lead to them, and the
         // walking, sleeping, hungry and eating states between them. Idles (Look, Groom, Shake…) play within a posture.
+        // Petting sets Pet1State-Pet3State at once: a stage let go of (StillPetting false) takes its own trigger back to
+        // sitting; petting on through the stages, the third takes Pet3State into sleep.
         private static void CapybaraAnimations(Animator animator)
         {
+            string[] pet = { "Base Layer.Capybara_Pet1", "Base Layer.Capybara_Pet2", "Base Layer.Capybara_Pet3" };
             const string stand = "Base Layer.Capybara_Idle_Stand";
             const string sit = "Base Layer.Capybara_Idle_Sit";
             const string lie = "Base Layer.Capybara_Idle_Lie";
@@ -113,8 +116,18 @@ namespace Flutter.Play
                 (lie, "Sleep", sleep),
                 (stand, "Hungry", hungry),
                 (hungry, "Eat", eat),
-                (eat, "EatEnd", stand));
+                (eat, "EatEnd", stand),
+                (sit, "StrokeStart", pet[0]),
+                (pet[0], "StillPetting=false", pet[0] + "End"),
+                (pet[0] + "End", "Pet1State", sit),
+                (pet[0], null, pet[1]),
+                (pet[1], "StillPetting=false", pet[1] + "End"),
+                (pet[1] + "End", "Pet2State", sit),
+                (pet[1], null, pet[2]),
+                (pet[2], "Pet3State", sleep));
             animator.SetStateLength(eat, 3f);
+            animator.SetStateLength(pet[0], 2f);
+            animator.SetStateLength(pet[1], 2f);
         }
 
         // The toucan on its branch by the tent: shown on days 1-3 and 5.
@@ -167,7 +180,7 @@ namespace Flutter.Play
                 a.AttractionName = attraction;
                 a.CenterOfMassOffset = new Vector3(0f, height * 0.5f, 0f);
                 a.HoverTime = 2f;
-                a.GiveUpTime = 10f;
+                a.GiveUpTime = 30f;
             });
         }
 

@@ -27,9 +27,9 @@ namespace Flutter.Play
             // The first butterfly lands on the journal, then the camera bag on the table, then the stump by the tent.
             var first = tutorial.Child("QuestFirstButterflyRoot");
             settings.QuestFirstButterflyRoot = first.transform;
-            first.Child("TableAttachPoint", 2.4f, 0.76f, 2.4f);
+            first.Child("TableAttachPoint", 1.5f, 0.76f, 0.7f);
             first.Child("StumpAttachPoint", -1.2f, 0.45f, 1.6f);
-            var camera = Place(first, "Camera", 2.8f, 0.76f, 2.3f, 200f);
+            var camera = Place(first, "Camera", 1.9f, 0.76f, 0.6f, 200f);
             Box(camera, 0.15f, 0.1f, 0.1f);
             camera.With<CameraModel>();
             var stick = Place(first, "InspectStick", 0.8f, 0f, -0.8f);
@@ -42,8 +42,8 @@ namespace Flutter.Play
             shoes.Child<ParticleSystem>("Particle System", null, 0f, 0.1f, 0f);
             shoes.With<Boots>();
             FlightPath(first, "FlightPath0", new Vector3(6f, 3f, 9f), new Vector3(4f, 2.5f, 5f), new Vector3(2f, 2f, 1f), new Vector3(0.8f, 1.4f, -1.6f));
-            FlightPath(first, "FlightPath1", new Vector3(0.6f, 1.2f, -2f), new Vector3(1.5f, 1.6f, 0.5f), new Vector3(2.4f, 1.1f, 2.4f));
-            FlightPath(first, "FlightPath2", new Vector3(2.4f, 1.1f, 2.4f), new Vector3(0.5f, 1.8f, 3f), new Vector3(-1.2f, 0.8f, 1.6f));
+            FlightPath(first, "FlightPath1", new Vector3(0.6f, 1.2f, -2f), new Vector3(1.2f, 1.6f, -0.5f), new Vector3(1.5f, 1.1f, 0.7f));
+            FlightPath(first, "FlightPath2", new Vector3(1.5f, 1.1f, 0.7f), new Vector3(0.5f, 1.8f, 3f), new Vector3(-1.2f, 0.8f, 1.6f));
             SpawnPoints(first, new Vector3(4.5f, 1.5f, 6f), new Vector3(-2.5f, 2f, 5.5f));
 
             // The Dido longwing hides in the plants by the waterfall and flies to the passion flower.

@@ -70,9 +70,9 @@ namespace Flutter.UI.Journal
             
             _pageImageItems.AddRange(transform.GetComponentsInChildren<Image>());
             _pageTextItems.AddRange(transform.GetComponentsInChildren<Text>());
-            EnableEntries(false);
             _pageNumber = transform.SearchForNamedChild<Text>("PageNumber");
             _pageTextItems.Remove(_pageNumber);
+            EnableEntries(false);
         }
 
         #endregion References

@@ -1,42 +1,132 @@
-using System.Linq;
+using System.Reflection;
+using Flutter.Characters;
+using Flutter.Characters.Toucan;
+using Flutter.Enums;
 using Flutter.Managers;
 using Flutter.Play;
-using Flutter.UI;
 using UnityEngine;
 using Xunit;
-using Xunit.Abstractions;
 using Zenject;
 
 namespace Flutter.Tests
 {
+    /// <summary>Issue 8: pointing, clicking and switching tools with the controller (day 2: the belt holds every tool).</summary>
     public class PointerTests
     {
-        private readonly ITestOutputHelper _out;
-        public PointerTests(ITestOutputHelper o) { _out = o; }
+        private static T Resolve<T>() => Object.FindObjectOfType<SceneContext>().Container.Resolve<T>();
+
+        private static string PointerIcon()
+        {
+            var sprite = Game.Find("PointerObject/PointerSprite").GetComponent<SpriteRenderer>();
+            return sprite.enabled && sprite.sprite != null ? sprite.sprite.name : null;
+        }
+
+        /// <summary>Day 2 begins with the book raised; the App button puts it away.</summary>
+        private static Session StartInteracting()
+        {
+            var s = Session.StartOnDay(2);
+            s.Run("app", "wait 2");
+            Assert.Equal(UITool.Interact, Resolve<ToolManager>().CurrentTool);
+            return s;
+        }
 
         [Fact]
-        public void Scratch()
+        public void PointClickAndSwitchToTheCameraAndBack()
         {
-            var sw = System.Diagnostics.Stopwatch.StartNew();
-            using (var s = new Session().StartMainScene())
+            using (var s = StartInteracting())
             {
-                _out.WriteLine("start " + sw.Elapsed);
-                s.Run("key D", "aim ChangeCurrentDay2", "click", "wait 15", "app", "wait 3");
-                _out.WriteLine("day2 " + sw.Elapsed);
-                var tm = Object.FindObjectOfType<SceneContext>().Container.Resolve<ToolManager>();
-                _out.WriteLine("tool " + tm.CurrentTool + " " + string.Join(",", tm.AvailableTools));
-                foreach (var n in new[] { "CampTentAnimation", "Lantern", "CapybaraController", "PlayerLight" })
-                {
-                    s.Run("aim " + n, "wait 0.5");
-                    var spr = Game.Find("PointerObject/PointerSprite").GetComponent<SpriteRenderer>();
-                    var arm = Object.FindObjectOfType<GvrArmModel>();
-                    var pl = Object.FindObjectOfType<Flutter.Objects.PlayerRoot>();
-                    var full = pl.transform.rotation * arm.ControllerRotationFromHead;
-                    var origin = tm.GetRotationCentrePoint() + full * Vector3.forward * 0.2f;
-                    var hits = Physics.RaycastAll(origin, full * Vector3.forward, 20f, ~16);
-                    _out.WriteLine(n + " sprite=" + (spr.sprite ? spr.sprite.name : "null") + " en=" + spr.enabled + " pos=" + spr.transform.position
-                        + " dir=" + (full * Vector3.forward) + " hits=" + string.Join(";", hits.Select(h => h.collider.name + "@" + h.distance)));
-                }
+                var tools = Resolve<ToolManager>();
+                s.Run("aim FireBranch");
+                Assert.Equal("08_Drag", PointerIcon());
+
+                s.Run("key D", "aim ChangeRaycastDistance", "click");
+                Assert.Equal(25f, Resolve<GlobalSettings>().MaxRaycastDistance);
+
+                s.Run("app");
+                Assert.True(Game.Find("RadialUI").activeSelf);
+                Assert.Equal("Cancel", Game.Find("ControllerVisual/Canvas/AppButtonInside/Text").GetComponent<UnityEngine.UI.Text>().text);
+                s.Run("touch 0.76 0.65", "click", "wait 1");
+                Assert.Equal(UITool.Camera, tools.CurrentTool);
+                Assert.True(Game.Find("CameraUI").activeSelf);
+                Assert.False(Game.Find("RadialUI").activeSelf);
+
+                s.Run("app", "wait 1");
+                Assert.Equal(UITool.Interact, tools.CurrentTool);
+                Assert.Equal("Toolbelt", Game.Find("ControllerVisual/Canvas/AppButtonInside/Text").GetComponent<UnityEngine.UI.Text>().text);
+            }
+        }
+
+        [Fact]
+        public void ThePointerTakesTheNearestTargetsIconAndLosesItWhenBlocked()
+        {
+            using (var s = StartInteracting())
+            {
+                // Straight from a dragable to an animal whose pointer type is NoTool: the drag icon must not stay
+                s.Run("aim FireBranch", "aim ToucanController");
+                Assert.Equal("00_NoTool", PointerIcon());
+
+                // A dragable put between the controller and the toucan is nearer: its icon wins
+                var toucan = Game.Find("ToucanController").GetComponent<Collider>().bounds.center;
+                var hand = Game.Find("PlayerRoot/GvrControllerPointer").transform.position;
+                var branch = Game.Find("FireBranch");
+                branch.transform.position = Vector3.Lerp(hand, toucan, 0.5f) - Vector3.up * 0.05f;
+                s.Run("wait 0.2");
+                Assert.Equal("08_Drag", PointerIcon());
+
+                // Made untargetable, it hides what lies behind it
+                branch.GetComponent<Flutter.Interaction.DragableObject>().IsTargetable = false;
+                s.Run("wait 0.2");
+                Assert.Equal("00_NoTool", PointerIcon());
+                s.Run("click");
+                Assert.Equal(UITool.Interact, Resolve<ToolManager>().CurrentTool);
+            }
+        }
+
+        [Fact]
+        public void HoldingOnAnAnimalLongPressesItUntilReleased()
+        {
+            using (var s = StartInteracting())
+            {
+                var toucan = Game.Find("ToucanController").GetComponent<ToucanClickTarget>();
+                var stroking = typeof(AnimalClickTarget<ToucanController>).GetField("_isStroking", BindingFlags.NonPublic | BindingFlags.Instance);
+                s.Run("aim ToucanController");
+                // the long press is timed by the clock (DateTime.Now): hold in real time
+                s.Game.Paced = true;
+                GvrControllerInput.SetButtons(true, false);
+                s.Game.Wait(0.7f);
+                Assert.True((bool)stroking.GetValue(toucan));
+                GvrControllerInput.SetButtons(false, false);
+                s.Game.Frames(1);
+                Assert.False((bool)stroking.GetValue(toucan));
+            }
+        }
+
+        [Fact]
+        public void TheAppButtonOpensNothingWhenTheBeltIsEmpty()
+        {
+            using (var s = StartInteracting())
+            {
+                var tools = Resolve<ToolManager>();
+                foreach (var tool in new[] { UITool.Book, UITool.Camera, UITool.InspectStick })
+                    tools.RemoveTool(tool);
+                s.Run("app");
+                Assert.Equal(UITool.Interact, tools.CurrentTool);
+                Assert.False(Game.Find("RadialUI").activeSelf);
+            }
+        }
+
+        [Fact]
+        public void TheBeltOffersOnlyTheToolsHeld()
+        {
+            using (var s = StartInteracting())
+            {
+                var tools = Resolve<ToolManager>();
+                tools.RemoveTool(UITool.Camera);
+                s.Run("app");
+                Assert.False(Game.Find("RadialUI/Camera").activeSelf);
+                // two tools: the Book at the top, the InspectStick at the bottom of the ring
+                s.Run("touch 0.5 0.8", "click", "wait 1");
+                Assert.Equal(UITool.InspectStick, tools.CurrentTool);
             }
         }
     }

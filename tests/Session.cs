@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using Flutter.Play;
 using Xunit;
@@ -40,6 +41,24 @@ namespace Flutter.Tests
             Game.Start();
             Run("wait 3", "click", "wait 12");
             return this;
+        }
+
+        private static readonly Dictionary<int, string> DaySaves = new Dictionary<int, string>();
+
+        /// <summary>A new game resumed at the start of a day, from a save made once a run with the ChangeCurrentDay debug sign.</summary>
+        public static Session StartOnDay(int day)
+        {
+            if (!DaySaves.ContainsKey(day))
+            {
+                using (var first = new Session().StartMainScene())
+                {
+                    Game.Find("ChangeCurrentDay" + day).GetComponent<ChangeCurrentDay>().OnTargetClick();
+                    DaySaves[day] = File.ReadAllText(Path.Combine(first.DataPath, "WorldData.json"));
+                }
+            }
+            var session = new Session();
+            File.WriteAllText(Path.Combine(session.DataPath, "WorldData.json"), DaySaves[day]);
+            return session.StartMainScene();
         }
 
         public void Dispose()

@@ -41,6 +41,15 @@ public static class GvrControllerInput
             _touchPos = pos.Value;
     }
 
+    // Engine.Reset: buttons up, finger off the pad, in the middle.
+    internal static void Reset()
+    {
+        ClickButton = ClickButtonDown = ClickButtonUp = false;
+        AppButton = AppButtonDown = AppButtonUp = false;
+        IsTouching = TouchDown = TouchUp = false;
+        _touchPos = new Vector2(0.5f, 0.5f);
+    }
+
     /// <summary>play/: after each frame; the Down/Up edges last one frame.</summary>
     public static void EndFrame()
     {

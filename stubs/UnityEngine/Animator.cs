@@ -104,7 +104,9 @@ namespace UnityEngine
             }
         }
 
-        // The state plays on; the first transition (in table order) whose condition holds is taken; triggers are consumed.
+        // The state plays on; the first transition (in table order) whose condition holds is taken (from "*" on a trigger
+        // also back into the same state) and consumes its trigger. A trigger stays set until a transition takes it; one
+        // that no transition of the table names is consumed here.
         private void Step(float deltaTime)
         {
             List<Parameter> parameters = EnsureStarted();
@@ -113,22 +115,29 @@ namespace UnityEngine
                 _normalizedTime += deltaTime / _controller.LengthOf(_state);
                 foreach (RuntimeAnimatorController.Transition t in _controller.Transitions)
                 {
-                    if ((t.From == "*" ? t.To != _state : t.From == _state) && Holds(t))
+                    if ((t.From == "*" ? t.To != _state || IsTrigger(t) : t.From == _state) && Holds(t))
                     {
                         _state = t.To;
                         _normalizedTime = 0f;
+                        if (IsTrigger(t))
+                        {
+                            Find(StringToHash(t.Param)).Bool = false;
+                        }
                         break;
                     }
                 }
             }
             foreach (Parameter p in parameters)
             {
-                if (p.Type == AnimatorControllerParameterType.Trigger)
+                if (p.Type == AnimatorControllerParameterType.Trigger
+                    && (_state == null || !_controller.Transitions.Exists(t => IsTrigger(t) && StringToHash(t.Param) == p.Hash)))
                 {
                     p.Bool = false;
                 }
             }
         }
+
+        private static bool IsTrigger(RuntimeAnimatorController.Transition t) => t.Param != null && t.Type == AnimatorControllerParameterType.Trigger;
 
         private bool Holds(RuntimeAnimatorController.Transition t)
         {

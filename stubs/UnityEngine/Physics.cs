@@ -1,6 +1,7 @@
 // Stand-in for Unity (UnityEngine): Physics, RaycastHit, QueryTriggerInteraction - ray, sphere and box casts against the live
 // colliders' shapes (layer masks and triggers honoured, nearest first); Simulate moves the Rigidbodies by their velocity, holds
-// and breaks joints, and sends OnTriggerEnter/Exit and OnCollisionEnter/Exit by overlap. No collision response.
+// and breaks joints, and sends OnTriggerEnter/Exit and OnCollisionEnter/Exit by overlap. No collision response, but for falling
+// bodies coming to rest on static colliders (the ground).
 // Written from what the game's scripts call.
 using System;
 using System.Collections.Generic;
@@ -127,10 +128,36 @@ namespace UnityEngine
             {
                 if (body != null)
                 {
+                    // A body under gravity that touches a collider without a Rigidbody (the ground) rests on it: it doesn't
+                    // fall into it, and friction stops it once it has moved.
+                    bool resting = body.useGravity && TouchesStatic(body);
+                    if (resting && body.velocity.y < 0f)
+                    {
+                        body.velocity = new Vector3(body.velocity.x, 0f, body.velocity.z);
+                    }
                     body.Move(step);
+                    if (resting)
+                    {
+                        body.velocity = Vector3.zero;
+                    }
                 }
             }
             UpdateContacts();
+        }
+
+        // Whether one of the body's colliders touched a collider without a Rigidbody after the last step.
+        private static bool TouchesStatic(Rigidbody body)
+        {
+            foreach (KeyValuePair<(Collider, Collider), bool> pair in _touching)
+            {
+                (Collider a, Collider b) = pair.Key;
+                if (!pair.Value && a != null && b != null && a.IsLive && b.IsLive
+                    && ((a.attachedRigidbody == body && b.attachedRigidbody == null) || (b.attachedRigidbody == body && a.attachedRigidbody == null)))
+                {
+                    return true;
+                }
+            }
+            return false;
         }
 
         // Clears what the physics keeps between steps (Engine.Reset).

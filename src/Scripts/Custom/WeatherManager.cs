@@ -525,12 +525,12 @@ namespace Flutter.Managers
 
                 while (percent < 1f)
                 {
+                    percent += percentPerTick;
                     RenderSettings.ambientSkyColor = Color.Lerp(flashColor, currentLightingSettings.SkyColor, percent);
                     RenderSettings.ambientEquatorColor = Color.Lerp(flashColor, currentLightingSettings.EquatorColor, percent);
                     RenderSettings.ambientGroundColor = Color.Lerp(flashColor, currentLightingSettings.GroundColor, percent);
                     SunLight.color = Color.Lerp(flashColor, currentLightingSettings.DirectionalLightColor, percent);
 
-                    percent += percentPerTick;
                     yield return new WaitForEndOfFrame();
                 }
             }

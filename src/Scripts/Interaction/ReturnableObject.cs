@@ -136,6 +136,7 @@ namespace Flutter.Interaction
         private void OnPickUp()
         {
             StopAllCoroutines();
+            _isReturning = false;
 
             if (_hasFadedOut)
             {

@@ -739,6 +739,7 @@ namespace Flutter.Managers
                 if (!swipeLeft)
                 {
                     _currentPageID = "CreditsAudio";
+                    _journalModel.FlipPage(false);
                     return;
                 }
             }

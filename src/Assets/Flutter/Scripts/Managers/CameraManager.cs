@@ -24,6 +24,8 @@ namespace Flutter.Managers
         private JournalManager _journalManager;
         private PhotoSelectionUI _photoSelectionUI;
         private string _currentTargetID;
+        private Sprite _newPhoto;
+        private Vector3 _pointerOrigin, _pointerDirection;
         private ManagerBase _childToolManager;
 
         private WeatherManager _weatherManager;
@@ -169,6 +171,7 @@ namespace Flutter.Managers
                     }
                     else
                     {
+                        _newPhoto = photoSprite;
                         _photoSelectionUI.enabled = true;
                         _photoSelectionUI.SetImagesToChooseFrom(photoSprite, _journalManager.GetCurrentJournalSprite(id));
                     }
@@ -207,7 +210,15 @@ namespace Flutter.Managers
 
         public override bool OnClick()
         {
-
+            if (_photoSelectionUI.CanChoose)
+            {
+                // The player points at one of the two photos: the journal's on the left of the camera UI, the new one on its right
+                var ui = _cameraUI.transform;
+                var distance = Vector3.Dot(ui.position - _pointerOrigin, ui.forward) / Vector3.Dot(_pointerDirection, ui.forward);
+                var keepNew = Vector3.Dot(_pointerOrigin + _pointerDirection * distance - ui.position, ui.right) > 0;
+                _photoSelectionUI.SetSelectedPhoto(keepNew ? _newPhoto : _journalManager.GetCurrentJournalSprite(_currentTargetID));
+                return true;
+            }
             if (!_cameraUI.ShowingPhoto && !_photoSelectionUI.ChoosingPhoto)
             {
                 _journalManager.CurrentDayPhotoCount++;
@@ -220,6 +231,8 @@ namespace Flutter.Managers
 
         public override void UpdatePositionAndRotation(Vector3 playerPosition, Vector3 controllerPosition, Quaternion playerRotation, Quaternion controllerRotation)
         {
+            _pointerOrigin = controllerPosition;
+            _pointerDirection = controllerRotation * Vector3.forward;
             if (_photoSelectionUI.ChoosingPhoto || _photoSelectionUI.CanChoose || _cameraUI.ShowingPhoto)
             {
                 _cameraUI.ShowReticle(false);

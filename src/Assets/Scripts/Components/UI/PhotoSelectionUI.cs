@@ -114,6 +114,7 @@ namespace Flutter.UI
 
         public void SetSelectedPhoto(Sprite sprite)
         {
+            CanChoose = false;
             _selectedImage = sprite;
             if (_selectedImage == _newPhoto.sprite)
             {

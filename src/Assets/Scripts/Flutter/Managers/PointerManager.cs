@@ -476,6 +476,7 @@ namespace Flutter.Managers
                             }
                             TriggerOnTargetExit();
                             _currentTarget = component;
+                            _currentTargetPointer = UIPointerType.NoTool;
                             _pointerUIController.SetPointerObjectHighlightColor(Color.white);
 
                             foreach (var comp in components)

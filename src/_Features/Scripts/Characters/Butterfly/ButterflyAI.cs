@@ -456,7 +456,6 @@ namespace Flutter.Characters.Butterfly
                     giveUpTimer -= UpdateFrequencySeconds;
                     if (giveUpTimer < 0f)
                     {
-                        _desiredAttractionObject.RemoveAttraction(_controller);
                         SetCurrentAction(ButterflyActions.Unsure);
                         break;
                     }

@@ -114,7 +114,7 @@ namespace Flutter.Characters.Capybara {
           case CapybaraActions.SleepingIndefinite:
             break;
           default:
-            if (_disableInterrupts) {
+            if (!_disableInterrupts) {
               _interrupt = value;
             }
             break;

@@ -1,0 +1,111 @@
+using Flutter.Data;
+using Flutter.Enums;
+using Flutter.Managers;
+using Flutter.Play;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+using Zenject;
+
+namespace Flutter.Tests
+{
+    /// <summary>Issue 21: the debug signs, shown and hidden with the D key.</summary>
+    public class DebugSignTests
+    {
+        private static T Resolve<T>() => Object.FindObjectOfType<SceneContext>().Container.Resolve<T>();
+
+        private static string SignText(string sign) => Game.Find("Signposts/" + sign + "/Text").GetComponent<Text>().text;
+
+        /// <summary>Day 1 with the book put away: the pointer can click the signs.</summary>
+        private static Session StartPointing()
+        {
+            var s = new Session().StartMainScene();
+            Resolve<ToolManager>().SetCurrentTool(UITool.Interact);
+            return s;
+        }
+
+        [Fact]
+        public void KeyDShowsTheSignsThatChangeTheReachAndTheDay()
+        {
+            using (var s = StartPointing())
+            {
+                Assert.False(Game.Find("Signposts").activeSelf);
+                s.Run("key D", "wait 1");
+                Assert.True(Game.Find("Signposts").activeSelf);
+                Assert.Equal("Current Day: 1", SignText("CurrentDaySign"));
+
+                s.Run("aim ChangeRaycastDistance", "click");
+                Assert.StartsWith("Current RayCast Distance: 25", SignText("ChangeRaycastDistance"));
+                Assert.Equal(25f, Resolve<ToolManager>().GetRaycastDistance());
+
+                s.Run("aim ChangeCurrentDay3", "click", "wait 10");
+                Assert.Contains("Removed journal entries to day 3", s.Log);
+                Assert.Equal(3, Resolve<WorldData>().CurrentDay);
+                Assert.Equal("Day 3", Game.Find("StartOfDayScreen/Header").GetComponent<Text>().text);
+                Assert.True(Resolve<QuestManager>().FindQuest("DayIntro3").IsComplete);
+            }
+        }
+
+        [Fact]
+        public void HiddenSignsTakeNoClicksShownOnesCycleTheirSetting()
+        {
+            using (var s = StartPointing())
+            {
+                s.Run("aim ChangeRaycastDistance", "click", "aim ChangeCurrentDay3", "click", "wait 2");
+                Assert.False(Game.Find("Signposts").activeSelf);
+                Assert.StartsWith("Current RayCast Distance: 20", SignText("ChangeRaycastDistance"));
+                Assert.DoesNotContain("Removed journal entries", s.Log);
+
+                s.Run("key D");
+                var cycles = new[]
+                {
+                    ("ChangeControllerSign", "Model: DebugLine|Model: None|Model: GoogleModel"),
+                    ("ChangePointerCursor", "Cursor: Dot|Cursor: ColoredDot|Cursor: None|Cursor: Icon"),
+                    ("ChangeRaycastDistance", "RayCast Distance: 25|RayCast Distance: 30|RayCast Distance: 3"),
+                };
+                foreach (var (sign, settings) in cycles)
+                {
+                    s.Run("aim " + sign);
+                    foreach (var setting in settings.Split('|'))
+                    {
+                        s.Run("click");
+                        Assert.StartsWith("Current " + setting + " ", SignText(sign).Replace("\n", " "));
+                    }
+                }
+            }
+        }
+
+        /// <summary>Quests before the day are done, later ones not begun; day 1 takes the tools away and starts over.</summary>
+        [Theory]
+        [InlineData(1, "DayIntro1", "EndOfDay1", false)]
+        [InlineData(4, "EndOfDay3", "EndOfDay4", true)]
+        public void ChangingTheDayResetsQuestsAndToolsToThatDay(int day, string done, string notBegun, bool allTools)
+        {
+            using (var s = StartPointing())
+            {
+                s.Run("key D", "aim ChangeCurrentDay" + day, "click", "wait 12");
+                var quests = Resolve<QuestManager>();
+                Assert.Equal(day, Resolve<WorldData>().CurrentDay);
+                Assert.Equal("Day " + day, Game.Find("StartOfDayScreen/Header").GetComponent<Text>().text);
+                Assert.True(quests.FindQuest(done).IsComplete);
+                Assert.False(quests.FindQuest(notBegun).IsStarted);
+                var tools = Resolve<ToolManager>().AvailableTools;
+                Assert.Contains(UITool.Book, tools);
+                Assert.Equal(allTools, tools.Contains(UITool.Camera) && tools.Contains(UITool.InspectStick));
+            }
+        }
+
+        [Theory]
+        [InlineData("ChangeScene", "EntryScene")]
+        [InlineData("ResetButton", "ExitScene")]
+        public void SceneSignsLeaveTheGame(string sign, string scene)
+        {
+            using (var s = StartPointing())
+            {
+                s.Run("key D", "aim " + sign, "click", "wait 3");
+                Assert.Equal(scene, SceneManager.GetActiveScene().name);
+            }
+        }
+    }
+}
