@@ -26,6 +26,11 @@ namespace Flutter.Play
         {
             var canvas = Parts.Canvas(null, "StartCanvas", 0.002f, 0f, 1.8f, 2f);
             Parts.Text(canvas, "ClickToStart", "Click to start").gameObject.With<ClickToStart>();
+            // The controller pictures, faded in after a moment
+            var instructions = canvas.Child("Instructions");
+            Parts.Text(Parts.Image(instructions, "LeftController", -300f, -250f).gameObject, "Text", "Left hand");
+            Parts.Text(Parts.Image(instructions, "RightController", 300f, -250f).gameObject, "Text", "Right hand");
+            instructions.With<FadeInInstructions>(f => f.FadeDelay = 2f);
         }
     }
 }

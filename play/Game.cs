@@ -70,6 +70,8 @@ namespace Flutter.Play
                 case "look": Look(arg); break;
                 case "click": Press(true, false); Press(false, false); break;
                 case "hold": Press(true, false); Hold(Number(arg, 0)); Press(false, false); break;
+                case "press": Press(true, false); break;
+                case "release": Press(false, false); break;
                 case "app": Press(false, true); Press(false, false); break;
                 case "touch": Touch(arg); break;
                 case "swipe": Swipe(arg); break;
@@ -209,10 +211,10 @@ namespace Flutter.Play
             var line = indent + t.name + (t.gameObject.activeSelf ? "" : " (inactive)") + " " + t.position;
             var text = t.GetComponent<Text>();
             if (text != null)
-                line += " text=\"" + text.text + "\"" + (text.enabled ? "" : " (hidden)");
+                line += " text=\"" + text.text + "\"" + (text.enabled ? "" : " (hidden)") + (text.color.a < 1f ? " alpha=" + text.color.a.ToString("0.00", CultureInfo.InvariantCulture) : "");
             var image = t.GetComponent<Image>();
             if (image != null && image.sprite != null)
-                line += " sprite=" + image.sprite.name + (image.enabled ? "" : " (hidden)");
+                line += " sprite=" + image.sprite.name + (image.enabled ? "" : " (hidden)") + (image.color.a < 1f ? " alpha=" + image.color.a.ToString("0.00", CultureInfo.InvariantCulture) : "");
             var sprite = t.GetComponent<SpriteRenderer>();
             if (sprite != null && sprite.sprite != null)
                 line += " sprite=" + sprite.sprite.name + (sprite.enabled ? "" : " (hidden)");

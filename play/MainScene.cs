@@ -103,7 +103,7 @@ namespace Flutter.Play
             Parts.Text(ui, "BottomText", "", 0f, -350f);
             Parts.Image(ui, "BlankPolaroid");
             var popIn = Parts.Image(ui, "MainPopIn").gameObject;
-            Parts.Text(popIn, "TopText", "", 0f, 350f);
+            Parts.Text(popIn, "TopText", "New species added to your journal!", 0f, 350f);
             Parts.Text(popIn, "BottomText", "", 0f, -350f);
             popIn.With<PopInPhoto>();
             BuildPhotoChoice(ui);

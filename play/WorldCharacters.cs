@@ -92,7 +92,8 @@ namespace Flutter.Play
         }
 
         // The base postures that CapybaraPostureHandler waits for (by full path), the triggers that lead to them, and the
-        // walking, sleeping, hungry and eating states between them. Idles (Look, Groom, Shake…) play within a posture.
+        // walking, sleeping, hungry (offered food) and eating states between them. Idles (Look, Groom, Shake…) play
+        // within a posture.
         // Petting sets Pet1State-Pet3State at once: a stage let go of (StillPetting false) takes its own trigger back to
         // sitting; petting on through the stages, the third takes Pet3State into sleep.
         private static void CapybaraAnimations(Animator animator)
@@ -105,6 +106,7 @@ namespace Flutter.Play
             const string sleep = "Base Layer.Capybara_Sleep";
             const string hungry = "Base Layer.Capybara_Hungry";
             const string eat = "Base Layer.Capybara_Eat";
+            const string offered = "Base Layer.Capybara_OfferFood";
             animator.SetStateTable(sit,
                 ("*", "Reboot", stand),
                 ("*", "Stand", stand),
@@ -116,6 +118,8 @@ namespace Flutter.Play
                 (lie, "Sleep", sleep),
                 (stand, "Hungry", hungry),
                 (hungry, "Eat", eat),
+                (hungry, "OfferFood", offered),
+                (offered, "Hungry", hungry),
                 (eat, "EatEnd", stand),
                 (sit, "StrokeStart", pet[0]),
                 (pet[0], "StillPetting=false", pet[0] + "End"),

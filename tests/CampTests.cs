@@ -1,30 +1,156 @@
-using System.IO;
+using Flutter.Enums;
+using Flutter.Interaction;
 using Flutter.Managers;
 using Flutter.Objects.Custom;
 using Flutter.Play;
+using Flutter.Quest;
 using UnityEngine;
 using Xunit;
 using Zenject;
 
 namespace Flutter.Tests
 {
+    /// <summary>Issue 15: dragging, dropping and returning the camp's things, the fire pit, the wrecked camp.</summary>
     public class CampTests
     {
-        [Fact]
-        public void Scratch()
+        private static T Resolve<T>() => Object.FindObjectOfType<SceneContext>().Container.Resolve<T>();
+
+        // The touchpad button held down (while the controller turns) or let go.
+        private static void Button(Session s, bool down)
         {
-            var d = Path.Combine(Path.GetTempPath(), "jc-" + System.Guid.NewGuid().ToString("N")); Directory.CreateDirectory(d);
-            File.Copy("/tmp/jobcamp/save-day4-wreck.json", d + "/WorldData.json");
-            var sw = System.Diagnostics.Stopwatch.StartNew();
-            using (var s = new Session(d).StartMainScene())
+            GvrControllerInput.SetButtons(down, false);
+            s.Game.Frames(1);
+        }
+
+        // MainScene straight away, for the rules: its objects, not the way to them.
+        private static Session Main(float wait = 1f)
+        {
+            var s = new Session();
+            s.Game.Start("MainScene");
+            s.Game.Wait(wait);
+            return s;
+        }
+
+        // What the pointer does with a piece carried over a target and let go.
+        private static bool Drop(DropTarget target, string name)
+        {
+            var piece = Game.Find(name).GetComponent<DragableObject>();
+            piece.OnTargetDragStart(Quaternion.identity, piece.transform.position);
+            bool over = target.OnTargetDragOver(piece);
+            piece.OnTargetDragEnd(over ? target : null);
+            return over && target.OnTargetDrop(Vector3.zero, piece);
+        }
+
+        [Fact]
+        public void ARockCarriedToThePitSnapsThereAndOneLetGoElsewhereGoesHome()
+        {
+            using (var s = new Session().StartMainScene())
             {
-                var tent = Object.FindObjectOfType<TentObject>();
-                var tm = Object.FindObjectOfType<SceneContext>().Container.Resolve<ToolManager>();
-                File.AppendAllText("/tmp/jobcamp/scratch.log", "t=" + sw.Elapsed + " wrecked=" + tent.IsWrecked + " open=" + tent.IsOpen + " targetable=" + tent.IsTargetable + " canInteract=" + tm.CurrentToolCanInteract(tent) + " tool=" + tm.CurrentTool + " coll=" + tent.GetComponent<SphereCollider>().enabled + "\n");
-                var an = tent.GetComponent<Animator>();
-                foreach (var st in new[] { "Tent Wrecked", "Tent Door Closed", "Tent Packed" }) File.AppendAllText("/tmp/jobcamp/scratch.log", st + "=" + an.GetCurrentAnimatorStateInfo(0).IsName(st) + "\n");
-                s.Run("aim CampTentAnimation", "click", "wait 1");
-                File.AppendAllText("/tmp/jobcamp/scratch.log", "wrecked=" + tent.IsWrecked + "\n" + s.Log);
+                Resolve<ToolManager>().SetCurrentTool(UITool.Interact);
+                s.Run("aim FireRockSmall");
+                Button(s, true);
+                s.Run("aim FirePit", "wait 0.3");
+                Button(s, false);
+                Assert.Contains("FMOD: start event:/UI/Pickup", s.Log);
+                Assert.Contains("FMOD: start event:/UI/QuestProgress", s.Log);
+                Assert.Equal("FirePit", Game.Find("FireRockSmall").transform.parent.name);
+
+                // Let go elsewhere, caught again on its way home and let go again: it still goes home.
+                var rock = Game.Find("FireRockLarge (2)").transform;
+                var home = rock.position;
+                for (int i = 0; i < 2; i++)
+                {
+                    s.Run("aim FireRockLarge (2)");
+                    Button(s, true);
+                    s.Run("aim CampTableAnimation", "wait 0.3");
+                    Button(s, false);
+                    s.Run("wait 0.3");
+                    Assert.True((rock.position - home).magnitude > 1f);
+                }
+                s.Run("wait 1.5");
+                Assert.Equal(home, rock.position);
+            }
+        }
+
+        [Fact]
+        public void TargetsTakeOnlyTheNamesTheyAccept()
+        {
+            using (var s = Main())
+            {
+                var hanger = Game.Find("Hanger").GetComponent<DropTarget>();
+                var pit = Game.Find("FirePit").GetComponent<FirePlaceBuilder>();
+                Assert.False(Drop(hanger, "FireRockLarge"));
+                Assert.False(Drop(pit, "Knife"));
+                Assert.True(Drop(pit, "FireRockSmall (2)"));
+                s.Run("wait 2");
+                Assert.Null(Game.Find("FireRockLarge").transform.parent);
+                Assert.Equal(pit.transform, Game.Find("FireRockSmall (2)").transform.parent);
+                Assert.True(Drop(hanger, "Lantern"));
+                Assert.True(Game.Find("Lantern").GetComponent<Lantern>().IsLit);
+                Assert.Contains("FMOD: start event:/SFX/World Sounds/LightLanternFlame", s.Log);
+            }
+        }
+
+        [Fact]
+        public void TheFireTakesRocksThenBranchesAndLightsOnlyOnceBuilt()
+        {
+            using (var s = Main())
+            {
+                var pit = Game.Find("FirePit").GetComponent<FirePlaceBuilder>();
+                var lighter = pit.GetComponent<FirePlaceLighter>();
+                Assert.False(Drop(pit, "FireBranch"));
+                foreach (var rock in new[] { "FireRockLarge", "FireRockLarge (1)", "FireRockLarge (2)", "FireRockSmall", "FireRockSmall (1)" })
+                    Assert.True(Drop(pit, rock));
+
+                // Taken off, a rock frees its place; the sixth locks the ring.
+                Game.Find("FireRockSmall (1)").GetComponent<DragableObject>().OnTargetDragStart(Quaternion.identity, Vector3.zero);
+                Assert.False(Drop(pit, "FireBranch (1)"));
+                Assert.True(Drop(pit, "FireRockSmall (1)"));
+                Assert.True(Drop(pit, "FireRockSmall (2)"));
+                s.Run("wait 0.1");
+                Assert.Null(Game.Find("FireRockLarge").GetComponent<DragableObject>());
+                Assert.False(lighter.IsTargetable);
+
+                foreach (var branch in new[] { "FireBranch", "FireBranch (1)", "FireBranch (2)", "FireBranch (3)" })
+                    Assert.True(Drop(pit, branch));
+                Assert.True(lighter.IsTargetable);
+                lighter.OnTargetClick();
+                Assert.True(pit.transform.Find("fire").GetComponent<ParticleSystem>().isPlaying);
+                Assert.True(pit.transform.Find("Fire light").GetComponent<Light>().enabled);
+                Assert.Contains("FMOD: start event:/Music/Stingers/PuzzleSolved", s.Log);
+            }
+        }
+
+        [Fact]
+        public void TheWreckedChairTableAndTentCanBePutBack()
+        {
+            using (var s = Main(5f))   // the quests are built after the first fade
+            {
+                var tent = Game.Find("CampTentAnimation").GetComponent<TentObject>();
+                tent.OpenGear(true, true);
+                var wreck = (QuestCampDestruction)Resolve<QuestManager>().FindQuest("CampDestruction");
+                wreck.OnActive();
+                s.Run("wait 1");
+                var chair = Game.Find("CampChairAnimation").GetComponent<DragableObject>();
+                var table = Game.Find("CampTableAnimation").GetComponent<DragableObject>();
+                Assert.Equal(Game.Find("ChairTippedPosition").transform.position.y, chair.transform.position.y, 1);
+                foreach (var (gear, place) in new[] { (chair, "ChairNormalPosition"), (table, "TableNormalPosition") })
+                {
+                    var to = Game.Find(place).transform.position;
+                    gear.OnTargetDragStart(Quaternion.identity, gear.transform.position);
+                    for (int i = 0; i < 60; i++)
+                    {
+                        gear.MoveToPosition(to, gear.transform.rotation, 50f, true);
+                        s.Game.Frames(1);
+                    }
+                    wreck.CheckCompleted();
+                    gear.OnTargetDragEnd(null);
+                }
+                Assert.False(wreck.CheckCompleted());
+                tent.OnTargetClick();
+                s.Run("wait 0.1");
+                Assert.True(wreck.CheckCompleted());
+                Assert.Contains("FMOD: start event:/SFX/World Sounds/TentSetup", s.Log);
             }
         }
     }

@@ -1,4 +1,5 @@
 using System.IO;
+using System.Linq;
 using Flutter.Characters.Capybara;
 using Flutter.Data;
 using Flutter.Managers;
@@ -14,25 +15,29 @@ namespace Flutter.Tests
         [Fact]
         public void Explore()
         {
-            using (var s = new Session().StartMainScene())
+            string save;
+            using (var s = Session.StartOnDay(5))
             {
-                var tm = Object.FindObjectOfType<SceneContext>().Container.Resolve<ToolManager>();
-                var player = Object.FindObjectOfType<Flutter.Objects.PlayerRoot>();
+                var capy = Object.FindObjectOfType<CapybaraRoot>().Capybara;
+                s.Run("wait 15");
+                capy.OnViewFocus(System.TimeSpan.FromSeconds(5));
+                s.Run("wait 15");
+                Game.Find("NestAnimation").GetComponent<Flutter.Objects.Custom.CampingGear>().OnTargetClick();
+                s.Run("wait 25");
+                save = File.ReadAllText(s.DataPath + "/WorldData.json");
+                File.WriteAllText("/tmp/jobcapy/day5camp.json", save);
+                File.WriteAllText("/tmp/jobcapy/explore.log", s.Log);
+            }
+            var d = Path.Combine(Path.GetTempPath(), "jc-" + System.Guid.NewGuid().ToString("N")); Directory.CreateDirectory(d); File.WriteAllText(d + "/WorldData.json", save);
+            using (var s = new Session(d).StartMainScene())
+            {
                 var capy = Object.FindObjectOfType<CapybaraRoot>().Capybara;
                 capy.AI.DebugCapybaraAI = true;
-                System.Action p = () => System.Console.WriteLine("POS player " + player.transform.position + " " + player.CurrentMapLocation + " capy " + capy.transform.position + " anim " + capy.Animator.GetCurrentAnimatorStateInfo(0).fullPathHash + " tool " + tm.CurrentTool + " " + string.Join(",", tm.AvailableTools));
-                p();
-                s.Run("aim CapybaraController", "click", "wait 1");
-                p();
-                s.Run("app", "wait 1");
-                p();
-                s.Run("aim CapybaraController", "click", "wait 1");
-                p();
-                for (int i = 0; i < 15; i++)
-                {
-                    s.Run("wait 1"); p();
-                }
-                File.WriteAllText("/tmp/jobcapy/explore.log", s.Log);
+                s.Run("wait 5");
+                var ai = capy.AI;
+                var f = typeof(CapybaraAI).GetField("_disableInterrupts", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+                System.Console.WriteLine("RELOAD disable=" + f.GetValue(ai) + " targetable=" + capy.GetComponent<CapybaraClickTarget>().IsTargetable + " pos=" + capy.transform.position + " fr=" + Object.FindObjectOfType<SceneContext>().Container.Resolve<WorldData>().CapybaraStats.FriendshipLevel);
+                File.WriteAllText("/tmp/jobcapy/explore2.log", s.Log);
             }
         }
     }

@@ -2,6 +2,7 @@ using Flutter.Data;
 using Flutter.Enums;
 using Flutter.Managers;
 using Flutter.Play;
+using Flutter.UI;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
@@ -39,7 +40,7 @@ namespace Flutter.Tests
                 Assert.StartsWith("Current RayCast Distance: 25", SignText("ChangeRaycastDistance"));
                 Assert.Equal(25f, Resolve<ToolManager>().GetRaycastDistance());
 
-                s.Run("aim ChangeCurrentDay3", "click", "wait 10");
+                s.Run("aim ChangeCurrentDay3", "click", "wait 8");
                 Assert.Contains("Removed journal entries to day 3", s.Log);
                 Assert.Equal(3, Resolve<WorldData>().CurrentDay);
                 Assert.Equal("Day 3", Game.Find("StartOfDayScreen/Header").GetComponent<Text>().text);
@@ -76,7 +77,7 @@ namespace Flutter.Tests
             }
         }
 
-        /// <summary>Quests before the day are done, later ones not begun; day 1 takes the tools away and starts over.</summary>
+        /// <summary>The day starts over with the quests before it done and later ones not begun; day 1 takes the camera back.</summary>
         [Theory]
         [InlineData(1, "DayIntro1", "EndOfDay1", false)]
         [InlineData(4, "EndOfDay3", "EndOfDay4", true)]
@@ -84,7 +85,12 @@ namespace Flutter.Tests
         {
             using (var s = StartPointing())
             {
-                s.Run("key D", "aim ChangeCurrentDay" + day, "click", "wait 12");
+                Game.Find("QuestFirstButterflyRoot/Camera").GetComponent<CameraModel>().OnTargetClick();
+                Resolve<ToolManager>().SetCurrentTool(UITool.Interact);
+                s.Run("key D", "aim ChangeCurrentDay" + day, "click", "wait 8");
+                var reset = s.Log.IndexOf("Removed journal entries to day " + day);
+                Assert.True(reset > 0);
+                Assert.Contains("Activating Quest Quest:DayIntro" + day, s.Log.Substring(reset));
                 var quests = Resolve<QuestManager>();
                 Assert.Equal(day, Resolve<WorldData>().CurrentDay);
                 Assert.Equal("Day " + day, Game.Find("StartOfDayScreen/Header").GetComponent<Text>().text);
@@ -92,7 +98,8 @@ namespace Flutter.Tests
                 Assert.False(quests.FindQuest(notBegun).IsStarted);
                 var tools = Resolve<ToolManager>().AvailableTools;
                 Assert.Contains(UITool.Book, tools);
-                Assert.Equal(allTools, tools.Contains(UITool.Camera) && tools.Contains(UITool.InspectStick));
+                Assert.Equal(allTools, tools.Contains(UITool.Camera));
+                Assert.Equal(allTools, tools.Contains(UITool.InspectStick));
             }
         }
 

@@ -19,7 +19,7 @@ namespace Flutter.Tests
 
         private static JournalManager Journal => Resolve<JournalManager>();
 
-        private static BookAnimationState BookState => Object.FindObjectOfType<JournalModel>().BookState;
+        private static BookAnimationState BookState => Resolve<JournalModel>().BookState;
 
         private static string Text(string path) => Game.Find(path).GetComponent<Text>().text;
 

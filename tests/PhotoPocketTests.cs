@@ -23,7 +23,7 @@ namespace Flutter.Tests
 
         private static JournalPhotoSelectionUI Pocket => Resolve<JournalPhotoSelectionUI>();
 
-        private static BookAnimationState BookState => Object.FindObjectOfType<JournalModel>().BookState;
+        private static BookAnimationState BookState => Resolve<JournalModel>().BookState;
 
         /// <summary>The real photos the pocket shows, in its order.</summary>
         private static string[] Shown => Enumerable.Range(0, 6).Select(i => Game.Find("Photo" + i).GetComponent<Image>())
@@ -46,7 +46,10 @@ namespace Flutter.Tests
             Until(s, () => s.Log.Contains("Activating Quest Quest:SwipePage"));
             var world = Resolve<WorldData>();
             for (int i = 0; i < photos; i++)
+            {
                 world.AddPhotoToTodaysPhotos(world.MainCameraData.SaveNewImage("", new Texture2D(8, 8)));
+                s.Run("wait 0.2"); // the JPG is written in the background, one at a time
+            }
             Until(s, () => Journal.CurrentPageID == "DiaryIntro1" && BookState == BookAnimationState.JournalOpen);
             s.Run("wait 1", "aim RightPage/Text1/ClickableText", "click");
             Until(s, () => Journal.InitialSwipe);
@@ -81,7 +84,8 @@ namespace Flutter.Tests
             using (var s = Day1(0))
             {
                 FinishTutorial(s);
-                s.Run("aim QuestFirstButterflyRoot/Camera", "click", "look PlayerLight");
+                Until(s, () => Game.Find("QuestFirstButterflyRoot/Camera").GetComponent<Collider>().enabled);
+                s.Run("aim QuestFirstButterflyRoot/Camera", "click", "wait 2", "look PlayerLight");
                 var camera = Resolve<CameraUI>();
                 for (int i = 0; i < 3; i++)
                 {
@@ -94,13 +98,28 @@ namespace Flutter.Tests
                 OpenPocket(s);
                 Assert.Equal(new[] { "SavedImage_GeneralPhoto3", "SavedImage_GeneralPhoto2", "SavedImage_GeneralPhoto1" }, Shown);
 
-                s.Run("aim Photo0", "click");
+                // One page: a swipe changes nothing. One click asks for a second; App takes the question back.
+                s.Run("swipe left");
+                Assert.False(Pocket.PhotosAnimating);
+                s.Run("aim Photo1", "click");
                 Assert.Equal("Click one more time to delete photo", Game.Find("InstructionText").GetComponent<Text>().text);
+                s.Run("app", "wait 1");
+                Assert.True(Pocket.PhotosBeingDisplayed);
                 s.Run("click", "wait 1");
-                Assert.Equal(new[] { "SavedImage_GeneralPhoto2", "SavedImage_GeneralPhoto1" }, Shown);
+                Assert.Equal(3, Shown.Length);
+
+                s.Run("click", "wait 1");
+                Assert.Equal(new[] { "SavedImage_GeneralPhoto3", "SavedImage_GeneralPhoto1" }, Shown);
                 var save = File.ReadAllText(Path.Combine(s.DataPath, "WorldData.json"));
                 Assert.Contains("SavedImage_GeneralPhoto1", save);
-                Assert.DoesNotContain("SavedImage_GeneralPhoto3", save);
+                Assert.DoesNotContain("SavedImage_GeneralPhoto2", save);
+
+                // The next photo (kept as CameraManager keeps it) gets a name of its own.
+                var photos = Resolve<WorldData>().MainCameraData;
+                Assert.True(photos.AddPhotoToTodaysPhotos(photos.SaveNewImage("", new Texture2D(8, 8))));
+                Assert.Equal(3, photos.TodaysPhotos.Select(p => p.name).Distinct().Count());
+                s.Run("app", "wait 2");
+                Assert.False(Pocket.PhotosBeingDisplayed);
             }
         }
 
@@ -124,35 +143,13 @@ namespace Flutter.Tests
         }
 
         [Fact]
-        public void EmptyPocketStaysShutAndOnePageDoesNotSwap()
+        public void EmptyPocketStaysShut()
         {
             using (var s = CoverOpen(0))
             {
                 s.Run("aim JournalPhotoSelectionUI", "click", "wait 2");
                 Assert.False(Pocket.PhotosBeingDisplayed);
-            }
-            using (var s = CoverOpen(2))
-            {
-                OpenPocket(s);
-                s.Run("swipe left", "wait 2");
-                Assert.False(Pocket.PhotosAnimating);
-                Assert.Equal(new[] { "SavedImage_GeneralPhoto2", "SavedImage_GeneralPhoto1" }, Shown);
-            }
-        }
-
-        [Fact]
-        public void AppAfterOneClickKeepsThePhotoAndASecondAppPutsThePhotosAway()
-        {
-            using (var s = CoverOpen(2))
-            {
-                OpenPocket(s);
-                s.Run("aim Photo0", "click", "app", "wait 1");
-                Assert.True(Pocket.PhotosBeingDisplayed);
-                s.Run("click", "wait 1");
-                Assert.Equal(new[] { "SavedImage_GeneralPhoto2", "SavedImage_GeneralPhoto1" }, Shown);
-                s.Run("app", "wait 2");
-                Assert.False(Pocket.PhotosBeingDisplayed);
-                Assert.Equal(2, Resolve<WorldData>().MainCameraData.TodaysPhotos.Length);
+                Assert.Equal(BookAnimationState.CoverOpen, BookState);
             }
         }
 

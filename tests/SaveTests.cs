@@ -32,7 +32,8 @@ namespace Flutter.Tests
             {
                 first.Run("aim JournalModel", "click", "wait 3", "aim RightPage/Text1/ClickableText", "click", "wait 2");
                 Game.Find("QuestFirstButterflyRoot/Camera").GetComponent<CameraModel>().OnTargetClick();
-                first.Run("wait 5", "click", "wait 3", "quit");
+                // The morpho on the book goes into the journal; the photo of the signs behind the player into the pocket
+                first.Run("wait 1", "click", "wait 10", "look ChangeRaycastDistance", "wait 1", "click", "wait 3", "quit");
             }
             // The photo is read back from its file: make it one the game could not have drawn itself
             var red = new Texture2D(4, 4);
@@ -43,7 +44,6 @@ namespace Flutter.Tests
             using (var second = new Session(_data).StartMainScene())
             {
                 Assert.Contains("LoadState Succeded", second.Log);
-                File.WriteAllText("/tmp/jobsave/t2.log", second.Log + string.Join(",", Resolve<ToolManager>().AvailableTools)); File.Copy(Path.Combine(_data, "WorldData.json"), "/tmp/jobsave/t1.json", true);
                 var quests = Resolve<QuestManager>();
                 Assert.True(quests.FindQuest("SwipePage").IsStarted);
                 Assert.False(quests.FindQuest("SwipePage").IsComplete);
@@ -58,6 +58,10 @@ namespace Flutter.Tests
                 Assert.Equal("SavedImage_GeneralPhoto1", photo.name);
                 Assert.Equal(4, photo.texture.width);
                 Assert.True(photo.texture.GetPixel(1, 1).r > 0.9f && photo.texture.GetPixel(1, 1).g < 0.1f);
+
+                Resolve<JournalManager>().OpenButterflyPage("BlueMorpho");
+                second.Run("wait 3");
+                Assert.Equal("SavedImage_BlueMorpho1", Game.Find("LeftPage/Image1").GetComponent<Image>().sprite.name);
             }
         }
 
@@ -86,7 +90,7 @@ namespace Flutter.Tests
             using (var first = new Session(_data).StartMainScene())
             {
                 Game.Find("ChangeCurrentDay3").GetComponent<ChangeCurrentDay>().OnTargetClick();
-                first.Run("wait 12");
+                first.Run("wait 8");
                 Resolve<QuestManager>().CompleteQuest("FeedCapybara");
                 first.Run("wait 2", "quit");
             }

@@ -13,10 +13,10 @@ namespace Flutter.Tests
         private static WeatherManager Weather => Object.FindObjectOfType<WeatherManager>();
 
         // The scene's blends take 30 s; the rules don't depend on it.
-        private static Session Start(float transitionTime = 2f)
+        private static Session Start()
         {
             var session = new Session().StartMainScene();
-            Weather.LightTransitionTime = transitionTime;
+            Weather.LightTransitionTime = 2f;
             return session;
         }
 

@@ -11,7 +11,10 @@ namespace Flutter.Objects
 
         private void Start()
         {
-            _attractionObjects = new List<AttractionObject>(GetComponentsInChildren<AttractionObject>(false));
+            foreach (var attractionObject in GetComponentsInChildren<AttractionObject>(false))
+            {
+                _attractionObjects.Add(attractionObject);
+            }
         }
 
         public AttractionObject GetNearestAttractionObject(ButterflyData butterflyType, Vector3 searchPosition, AttractionObject excludeObject = null)

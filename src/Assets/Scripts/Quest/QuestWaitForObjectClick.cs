@@ -51,14 +51,14 @@ namespace Flutter.Quest
         public override void OnActive()
         {
             _isClicked = false;
+            // The activate action may first move the object (the capybara is warped to where it sleeps)
+            base.OnActive();
             if (_showGodRay)
             {
                 _godRay = _godRayFactory.Create(_clickObject.transform.position);
             }
 
             _clickObject.IsTargetable = true;
-
-            base.OnActive();
         }
 
         public override bool CheckCompleted()

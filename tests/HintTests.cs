@@ -1,0 +1,119 @@
+using Flutter.Data;
+using Flutter.Enums;
+using Flutter.Managers;
+using Flutter.Play;
+using Flutter.UI;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+using Zenject;
+
+namespace Flutter.Tests
+{
+    /// <summary>Issue 17: the hint panel, the god rays and the feedback effects.</summary>
+    public class HintTests
+    {
+        private static T Resolve<T>() => Object.FindObjectOfType<SceneContext>().Container.Resolve<T>();
+
+        private static GameObject Part(string name) => Game.Find("HintUI/" + name);
+
+        private static string TextOf(string name) => Part(name).GetComponent<Text>().text;
+
+        [Fact]
+        public void DayOneMarksTheSleepingCapybaraAndShowsTheInteractHintUntilTheClick()
+        {
+            using (var s = new Session().StartMainScene())
+            {
+                var capybara = Game.Find("CapybaraController").transform.position;
+                Assert.True((capybara - Game.Find("GodRays/GodRay").transform.position).magnitude < 0.01f);
+
+                while (!s.Log.Contains("Completing Quest:BlueMorphoAddToJournal"))
+                    s.Run("wait 0.5");
+                Assert.NotNull(Game.Find("Newspecies_feedback(Clone)"));
+
+                while (!Part("HintText").activeSelf)
+                    s.Run("wait 1");
+                Assert.Equal("Click the touchpad to write in your journal.", TextOf("HintText"));
+                Assert.Equal("TutorialController_TouchPadButton", Part("ControllerImage").GetComponent<Image>().sprite.name);
+                Assert.True(Part("TriangleTab").activeSelf);
+                Assert.Equal("JournalModel", Resolve<HintUI>().transform.parent.name);
+
+                s.Run("aim RightPage/Text1/ClickableText", "click", "wait 1");
+                Assert.False(Part("HintText").activeSelf);
+
+                // Clicking the capybara completes the quest, and its god ray fades away
+                Resolve<ToolManager>().SetCurrentTool(UITool.Interact);
+                s.Run("aim CapybaraController", "click", "wait 1");
+                Assert.Null(Game.Find("GodRays/GodRay"));
+            }
+        }
+
+        [Fact]
+        public void EachHintShowsItsTextAndPictureWhereItBelongsAndFadesAsItsKindAsks()
+        {
+            var cases = new[]
+            {
+                ("HINT_SWIPE", "JournalModel", "TutorialController_Swipe", "HintText"),
+                ("HINT_TURN", "PlayerRoot", "TutorialController_TouchSides", "HintText"),
+                ("HINT_SHAKE_TREE", "PlayerRoot", "15_Shake", "HintText"),
+                ("HINT_LIGHTBEAM", "PlayerRoot", null, "HintText"),
+                ("CAMERA_DISCOVERY", "PlayerRoot", null, "DiscoveryText"),
+            };
+            using (var s = Session.StartOnDay(2))
+            {
+                var hint = Resolve<HintUI>();
+                foreach (var (id, parent, picture, textPart) in cases)
+                {
+                    hint.DisplayHint(id, false);
+                    s.Run("wait 0.5");
+                    Assert.Equal(Resolve<DataManager>().GetHintTextByID(id).MainText, TextOf(textPart));
+                    Assert.Equal(parent, hint.transform.parent.name);
+                    Assert.Equal(picture != null, Part("ControllerImage").activeSelf);
+                    if (picture != null)
+                        Assert.Equal(picture, Part("ControllerImage").GetComponent<Image>().sprite.name);
+                }
+                Assert.Equal("CAMERA", TextOf("DiscoveryHeader"));
+
+                // A discovery panel always fades after its time; another hint only with its timer
+                s.Run("wait " + (hint.SecondsBeforeFading + 0.5f));
+                Assert.False(Part("DiscoveryText").activeSelf);
+                hint.DisplayHint("HINT_TURN", false);
+                s.Run("wait " + (hint.SecondsBeforeFading + 0.5f));
+                Assert.True(Part("HintText").activeSelf);
+                hint.DisplayHint("HINT_TURN", true);
+                s.Run("wait " + (hint.SecondsBeforeFading + 1f));
+                Assert.False(Part("HintText").activeSelf);
+
+                // A hint that isn't in HintTextList is logged and nothing shows
+                hint.DisplayHint("", true);
+                hint.DisplayHint("HINT_NONE", true);
+                s.Run("wait 0.5");
+                Assert.Contains("No hintID supplied", s.Log);
+                Assert.Contains("No data found with ID - HINT_NONE", s.Log);
+                Assert.False(Part("HintText").activeSelf);
+            }
+        }
+
+        [Fact]
+        public void EachFeedbackEffectAppearsWhereAskedScaledByItsDistanceAndGoes()
+        {
+            using (var s = Session.StartOnDay(2))
+            {
+                var player = Resolve<Flutter.Objects.PlayerRoot>().transform.position;
+                var at = player + new Vector3(0f, 0f, 4f);
+                foreach (var (type, name) in new[] { (FeedbackType.NewSpecies, "Newspecies_feedback"),
+                    (FeedbackType.JournalEntry, "Journal_feedback"), (FeedbackType.Friendship, "Friendship_feedback") })
+                {
+                    Resolve<FeedbackEffect.Factory>().Create(at, 0f, type);
+                    s.Run("wait 0.1");
+                    var effect = Game.Find(name + "(Clone)");
+                    Assert.Equal(at, effect.transform.position);
+                    Assert.Equal(3f, effect.transform.localScale.x, 3);
+                    Assert.True(effect.GetComponent<ParticleSystem>().isPlaying);
+                    s.Run("wait 2.6");
+                    Assert.Null(Game.Find(name + "(Clone)"));
+                }
+            }
+        }
+    }
+}

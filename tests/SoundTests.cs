@@ -1,0 +1,102 @@
+using Flutter.Enums;
+using Flutter.Managers;
+using Flutter.Objects;
+using Flutter.Play;
+using UnityEngine;
+using Xunit;
+using Zenject;
+
+namespace Flutter.Tests
+{
+    /// <summary>Issue 20: the FMOD events of the player's actions and of things hitting each other, music and ambience, analytics.</summary>
+    public class SoundTests
+    {
+        private static T Resolve<T>() => Object.FindObjectOfType<SceneContext>().Container.Resolve<T>();
+
+        private static void Button(Session s, bool down)
+        {
+            GvrControllerInput.SetButtons(down, false);
+            s.Game.Frames(1);
+        }
+
+        [Fact]
+        public void APickupADropAndAFallSoundAndTheDropIsLogged()
+        {
+            using (var s = new Session().StartMainScene())
+            {
+                Assert.Contains("Firebase: LogEvent app_open", s.Log);
+                Resolve<ToolManager>().SetCurrentTool(UITool.Interact);
+                s.Run("aim FireRockSmall");
+                Button(s, true);
+                Assert.Contains("FMOD: start event:/UI/Pickup", s.Log);
+                s.Run("aim FirePit", "wait 0.3");
+                Button(s, false);
+                Assert.Contains("FMOD: start event:/UI/Drop", s.Log);
+                Assert.Contains("Firebase: LogEvent ItemDragDropped (DragObject=FireRockSmall, DropObject=FirePit)", s.Log);
+
+                // Let go over the ground, a rock falls on it.
+                s.Run("aim FireRockLarge (2)");
+                Button(s, true);
+                s.Run("aim CampTableAnimation", "wait 0.3");
+                Button(s, false);
+                s.Run("wait 0.5");
+                Assert.Contains("FMOD: start event:/SFX/World Sounds/RockHitGround", s.Log);
+                s.Run("quit");
+                Assert.Contains("Firebase: LogEvent Quit", s.Log);
+            }
+        }
+
+        [Theory]
+        [InlineData(ObjectMaterial.Rock, ObjectMaterial.Wood, "RockHitWood")]
+        [InlineData(ObjectMaterial.Rock, ObjectMaterial.Rock, "RockHitRock")]
+        [InlineData(ObjectMaterial.Metal, ObjectMaterial.Wood, "MetalHitMetal")]
+        [InlineData(ObjectMaterial.Wood, ObjectMaterial.Ground, "StickHitGround")]
+        [InlineData(ObjectMaterial.Cup, ObjectMaterial.Water, "CupHitWater")]
+        [InlineData(ObjectMaterial.Wood, ObjectMaterial.Metal, null)]
+        public void ADraggedThingHittingAnotherPlaysTheSoundOfTheirMaterials(ObjectMaterial dragged, ObjectMaterial hit, string sound)
+        {
+            using (var s = new Session())
+            {
+                s.Game.Start("MainScene");
+                var rock = Game.Find("FireRockSmall").GetComponent<SoundCollisionObject>();
+                var branch = Game.Find("FireBranch").GetComponent<SoundCollisionObject>();
+                rock.ObjectMaterial = dragged;
+                branch.ObjectMaterial = hit;
+
+                // Well above the ground, the rock is dragged slowly through the branch.
+                branch.transform.position += Vector3.up;
+                rock.transform.position = branch.transform.position + Vector3.up * 0.3f;
+                var drag = rock.GetComponent<Flutter.Interaction.DragableObject>();
+                drag.OnTargetDragStart(Quaternion.identity, rock.transform.position);
+                drag.MoveToPosition(branch.transform.position, Quaternion.Euler(0f, 30f, 0f), 3f, false);
+                s.Run("wait 0.5");
+                if (sound == null)
+                    Assert.DoesNotContain("World Sounds", s.Log);
+                else
+                    Assert.Contains("FMOD: start event:/SFX/World Sounds/" + sound, s.Log);
+            }
+        }
+
+        [Fact]
+        public void MusicAndAmbienceFollowTheTimeOfDayAndStopWithTheScene()
+        {
+            using (var s = new Session())
+            {
+                s.Game.Start("MainScene");
+                s.Run("wait 1");
+                var weather = Resolve<WeatherManager>();
+                weather.ChangeTimeOfDay(TimeOfDay.Day, true);
+                s.Run("wait 0.1");
+                Assert.Contains("FMOD: start event:/AMB/AMB_jungle_day", s.Log);
+                weather.ChangeTimeOfDay(TimeOfDay.Dusk);
+                s.Run("wait 0.1");
+                Assert.Contains("Elias: RunActionPreset Day to Dusk", s.Log);
+                Assert.Contains("FMOD: start event:/AMB/AMB_jungle_dusk", s.Log);
+                Assert.Contains("FMOD: stop event:/AMB/AMB_waterfall", s.Log);
+                Resolve<SceneChanger>().LoadEntryScene();
+                s.Run("wait 0.1");
+                Assert.Contains("FMOD: stop event:/AMB/AMB_jungle_dusk", s.Log);
+            }
+        }
+    }
+}
