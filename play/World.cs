@@ -55,15 +55,15 @@ namespace Flutter.Play
             BuildDay5(quests);
         }
 
-        // The end-of-day prompt (shown in front of the journal) and where the player wakes on the later days: in the camp
-        // before the tent (outside its opened collider, so that it can be clicked), facing the fire.
+        // The end-of-day prompt (shown in front of the journal) and where the player wakes on the later days: at the tent
+        // door, facing the fire.
         private static void BuildDayScreens(GameObject quests)
         {
             var screen = Parts.Canvas(quests, "EndOfDayScreen", 0.001f, 0f, 1.5f, 0f);
             Parts.Text(screen, "Header", "End of Day");
             screen.With<Flutter.UI.EndOfDayCanvas>();
             screen.SetActive(false);
-            Place(quests, "PostDayOneStartPoint", -2.5f, 0f, 1.4f, 125f);
+            Place(quests, "PostDayOneStartPoint", -2.5f, 0f, 2.8f, 125f);
         }
 
         // ---- Helpers ----

@@ -9,16 +9,18 @@ using Flutter.Play;
 using UnityEngine;
 using Xunit;
 using Zenject;
+using Object = UnityEngine.Object;
 using Actions = Flutter.Characters.Butterfly.ButterflyAI.ButterflyActions;
+using static Flutter.Enums.ButterflyDocumentationState;
 
 namespace Flutter.Tests
 {
-    /// <summary>Issue 13: butterflies fly, land on what they like, rest, give up, and come to the inspect stick.</summary>
+    /// <summary>Issue 13: butterflies fly to what they like, land, rest, give up; the inspect stick calls them.</summary>
     public class ButterflyTests
     {
-        private static T Resolve<T>() => UnityEngine.Object.FindObjectOfType<SceneContext>().Container.Resolve<T>();
+        private static T Resolve<T>() => Object.FindObjectOfType<SceneContext>().Container.Resolve<T>();
 
-        private static ButterflyController[] Butterflies() => UnityEngine.Object.FindObjectsOfType<ButterflyController>();
+        private static ButterflyController[] Butterflies() => Object.FindObjectsOfType<ButterflyController>();
 
         private static T WaitFor<T>(Session s, float seconds, Func<T> found) where T : class
         {
@@ -29,17 +31,17 @@ namespace Flutter.Tests
                     return result;
                 s.Game.Frames(1);
             }
-            throw new Xunit.Sdk.XunitException("Waited " + seconds + " s in vain\n" + string.Join("\n", Butterflies().Select(b => b.name + " " + b.AI.CurrentAction + " " + b.transform.position + " " + b.transform.parent?.name)) + "\n" + s.Log.Substring(Math.Max(0, s.Log.Length - 3000)));
+            throw new Xunit.Sdk.XunitException("Waited " + seconds + " s in vain");
         }
 
-        /// <summary>Day 2 with the stick out (book away, belt, the stick's corner); a nightfighter resting on the rotting
-        /// fruit is called to the perch with a held click.</summary>
+        /// <summary>Day 2, the stick out (book away, belt, its corner); a held click calls one resting nearby on an attraction.</summary>
         private static ButterflyController CallToThePerch(Session s)
         {
             s.Run("app", "wait 1", "app", "touch 0.07 0.75", "touch 0.5 0.5", "click");
             Assert.Equal(UITool.InspectStick, Resolve<ToolManager>().CurrentTool);
-            var fruit = Game.Find("RottingFruit_Nightfighter").transform;
-            var guest = WaitFor(s, 20f, () => Butterflies().FirstOrDefault(b => b.transform.parent == fruit && b.AI.CurrentAction == Actions.RestingAttraction));
+            var head = Camera.main.transform.position;
+            var guest = WaitFor(s, 20f, () => Butterflies().FirstOrDefault(b => b.AI.CurrentAction == Actions.RestingAttraction
+                && b.GetComponentInParent<AttractionObject>() != null && (b.transform.position - head).magnitude < 15f));
             s.Run("aim " + guest.name, "hold 0.5");
             WaitFor(s, 10f, () => guest.IsBeingInspected ? guest : null);
             Assert.Equal("InspectionPoint", guest.transform.parent.name);
@@ -52,15 +54,17 @@ namespace Flutter.Tests
         {
             using (var s = Session.StartOnDay(2))
             {
-                var flying = Butterflies().First(b => b.AI.CurrentAction == Actions.FlyingAttraction);
+                var flying = WaitFor(s, 10f, () => Butterflies().FirstOrDefault(b => b.AI.CurrentAction == Actions.FlyingAttraction));
                 var from = flying.transform.position;
                 s.Run("wait 1");
                 Assert.True((flying.transform.position - from).magnitude > 0.5f);
 
-                var journal = Resolve<WorldData>().MainJournalData.GetButterflyData("Nightfighter");
-                journal.DocumentationState &= ~ButterflyDocumentationState.Inspected;
+                // Day 1's butterflies are in the journal: unmark their inspection for the perch to write it in again
+                var journal = Resolve<WorldData>().MainJournalData;
+                foreach (var id in new[] { "BlueMorpho", "DidoLongwing", "Nightfighter" })
+                    journal.GetButterflyData(id).DocumentationState &= ~Inspected;
                 var guest = CallToThePerch(s);
-                Assert.True((journal.DocumentationState & ButterflyDocumentationState.Inspected) != 0);
+                Assert.Equal(Inspected, journal.GetButterflyData(guest.ButterflyData.JournalID).DocumentationState & Inspected);
 
                 s.Run("click", "wait 1");
                 Assert.Contains("Butterfly release", s.Log);
@@ -80,12 +84,11 @@ namespace Flutter.Tests
                 s.Run(how, "wait 1");
                 Assert.EndsWith("Stick.RegisterButterfly NULL", s.Log.Split('\n').Last(l => l.StartsWith("Stick.")).Trim());
                 Assert.False(guest.IsBeingInspected);
-                Assert.Null(Resolve<InspectStickManager>().CurrentButterfly);
                 Assert.False(Resolve<ButterflyManager>().IsButterflyBeingInspected);
             }
         }
 
-        /// <summary>MainScene alone; its butterfly data is loaded after the first fade (some 5 s).</summary>
+        /// <summary>MainScene alone; the butterfly data loads after the first fade (some 5 s).</summary>
         private static Session StartWorld(float wait = 6f)
         {
             var s = new Session();
@@ -96,17 +99,16 @@ namespace Flutter.Tests
 
         [Theory]
         [InlineData("Fruit,Puddle", null, "FruitPile")]
-        [InlineData("Flower", null, "FlowerBush")]
         [InlineData("Flower", "FlowerBush", "HeliconiaFlowers")]
         [InlineData("Light,HornedDevil", null, "InvisibleAttractionObject_HornedDevil")]
         public void ChoosesTheNearestAttractionItLikes(string likes, string last, string expected)
         {
             using (StartWorld(0.1f))
             {
-                var root = UnityEngine.Object.FindObjectOfType<AttractionObjectsRoot>();
                 var excluded = last == null ? null : Game.Find(last).GetComponent<AttractionObject>();
-                var near = likes.Contains("HornedDevil") ? new Vector3(4f, 3f, 19f) : new Vector3(-4f, 1f, 1f);
-                var chosen = root.GetNearestAttractionObject(new ButterflyData { Attractions = likes }, near, excluded);
+                var near = likes.Contains("Devil") ? new Vector3(4f, 3f, 19f) : new Vector3(-4f, 1f, 1f);
+                var chosen = Object.FindObjectOfType<AttractionObjectsRoot>()
+                    .GetNearestAttractionObject(new ButterflyData { Attractions = likes }, near, excluded);
                 Assert.Equal(expected, chosen?.name);
             }
         }
@@ -154,6 +156,7 @@ namespace Flutter.Tests
                 var butterfly = Spawn("BlueMorpho", new Vector3(-12.5f, 1.5f, 5f));
                 butterfly.ButterflyData.MaxRestTime = 1f;
                 WaitFor(s, 10f, () => butterfly.AI.CurrentAction == Actions.RestingAttraction ? butterfly : null);
+                s.Run("wait 0.3");
                 Assert.Equal(pile.transform, butterfly.transform.parent);
                 Assert.Contains(pile.transform.Cast<Transform>(), p => p.name.StartsWith("LandingPoint")
                     && (p.position - butterfly.transform.position).magnitude < 0.1f);

@@ -34,8 +34,6 @@ namespace Flutter.Tests
                 Resolve<QuestManager>().CompleteQuest("SwipePage");
                 Resolve<ToolManager>().SetCurrentTool(UITool.Interact);
                 s.Run("wait 6", "aim QuestFirstButterflyRoot/Camera", "click", "wait 2", "look Butterfly-BlueMorpho #1", "wait 1");
-                s.Run("show Butterfly-BlueMorpho #1", "show CameraUI/TopText");
-                System.IO.File.WriteAllText("/tmp/jobcamera/t1.log", s.Log);
                 Assert.Equal("NEW SPECIES!", TopText);
 
                 s.Run("click", "wait 1");

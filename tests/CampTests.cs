@@ -23,7 +23,7 @@ namespace Flutter.Tests
         }
 
         // MainScene straight away, for the rules: its objects, not the way to them.
-        private static Session Main(float wait = 1f)
+        private static Session InMainScene(float wait = 1f)
         {
             var s = new Session();
             s.Game.Start("MainScene");
@@ -75,7 +75,7 @@ namespace Flutter.Tests
         [Fact]
         public void TargetsTakeOnlyTheNamesTheyAccept()
         {
-            using (var s = Main())
+            using (var s = InMainScene())
             {
                 var hanger = Game.Find("Hanger").GetComponent<DropTarget>();
                 var pit = Game.Find("FirePit").GetComponent<FirePlaceBuilder>();
@@ -94,7 +94,7 @@ namespace Flutter.Tests
         [Fact]
         public void TheFireTakesRocksThenBranchesAndLightsOnlyOnceBuilt()
         {
-            using (var s = Main())
+            using (var s = InMainScene())
             {
                 var pit = Game.Find("FirePit").GetComponent<FirePlaceBuilder>();
                 var lighter = pit.GetComponent<FirePlaceLighter>();
@@ -124,7 +124,7 @@ namespace Flutter.Tests
         [Fact]
         public void TheWreckedChairTableAndTentCanBePutBack()
         {
-            using (var s = Main(5f))   // the quests are built after the first fade
+            using (var s = InMainScene(5f))   // the quests are built after the first fade
             {
                 var tent = Game.Find("CampTentAnimation").GetComponent<TentObject>();
                 tent.OpenGear(true, true);

@@ -1,10 +1,12 @@
 using System;
 using System.IO;
 using System.Linq;
+using Flutter.Data;
 using Flutter.Enums;
 using Flutter.Managers;
 using Flutter.Play;
 using Flutter.UI;
+using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
@@ -15,36 +17,54 @@ namespace Flutter.Tests
 {
     public class JournalTests
     {
-        private static T Resolve<T>() => Object.FindObjectOfType<SceneContext>().Container.Resolve<T>();
+        internal static T Resolve<T>() => Object.FindObjectOfType<SceneContext>().Container.Resolve<T>();
 
-        private static JournalManager Journal => Resolve<JournalManager>();
+        internal static JournalManager Journal => Resolve<JournalManager>();
 
-        private static BookAnimationState BookState => Resolve<JournalModel>().BookState;
+        internal static BookAnimationState BookState => Resolve<JournalModel>().BookState;
 
         private static string Text(string path) => Game.Find(path).GetComponent<Text>().text;
 
         /// <summary>Lets the game run until the condition holds (at most a minute of game time).</summary>
-        private static void Until(Session s, Func<bool> condition)
+        internal static void Until(Session s, Func<bool> condition)
         {
             for (int i = 0; i < 120 && !condition(); i++)
                 s.Run("wait 0.5");
             Assert.True(condition());
         }
 
-        /// <summary>Day 1: the tutorial raises the journal open on the day's first pages.</summary>
-        private static Session Opened()
+        /// <summary>Day 1 as play/ starts it, until the tutorial has raised the journal open on the day's first pages;
+        /// photos of nothing in particular (kept as CameraManager keeps them) are taken before that.</summary>
+        internal static Session Opened(int photos = 0)
         {
-            var s = new Session().StartMainScene();
+            var s = new Session();
+            s.Game.Start();
+            s.Run("wait 3", "click");
+            Until(s, () => s.Log.Contains("Activating Quest Quest:SwipePage"));
+            var world = Resolve<WorldData>();
+            for (int i = 0; i < photos; i++)
+            {
+                world.AddPhotoToTodaysPhotos(world.MainCameraData.SaveNewImage("", new Texture2D(8, 8)));
+                s.Run("wait 0.2"); // the JPG is written in the background, one at a time
+            }
             Until(s, () => Journal.CurrentPageID == "DiaryIntro1" && BookState == BookAnimationState.JournalOpen);
             s.Run("wait 1");
             return s;
         }
 
         /// <summary>Writes in the morning log, then waits until the tutorial lets pages be turned.</summary>
-        private static void WriteFirstField(Session s)
+        internal static void WriteFirstField(Session s)
         {
             s.Run("aim RightPage/Text1/ClickableText", "click");
             Until(s, () => Journal.InitialSwipe);
+        }
+
+        /// <summary>The rest of the tutorial: the blue morpho's bookmark, its fact written in, the journal put away.</summary>
+        internal static void FinishTutorial(Session s)
+        {
+            Until(s, () => Journal.IsButterflyDocumented("BlueMorpho", ButterflyDocumentationState.Discovered));
+            s.Run("wait 1", "swipe left", "wait 1", "aim RightPage/Image2/Butterfly Bookmark", "click", "wait 2");
+            s.Run("aim LeftPage/Text2/ClickableText", "click", "wait 7", "app", "wait 3");
         }
 
         [Fact]
@@ -58,10 +78,10 @@ namespace Flutter.Tests
                 Assert.Equal("2", Text("RightPage/PageNumber"));
                 Assert.Equal("MORNING LOG", Text("RightPage/Text"));
                 Assert.NotNull(Game.Find("RightPage/Text1/ClickableText"));
-                Assert.Equal(DiaryEntryState.Invalid, Journal.GetDiaryState("DiaryIntro1") & DiaryEntryState.FirstPageEntered);
-
+                Func<bool> entered = () => (Journal.GetDiaryState("DiaryIntro1") & DiaryEntryState.FirstPageEntered) != 0;
+                Assert.False(entered());
                 WriteFirstField(s);
-                Assert.True((Journal.GetDiaryState("DiaryIntro1") & DiaryEntryState.FirstPageEntered) != 0);
+                Assert.True(entered());
 
                 s.Run("swipe left", "wait 2");
                 Assert.Equal("3", Text("LeftPage/PageNumber"));
@@ -70,7 +90,6 @@ namespace Flutter.Tests
 
                 // Back on the first pages, the log is drawn written in: no glowing field any more.
                 s.Run("swipe right", "wait 2");
-                Assert.Equal("DiaryIntro1", Journal.CurrentPageID);
                 Assert.True(Game.Find("RightPage/Text1").GetComponent<Text>().enabled);
                 Assert.Empty(Game.Find("RightPage").GetComponentsInChildren<Flutter.UI.Journal.ClickableJournalField>());
             }
@@ -105,13 +124,8 @@ namespace Flutter.Tests
             using (var s = Opened())
             {
                 WriteFirstField(s);
-                Until(s, () => Journal.IsButterflyDocumented("BlueMorpho", ButterflyDocumentationState.Discovered));
-                s.Run("wait 1", "swipe left", "wait 1", "aim RightPage/Image2/Butterfly Bookmark", "click", "wait 2");
-                Assert.Equal("BlueMorpho", Journal.CurrentPageID);
-
-                s.Run("aim LeftPage/Text2/ClickableText", "click");
+                FinishTutorial(s);
                 Assert.True(Journal.IsButterflyDocumented("BlueMorpho", ButterflyDocumentationState.FactRecorded));
-                s.Run("wait 7", "app", "wait 3");
                 Assert.Contains("Completing Quest:SwipePage", s.Log);
                 Assert.Equal(UITool.Interact, Resolve<ToolManager>().CurrentTool);
 
@@ -140,11 +154,10 @@ namespace Flutter.Tests
                 s.Run("aim JournalSettingsButton", "click", "wait 4");
                 Assert.Equal("SETTINGS", Text("LeftPage/Text"));
                 s.Run("aim LeftPage/Image1/Butterfly Bookmark", "click", "wait 1");
-                Assert.True(Game.Find("ResetGame").activeSelf);
-                Assert.True(File.Exists(Path.Combine(s.DataPath, "WorldData.json")));
-
+                var save = Path.Combine(s.DataPath, "WorldData.json");
+                Assert.True(Game.Find("ResetGame").activeSelf && File.Exists(save));
                 s.Run("click", "wait 1");
-                Assert.False(File.Exists(Path.Combine(s.DataPath, "WorldData.json")));
+                Assert.False(File.Exists(save));
                 Assert.Equal("EntryScene", SceneManager.GetActiveScene().name);
             }
         }

@@ -10,66 +10,25 @@ using Flutter.UI;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
-using Zenject;
-using Object = UnityEngine.Object;
+using static Flutter.Tests.JournalTests;
 
 namespace Flutter.Tests
 {
     public class PhotoPocketTests
     {
-        private static T Resolve<T>() => Object.FindObjectOfType<SceneContext>().Container.Resolve<T>();
-
-        private static JournalManager Journal => Resolve<JournalManager>();
-
         private static JournalPhotoSelectionUI Pocket => Resolve<JournalPhotoSelectionUI>();
-
-        private static BookAnimationState BookState => Resolve<JournalModel>().BookState;
 
         /// <summary>The real photos the pocket shows, in its order.</summary>
         private static string[] Shown => Enumerable.Range(0, 6).Select(i => Game.Find("Photo" + i).GetComponent<Image>())
             .Where(i => i.enabled && i.sprite.name.StartsWith("SavedImage")).Select(i => i.sprite.name).ToArray();
 
-        private static void Until(Session s, Func<bool> condition)
-        {
-            for (int i = 0; i < 120 && !condition(); i++)
-                s.Run("wait 0.5");
-            Assert.True(condition());
-        }
-
-        /// <summary>Day 1 as play/ starts it, with photos of nothing in particular (kept as CameraManager keeps them) taken
-        /// before the tutorial raises the journal; then the morning log is written in and pages may be turned.</summary>
-        private static Session Day1(int photos)
-        {
-            var s = new Session();
-            s.Game.Start();
-            s.Run("wait 3", "click");
-            Until(s, () => s.Log.Contains("Activating Quest Quest:SwipePage"));
-            var world = Resolve<WorldData>();
-            for (int i = 0; i < photos; i++)
-            {
-                world.AddPhotoToTodaysPhotos(world.MainCameraData.SaveNewImage("", new Texture2D(8, 8)));
-                s.Run("wait 0.2"); // the JPG is written in the background, one at a time
-            }
-            Until(s, () => Journal.CurrentPageID == "DiaryIntro1" && BookState == BookAnimationState.JournalOpen);
-            s.Run("wait 1", "aim RightPage/Text1/ClickableText", "click");
-            Until(s, () => Journal.InitialSwipe);
-            return s;
-        }
-
         /// <summary>Back past the first page leaves the cover open, with the pocket.</summary>
         private static Session CoverOpen(int photos)
         {
-            var s = Day1(photos);
+            var s = Opened(photos);
+            WriteFirstField(s);
             s.Run("swipe right", "wait 4");
             return s;
-        }
-
-        /// <summary>The rest of the tutorial: the blue morpho's fact written in, the journal put away.</summary>
-        private static void FinishTutorial(Session s)
-        {
-            Until(s, () => Journal.IsButterflyDocumented("BlueMorpho", ButterflyDocumentationState.Discovered));
-            s.Run("wait 1", "swipe left", "wait 1", "aim RightPage/Image2/Butterfly Bookmark", "click", "wait 2");
-            s.Run("aim LeftPage/Text2/ClickableText", "click", "wait 7", "app", "wait 3");
         }
 
         private static void OpenPocket(Session s)
@@ -81,8 +40,9 @@ namespace Flutter.Tests
         [Fact]
         public void ThreePhotosTakenShowInThePocketAndADeleteLeavesTwoInTheSave()
         {
-            using (var s = Day1(0))
+            using (var s = Opened())
             {
+                WriteFirstField(s);
                 FinishTutorial(s);
                 Until(s, () => Game.Find("QuestFirstButterflyRoot/Camera").GetComponent<Collider>().enabled);
                 s.Run("aim QuestFirstButterflyRoot/Camera", "click", "wait 2", "look PlayerLight");
@@ -156,9 +116,10 @@ namespace Flutter.Tests
         [Fact]
         public void FavouritePhotoOfTheDayGoesIntoTheDiaryAndOntoItsPage()
         {
-            using (var s = Day1(3))
+            using (var s = Opened(3))
             {
                 // The day's objectives done at night: the tent ends the day and opens the journal on the night log.
+                WriteFirstField(s);
                 FinishTutorial(s);
                 Resolve<WeatherManager>().ChangeTimeOfDay(TimeOfDay.Night, true);
                 Resolve<QuestManager>().CompleteQuest("Day1ObjectivesComplete");

@@ -1,43 +1,109 @@
 using System;
-using System.IO;
 using System.Linq;
+using Flutter.Data;
 using Flutter.Enums;
 using Flutter.Managers;
 using Flutter.Play;
-using UnityEngine;
+using Flutter.UI;
+using UnityEngine.SceneManagement;
 using Xunit;
 using Zenject;
 using Object = UnityEngine.Object;
 
 namespace Flutter.Tests
 {
+    /// <summary>Issue 18: the quests of days 1 to 5 and the end of each day.</summary>
     public class QuestTests
     {
         private static T Resolve<T>() => Object.FindObjectOfType<SceneContext>().Container.Resolve<T>();
 
-        [Fact]
-        public void Scratch()
+        private static QuestManager Quests => Resolve<QuestManager>();
+
+        private static void Until(Session s, Func<bool> condition)
         {
-            using (var s = new Session())
+            for (int i = 0; i < 120 && !condition(); i++)
+                s.Run("wait 0.5");
+            Assert.True(condition());
+        }
+
+        [Fact]
+        public void TutorialRunsFromTheRaisedBookToThePhotographedMorpho()
+        {
+            using (var s = new Session().StartMainScene())
             {
-                s.Game.Start();
-                try
-                {
-                    foreach (var line in File.ReadAllLines("/tmp/jq/scratch.txt"))
-                    {
-                        if (line.StartsWith("!complete "))
-                            Resolve<QuestManager>().CompleteQuest(line.Substring(10));
-                        else if (line.StartsWith("!state"))
-                            s.Game.Out.WriteLine("STATE tool=" + Resolve<ToolManager>().CurrentTool + " tools=" + string.Join(",", Resolve<ToolManager>().AvailableTools) + " time=" + Resolve<WeatherManager>().CurrentTimeOfDay
-                                + " player=" + Object.FindObjectOfType<Flutter.Objects.PlayerRoot>().transform.position + " todos=" + string.Join(",", new[] { true, false }.SelectMany(d => Resolve<JournalManager>().GetToDoItems(Resolve<Flutter.Data.WorldData>().CurrentDay, d)).Select(t => t.ID + "=" + t.IsComplete)));
-                        else
-                            s.Run(line);
-                    }
-                }
-                finally
-                {
-                    File.WriteAllText("/tmp/jq/out.txt", string.Join("\n", s.Log.Split('\n').Where(l => !l.StartsWith("FMOD") && !l.StartsWith("Saved state"))));
-                }
+                Until(s, () => Resolve<JournalManager>().CurrentPageID == "DiaryIntro1");
+                s.Run("wait 2", "aim RightPage/Text1/ClickableText", "click");
+                Until(s, () => Resolve<JournalManager>().InitialSwipe);
+                s.Run("swipe left", "wait 1", "aim RightPage/Image2/Butterfly Bookmark", "click", "wait 2",
+                    "aim LeftPage/Text2/ClickableText", "click", "wait 7", "app");
+                Until(s, () => s.Log.Contains("Completing Quest:BlueMorphoLandingBag"));
+                s.Run("wait 6", "aim QuestFirstButterflyRoot/Camera", "click", "wait 2", "look Butterfly-BlueMorpho #1", "click", "wait 3");
+
+                var order = new[] { "Activating Quest Quest:SwipePage", "Completing Quest:SwipePage", "Activating Quest Quest:PhotographMorpho",
+                    "Completing Quest:PhotographMorpho", "Activating Quest Quest:DismissCamera" };
+                var at = order.Select(line => s.Log.IndexOf(line, StringComparison.Ordinal)).ToArray();
+                Assert.DoesNotContain(-1, at);
+                Assert.Equal(at.OrderBy(i => i), at);
+                Assert.True(Resolve<JournalManager>().GetToDoItems(1, true).Single(t => t.ID == "PhotoButterfly").IsComplete);
+                Assert.False(Quests.FindQuest("DismissCamera").IsComplete);
+            }
+        }
+
+        [Fact]
+        public void AQuestStartsOnlyOnceAllItsPrerequisitesAreDone()
+        {
+            using (var s = new Session().StartMainScene())
+            {
+                // The waterfall log waits on both the tutorial's end and the unpacked camp.
+                Quests.CompleteQuest("SetupCamp");
+                Assert.False(Quests.FindQuest("WaterfallPath").IsStarted);
+                Quests.CompleteQuest("DismissInspectStick");
+                Assert.True(Quests.FindQuest("WaterfallPath").IsStarted);
+                Assert.False(Quests.FindQuest("FirstDusk").IsStarted);
+            }
+        }
+
+        [Theory]
+        [InlineData(3)]
+        [InlineData(5)]
+        public void ResetToADayCompletesTheDaysBeforeAndStartsItsFirstQuests(int day)
+        {
+            using (var s = Session.StartOnDay(day))
+            {
+                Until(s, () => Quests.FindQuest("Day" + day + "Start").IsComplete);
+                Assert.Equal(day, Resolve<WorldData>().CurrentDay);
+                Assert.True(Quests.FindQuest("EndOfDay" + (day - 1)).IsComplete);
+                Assert.False(Quests.FindQuest("EndOfDay" + day).IsStarted);
+                Assert.True(Quests.FindQuest("Day" + day + "Daytime").IsStarted);
+                Assert.Contains("Activating Quest Quest:ToDo" + (day == 3 ? "Day3" : "Day5"), s.Log);
+                Assert.DoesNotContain("A Quest ID has not been set correctly", s.Log);
+                Assert.NotNull(Game.Find("QuestDay" + day + "Root"));
+            }
+        }
+
+        [Fact]
+        public void DayFiveEndsInTheExitScene()
+        {
+            using (var s = Session.StartOnDay(5))
+            {
+                s.Run("app", "wait 2");
+                var world = Resolve<WorldData>();
+                world.AddPhotoToTodaysPhotos(world.MainCameraData.SaveNewImage("", new UnityEngine.Texture2D(8, 8)));
+                Resolve<WeatherManager>().ChangeTimeOfDay(TimeOfDay.Night, true);
+                Quests.CompleteQuest("UnlockWhiteWitch");
+                Quests.CompleteQuest("NightToDoItems5");
+                Assert.True(Quests.FindQuest("EndOfDay5").IsStarted);
+
+                // From the day's start spot by the tent door, the player steps back into the camp to click the tent.
+                s.Run("aim PathingQuadCamp", "click", "wait 1", "aim CampTentAnimation", "click");
+                Until(s, () => Resolve<JournalManager>().CurrentPageID == "DiaryEndOfDay5" && Object.FindObjectOfType<JournalModel>().BookState == BookAnimationState.JournalOpen);
+                s.Run("wait 1", "aim RightPage/Image1/ClickableText", "click");
+                Until(s, () => Resolve<JournalPhotoSelectionUI>().PhotosBeingDisplayed && !Resolve<JournalPhotoSelectionUI>().PhotosAnimating);
+                s.Run("aim Photo0", "click", "click");
+                Until(s, () => Object.FindObjectOfType<JournalModel>().BookState == BookAnimationState.JournalOpen);
+                s.Run("wait 1", "app");
+                Until(s, () => SceneManager.GetActiveScene().name == "ExitScene");
+                Assert.Contains("ENDOFDAY: Tent Clicked", s.Log);
             }
         }
     }

@@ -161,7 +161,7 @@ public class CameraData
 
 		var existingImageData = GetImageDataByID(newPhotoID);
 		ImageData imageData = new ImageData();
-		imageData.PhotoNum = existingImageData.Length + 1;
+		imageData.PhotoNum = existingImageData.Length == 0 ? 1 : existingImageData.Max(i => i.PhotoNum) + 1;
 		imageData.PhotoID = newPhotoID;
 		imageData.FullID = "SavedImage_" + imageData.PhotoID + imageData.PhotoNum;
 		imageData.FileLocation = GetScreenShotDataPath(imageData.FullID);		
