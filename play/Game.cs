@@ -72,8 +72,6 @@ namespace Flutter.Play
                 case "hold": Press(true, false); Hold(Number(arg, 0)); Press(false, false); break;
                 case "press": Press(true, false); break;
                 case "release": Press(false, false); break;
-                case "press": Press(true, false); break;
-                case "release": Press(false, false); break;
                 case "app": Press(false, true); Press(false, false); break;
                 case "touch": Touch(arg); break;
                 case "swipe": Swipe(arg); break;

@@ -36,8 +36,11 @@ namespace Flutter.Tests
                 Until(s, () => Resolve<JournalManager>().InitialSwipe);
                 s.Run("swipe left", "wait 1", "aim RightPage/Image2/Butterfly Bookmark", "click", "wait 2",
                     "aim LeftPage/Text2/ClickableText", "click", "wait 7", "app");
-                Until(s, () => s.Log.Contains("Completing Quest:BlueMorphoLandingBag"));
-                s.Run("wait 6", "aim QuestFirstButterflyRoot/Camera", "click", "wait 2", "look Butterfly-BlueMorpho #1", "click", "wait 3");
+                // The camera on the table can be picked up a few seconds after the morpho lands by it.
+                Until(s, () => s.Log.Contains("Completing Quest:BlueMorphoLandingBag") && Game.Find("QuestFirstButterflyRoot/Camera").GetComponent<UnityEngine.Collider>().enabled);
+                s.Run("aim QuestFirstButterflyRoot/Camera", "click", "wait 2", "look Butterfly-BlueMorpho #1", "click");
+                Until(s, () => Quests.FindQuest("PhotographMorpho").IsComplete);
+                s.Run("wait 2");
 
                 var order = new[] { "Activating Quest Quest:SwipePage", "Completing Quest:SwipePage", "Activating Quest Quest:PhotographMorpho",
                     "Completing Quest:PhotographMorpho", "Activating Quest Quest:DismissCamera" };
