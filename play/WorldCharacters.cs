@@ -120,6 +120,7 @@ namespace Flutter.Play
                 (hungry, "Eat", eat),
                 (hungry, "OfferFood", offered),
                 (offered, "Hungry", hungry),
+                (offered, "Eat", eat),
                 (eat, "EatEnd", stand),
                 (sit, "StrokeStart", pet[0]),
                 (pet[0], "StillPetting=false", pet[0] + "End"),

@@ -4,10 +4,10 @@ using Flutter.Characters.Capybara;
 using Flutter.Data;
 using Flutter.Enums;
 using Flutter.Interaction;
+using Flutter.Managers;
 using Flutter.Objects;
 using Flutter.Objects.Custom;
 using Flutter.Play;
-using Flutter.Managers;
 using UnityEngine;
 using Xunit;
 using Zenject;
@@ -59,9 +59,10 @@ namespace Flutter.Tests
                 Assert.True(Until(s, () => Capybara.AI.IsEating, 6f));
                 s.Run("wait 0.5");
                 Assert.True(In("Eat"));
+                s.Run("wait 1");
                 Assert.True(Resolve<QuestManager>().FindQuest("FeedCapybara").IsComplete);
                 Assert.Equal(3, Resolve<WorldData>().CapybaraStats.FriendshipLevel);
-                s.Run("wait 3.5");
+                s.Run("wait 2.5");
                 Assert.True(In("Idle_Stand"));
             }
         }

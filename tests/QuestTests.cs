@@ -38,7 +38,7 @@ namespace Flutter.Tests
                     "aim LeftPage/Text2/ClickableText", "click", "wait 7", "app");
                 // The camera on the table can be picked up a few seconds after the morpho lands by it.
                 Until(s, () => s.Log.Contains("Completing Quest:BlueMorphoLandingBag") && Game.Find("QuestFirstButterflyRoot/Camera").GetComponent<UnityEngine.Collider>().enabled);
-                s.Run("aim QuestFirstButterflyRoot/Camera", "click", "wait 2", "look Butterfly-BlueMorpho #1", "click");
+                s.Run("aim QuestFirstButterflyRoot/Camera", "click", "wait 2", "look QuestFirstButterflyRoot/TableAttachPoint", "click");
                 Until(s, () => Quests.FindQuest("PhotographMorpho").IsComplete);
                 s.Run("wait 2");
 
