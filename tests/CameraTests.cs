@@ -1,4 +1,6 @@
 using System.IO;
+using System.Linq;
+using Flutter.Characters.Butterfly;
 using Flutter.Data;
 using Flutter.Enums;
 using Flutter.Managers;
@@ -19,6 +21,9 @@ namespace Flutter.Tests
 
         private static string TopText => Game.Find("CameraUI/TopText").GetComponent<Text>().text;
 
+        /// <summary>The morpho's object (its number counts on across sessions in one run).</summary>
+        private static string MorphoName => Object.FindObjectsOfType<ButterflyController>().First(b => b.name.StartsWith("Butterfly-BlueMorpho")).name;
+
         private static JournalButterflyData Morpho => Resolve<WorldData>().MainJournalData.GetButterflyData("BlueMorpho");
 
         private static bool Saved(Session s, int n) => File.Exists(Path.Combine(s.DataPath, "Photos", "SavedImage_BlueMorpho" + n + ".jpg"));
@@ -33,7 +38,7 @@ namespace Flutter.Tests
                 // The book tutorial done and the book put away: the morpho flies to the table where the camera waits
                 Resolve<QuestManager>().CompleteQuest("SwipePage");
                 Resolve<ToolManager>().SetCurrentTool(UITool.Interact);
-                s.Run("wait 6", "aim QuestFirstButterflyRoot/Camera", "click", "wait 2", "look Butterfly-BlueMorpho #1", "wait 1");
+                s.Run("wait 6", "aim QuestFirstButterflyRoot/Camera", "click", "wait 2", "look " + MorphoName, "wait 1");
                 Assert.Equal("NEW SPECIES!", TopText);
 
                 s.Run("click", "wait 1");
@@ -44,7 +49,7 @@ namespace Flutter.Tests
                 Assert.NotNull(Game.Find("Journal_feedback(Clone)"));
 
                 // Photographed again (it has flown to the stump): the choice opens, and a click meanwhile takes no photo
-                s.Run("wait 10", "look Butterfly-BlueMorpho #1", "wait 1");
+                s.Run("wait 10", "look " + MorphoName, "wait 1");
                 Assert.Equal("Blue Morpho", TopText);
                 s.Run("click", "wait 1", "click", "wait 7");
                 var choice = Resolve<PhotoSelectionUI>();
@@ -58,7 +63,7 @@ namespace Flutter.Tests
                 Assert.Equal("SavedImage_BlueMorpho2", Morpho.ImageID);
 
                 // A third photo is taken; this time the journal's photo is kept and the new one goes to today's photos
-                s.Run("look Butterfly-BlueMorpho #1", "wait 1", "click", "wait 8", "aim PhotoSelectionUI/ExistingPhoto", "click", "wait 4");
+                s.Run("look " + MorphoName, "wait 1", "click", "wait 8", "aim PhotoSelectionUI/ExistingPhoto", "click", "wait 4");
                 Assert.True(Saved(s, 3));
                 Assert.Equal("SavedImage_BlueMorpho2", Morpho.ImageID);
                 Assert.Contains("SavedImage_BlueMorpho3", Resolve<WorldData>().MainCameraData._todaysPhotoNames);
