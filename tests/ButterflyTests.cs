@@ -12,14 +12,13 @@ using Zenject;
 using Object = UnityEngine.Object;
 using Actions = Flutter.Characters.Butterfly.ButterflyAI.ButterflyActions;
 using static Flutter.Enums.ButterflyDocumentationState;
+using static Flutter.Tests.Session;
 
 namespace Flutter.Tests
 {
     /// <summary>Issue 13: butterflies fly to what they like, land, rest, give up; the inspect stick calls them.</summary>
     public class ButterflyTests
     {
-        private static T Resolve<T>() => Object.FindObjectOfType<SceneContext>().Container.Resolve<T>();
-
         private static ButterflyController[] Butterflies() => Object.FindObjectsOfType<ButterflyController>();
 
         private static T WaitFor<T>(Session s, float seconds, Func<T> found) where T : class

@@ -11,14 +11,13 @@ using UnityEngine.UI;
 using Xunit;
 using Zenject;
 using static Flutter.Enums.ButterflyDocumentationState;
+using static Flutter.Tests.Session;
 
 namespace Flutter.Tests
 {
     /// <summary>Issue 11: the camera, its photos, the keep-old-or-new choice and the to-dos of photo subjects.</summary>
     public class CameraTests
     {
-        private static T Resolve<T>() => Object.FindObjectOfType<SceneContext>().Container.Resolve<T>();
-
         private static string TopText => Game.Find("CameraUI/TopText").GetComponent<Text>().text;
 
         /// <summary>The morpho's object (its number counts on across sessions in one run).</summary>

@@ -7,14 +7,13 @@ using Flutter.Quest;
 using UnityEngine;
 using Xunit;
 using Zenject;
+using static Flutter.Tests.Session;
 
 namespace Flutter.Tests
 {
     /// <summary>Issue 15: dragging, dropping and returning the camp's things, the fire pit, the wrecked camp.</summary>
     public class CampTests
     {
-        private static T Resolve<T>() => Object.FindObjectOfType<SceneContext>().Container.Resolve<T>();
-
         // The touchpad button held down (while the controller turns) or let go.
         private static void Button(Session s, bool down)
         {

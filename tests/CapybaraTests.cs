@@ -12,14 +12,13 @@ using UnityEngine;
 using Xunit;
 using Zenject;
 using Object = UnityEngine.Object;
+using static Flutter.Tests.Session;
 
 namespace Flutter.Tests
 {
     /// <summary>Issue 14: the capybara's walks, clicks, petting and feeding by its friendship.</summary>
     public class CapybaraTests
     {
-        private static T Resolve<T>() => Object.FindObjectOfType<SceneContext>().Container.Resolve<T>();
-
         private static CapybaraController Capybara => Object.FindObjectOfType<CapybaraRoot>().Capybara;
 
         private static bool In(string state) => Capybara.Animator.GetCurrentAnimatorStateInfo(0).IsName("Base Layer.Capybara_" + state);

@@ -8,14 +8,13 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 using Zenject;
+using static Flutter.Tests.Session;
 
 namespace Flutter.Tests
 {
     /// <summary>Issue 21: the debug signs, shown and hidden with the D key.</summary>
     public class DebugSignTests
     {
-        private static T Resolve<T>() => Object.FindObjectOfType<SceneContext>().Container.Resolve<T>();
-
         private static string SignText(string sign) => Game.Find("Signposts/" + sign + "/Text").GetComponent<Text>().text;
 
         /// <summary>Day 1 with the book put away: the pointer can click the signs.</summary>

@@ -7,14 +7,13 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 using Zenject;
+using static Flutter.Tests.Session;
 
 namespace Flutter.Tests
 {
     /// <summary>Issue 17: the hint panel, the god rays and the feedback effects.</summary>
     public class HintTests
     {
-        private static T Resolve<T>() => Object.FindObjectOfType<SceneContext>().Container.Resolve<T>();
-
         private static GameObject Part(string name) => Game.Find("HintUI/" + name);
 
         private static string TextOf(string name) => Part(name).GetComponent<Text>().text;

@@ -12,13 +12,12 @@ using UnityEngine.UI;
 using Xunit;
 using Zenject;
 using Object = UnityEngine.Object;
+using static Flutter.Tests.Session;
 
 namespace Flutter.Tests
 {
     public class JournalTests
     {
-        internal static T Resolve<T>() => Object.FindObjectOfType<SceneContext>().Container.Resolve<T>();
-
         internal static JournalManager Journal => Resolve<JournalManager>();
 
         internal static BookAnimationState BookState => Resolve<JournalModel>().BookState;

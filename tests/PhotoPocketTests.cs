@@ -11,6 +11,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 using static Flutter.Tests.JournalTests;
+using static Flutter.Tests.Session;
 
 namespace Flutter.Tests
 {

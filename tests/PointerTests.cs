@@ -7,14 +7,13 @@ using Flutter.Play;
 using UnityEngine;
 using Xunit;
 using Zenject;
+using static Flutter.Tests.Session;
 
 namespace Flutter.Tests
 {
     /// <summary>Issue 8: pointing, clicking and switching tools with the controller (day 2: the belt holds every tool).</summary>
     public class PointerTests
     {
-        private static T Resolve<T>() => Object.FindObjectOfType<SceneContext>().Container.Resolve<T>();
-
         private static string PointerIcon()
         {
             var sprite = Game.Find("PointerObject/PointerSprite").GetComponent<SpriteRenderer>();

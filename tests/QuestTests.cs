@@ -9,14 +9,13 @@ using UnityEngine.SceneManagement;
 using Xunit;
 using Zenject;
 using Object = UnityEngine.Object;
+using static Flutter.Tests.Session;
 
 namespace Flutter.Tests
 {
     /// <summary>Issue 18: the quests of days 1 to 5 and the end of each day.</summary>
     public class QuestTests
     {
-        private static T Resolve<T>() => Object.FindObjectOfType<SceneContext>().Container.Resolve<T>();
-
         private static QuestManager Quests => Resolve<QuestManager>();
 
         private static void Until(Session s, Func<bool> condition)

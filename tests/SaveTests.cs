@@ -9,6 +9,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 using Zenject;
+using static Flutter.Tests.Session;
 
 namespace Flutter.Tests
 {
@@ -16,8 +17,6 @@ namespace Flutter.Tests
     public class SaveTests : IDisposable
     {
         private readonly string _data = Path.Combine(Path.GetTempPath(), "flutter-save-" + Guid.NewGuid().ToString("N"));
-
-        private static T Resolve<T>() => UnityEngine.Object.FindObjectOfType<SceneContext>().Container.Resolve<T>();
 
         public void Dispose()
         {

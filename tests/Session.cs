@@ -31,6 +31,9 @@ namespace Flutter.Tests
 
         public string Log => _log.ToString();
 
+        /// <summary>One of the scene's bound objects (a manager), as the game's installers bound it.</summary>
+        public static T Resolve<T>() => UnityEngine.Object.FindObjectOfType<Zenject.SceneContext>().Container.Resolve<T>();
+
         public void Run(params string[] commands)
         {
             foreach (var command in commands)

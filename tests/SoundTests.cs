@@ -5,14 +5,13 @@ using Flutter.Play;
 using UnityEngine;
 using Xunit;
 using Zenject;
+using static Flutter.Tests.Session;
 
 namespace Flutter.Tests
 {
     /// <summary>Issue 20: the FMOD events of the player's actions and of things hitting each other, music and ambience, analytics.</summary>
     public class SoundTests
     {
-        private static T Resolve<T>() => Object.FindObjectOfType<SceneContext>().Container.Resolve<T>();
-
         private static void Button(Session s, bool down)
         {
             GvrControllerInput.SetButtons(down, false);

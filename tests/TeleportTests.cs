@@ -5,14 +5,13 @@ using Flutter.Play;
 using UnityEngine;
 using Xunit;
 using Zenject;
+using static Flutter.Tests.Session;
 
 namespace Flutter.Tests
 {
     /// <summary>Issue 9: teleporting along the paths, snap turns and move targets (day 2: the Teleport tool is held).</summary>
     public class TeleportTests
     {
-        private static T Resolve<T>() => Object.FindObjectOfType<SceneContext>().Container.Resolve<T>();
-
         private static PlayerRoot Player => Object.FindObjectOfType<PlayerRoot>();
 
         /// <summary>Day 2 begins with the book raised; the App button puts it away.</summary>
