@@ -14,13 +14,6 @@ namespace Flutter.Tests
     /// <summary>Issue 15: dragging, dropping and returning the camp's things, the fire pit, the wrecked camp.</summary>
     public class CampTests
     {
-        // The touchpad button held down (while the controller turns) or let go.
-        private static void Button(Session s, bool down)
-        {
-            GvrControllerInput.SetButtons(down, false);
-            s.Game.Frames(1);
-        }
-
         // MainScene straight away, for the rules: its objects, not the way to them.
         private static Session InMainScene(float wait = 1f)
         {
@@ -47,9 +40,9 @@ namespace Flutter.Tests
             {
                 Resolve<ToolManager>().SetCurrentTool(UITool.Interact);
                 s.Run("aim FireRockSmall");
-                Button(s, true);
+                s.Run("press");
                 s.Run("aim FirePit", "wait 0.3");
-                Button(s, false);
+                s.Run("release");
                 Assert.Contains("FMOD: start event:/UI/Pickup", s.Log);
                 Assert.Contains("FMOD: start event:/UI/QuestProgress", s.Log);
                 Assert.Equal("FirePit", Game.Find("FireRockSmall").transform.parent.name);
@@ -60,9 +53,9 @@ namespace Flutter.Tests
                 for (int i = 0; i < 2; i++)
                 {
                     s.Run("aim FireRockLarge (2)");
-                    Button(s, true);
+                    s.Run("press");
                     s.Run("aim CampTableAnimation", "wait 0.3");
-                    Button(s, false);
+                    s.Run("release");
                     s.Run("wait 0.3");
                     Assert.True((rock.position - home).magnitude > 1f);
                 }

@@ -12,12 +12,6 @@ namespace Flutter.Tests
     /// <summary>Issue 20: the FMOD events of the player's actions and of things hitting each other, music and ambience, analytics.</summary>
     public class SoundTests
     {
-        private static void Button(Session s, bool down)
-        {
-            GvrControllerInput.SetButtons(down, false);
-            s.Game.Frames(1);
-        }
-
         [Fact]
         public void APickupADropAndAFallSoundAndTheDropIsLogged()
         {
@@ -26,18 +20,18 @@ namespace Flutter.Tests
                 Assert.Contains("Firebase: LogEvent app_open", s.Log);
                 Resolve<ToolManager>().SetCurrentTool(UITool.Interact);
                 s.Run("aim FireRockSmall");
-                Button(s, true);
+                s.Run("press");
                 Assert.Contains("FMOD: start event:/UI/Pickup", s.Log);
                 s.Run("aim FirePit", "wait 0.3");
-                Button(s, false);
+                s.Run("release");
                 Assert.Contains("FMOD: start event:/UI/Drop", s.Log);
                 Assert.Contains("Firebase: LogEvent ItemDragDropped (DragObject=FireRockSmall, DropObject=FirePit)", s.Log);
 
                 // Let go over the ground, a rock falls on it.
                 s.Run("aim FireRockLarge (2)");
-                Button(s, true);
+                s.Run("press");
                 s.Run("aim CampTableAnimation", "wait 0.3");
-                Button(s, false);
+                s.Run("release");
                 s.Run("wait 0.5");
                 Assert.Contains("FMOD: start event:/SFX/World Sounds/RockHitGround", s.Log);
                 s.Run("quit");
