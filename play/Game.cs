@@ -27,6 +27,8 @@ namespace Flutter.Play
         public Game()
         {
             Engine.Reset();
+            // the same butterfly flights and animal choices every run, so a command file replays the same way
+            UnityEngine.Random.InitState(0);
             Scenes.Register();
         }
 

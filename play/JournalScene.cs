@@ -38,7 +38,8 @@ namespace Flutter.Play
         {
             var go = holder.Child("JournalModel");
             go.With<BoxCollider>(b => b.size = new Vector3(0.3f, 0.22f, 0.05f));
-            go.With<MeshCollider>();
+            // The mesh collider the size of the book (with no mesh it would be a metre cube reaching the controller).
+            go.With<MeshCollider>(c => c.sharedMesh = new Mesh { bounds = new Bounds(Vector3.zero, new Vector3(0.3f, 0.22f, 0.05f)) });
             go.With<Animator>(BookAnimations);
             go.With<JournalAnimator>();
             go.Child("InspectionPoint", 0f, 0.05f, 0.1f);

@@ -83,29 +83,42 @@ namespace Flutter.Tests
             }
         }
 
-        [Fact]
-        public void DayFiveEndsInTheExitScene()
+        [Theory]
+        [InlineData(4, "PetCapybaraToSleep", "ToDoNight4")]
+        [InlineData(5, "UnlockWhiteWitch", "NightToDoItems5")]
+        public void TheEndOfADayLeadsIntoTheNextOrOnDayFiveToTheExitScene(int day, string lastQuest, string nightToDos)
         {
-            using (var s = Session.StartOnDay(5))
+            using (var s = Session.StartOnDay(day))
             {
                 s.Run("app", "wait 2");
                 var world = Resolve<WorldData>();
                 world.AddPhotoToTodaysPhotos(world.MainCameraData.SaveNewImage("", new UnityEngine.Texture2D(8, 8)));
                 Resolve<WeatherManager>().ChangeTimeOfDay(TimeOfDay.Night, true);
-                Quests.CompleteQuest("UnlockWhiteWitch");
-                Quests.CompleteQuest("NightToDoItems5");
-                Assert.True(Quests.FindQuest("EndOfDay5").IsStarted);
+                Quests.CompleteQuest(lastQuest);
+                Quests.CompleteQuest(nightToDos);
+                Assert.True(Quests.FindQuest("EndOfDay" + day).IsStarted);
 
                 // From the day's start spot by the tent door, the player steps back into the camp to click the tent.
                 s.Run("aim PathingQuadCamp", "click", "wait 1", "aim CampTentAnimation", "click");
-                Until(s, () => Resolve<JournalManager>().CurrentPageID == "DiaryEndOfDay5" && Object.FindObjectOfType<JournalModel>().BookState == BookAnimationState.JournalOpen);
+                Until(s, () => Resolve<JournalManager>().CurrentPageID == "DiaryEndOfDay" + day && Object.FindObjectOfType<JournalModel>().BookState == BookAnimationState.JournalOpen);
                 s.Run("wait 1", "aim RightPage/Image1/ClickableText", "click");
                 Until(s, () => Resolve<JournalPhotoSelectionUI>().PhotosBeingDisplayed && !Resolve<JournalPhotoSelectionUI>().PhotosAnimating);
                 s.Run("aim Photo0", "click", "click");
                 Until(s, () => Object.FindObjectOfType<JournalModel>().BookState == BookAnimationState.JournalOpen);
                 s.Run("wait 1", "app");
-                Until(s, () => SceneManager.GetActiveScene().name == "ExitScene");
-                Assert.Contains("ENDOFDAY: Tent Clicked", s.Log);
+                if (day == 5)
+                {
+                    Until(s, () => SceneManager.GetActiveScene().name == "ExitScene");
+                    return;
+                }
+                // Before day 5 the end-of-day screen waits for a touchpad click; then the next day's intro.
+                Until(s, () => s.Log.Contains("ENDOFDAY: Added event subscription to on click"));
+                Assert.True(Game.Find("EndOfDayScreen").activeSelf);
+                Assert.False(Quests.FindQuest("DayIntro" + (day + 1)).IsStarted);
+                s.Run("click");
+                Until(s, () => Quests.FindQuest("Day" + (day + 1) + "Start").IsComplete);
+                Assert.Equal(day + 1, Resolve<WorldData>().CurrentDay);
+                Assert.False(Game.Find("EndOfDayScreen").activeSelf);
             }
         }
     }

@@ -25,8 +25,6 @@ namespace Flutter.Tests
             Environment.SetEnvironmentVariable("FLUTTER_DATA", DataPath);
             Console.SetOut(_log);
             Game = new Game { Paced = false, Out = _log };
-            // the same butterfly flights and animal choices every run
-            UnityEngine.Random.InitState(0);
         }
 
         public string Log => _log.ToString();
