@@ -37,9 +37,10 @@ namespace Flutter.Play
         private static JournalModel BuildModel(GameObject holder)
         {
             var go = holder.Child("JournalModel");
-            go.With<BoxCollider>(b => b.size = new Vector3(0.3f, 0.22f, 0.05f));
-            // The mesh collider the size of the book (with no mesh it would be a metre cube reaching the controller).
-            go.With<MeshCollider>(c => c.sharedMesh = new Mesh { bounds = new Bounds(Vector3.zero, new Vector3(0.3f, 0.22f, 0.05f)) });
+            var size = new Vector3(0.3f, 0.22f, 0.05f);
+            go.With<BoxCollider>(b => b.size = size);
+            // The mesh collider the size of the book too (with no mesh it would be a metre cube reaching the controller).
+            go.With<MeshCollider>(c => c.sharedMesh = new Mesh { bounds = new Bounds(Vector3.zero, size) });
             go.With<Animator>(BookAnimations);
             go.With<JournalAnimator>();
             go.Child("InspectionPoint", 0f, 0.05f, 0.1f);

@@ -106,6 +106,7 @@ namespace Flutter.Tests
                 s.Run("aim Photo0", "click", "click");
                 Until(s, () => Object.FindObjectOfType<JournalModel>().BookState == BookAnimationState.JournalOpen);
                 s.Run("wait 1", "app");
+                Assert.Contains("ENDOFDAY: Tent Clicked", s.Log);
                 if (day == 5)
                 {
                     Until(s, () => SceneManager.GetActiveScene().name == "ExitScene");
