@@ -215,8 +215,8 @@ namespace Flutter.Play
             if (text != null)
                 line += " text=\"" + text.text + "\"" + (text.enabled ? "" : " (hidden)") + (text.color.a < 1f ? " alpha=" + text.color.a.ToString("0.00", CultureInfo.InvariantCulture) : "");
             var image = t.GetComponent<Image>();
-            if (image != null && image.sprite != null)
-                line += " sprite=" + image.sprite.name + (image.enabled ? "" : " (hidden)") + (image.color.a < 1f ? " alpha=" + image.color.a.ToString("0.00", CultureInfo.InvariantCulture) : "");
+            if (image != null && (image.sprite != null || image.color != Color.white))
+                line += (image.sprite != null ? " sprite=" + image.sprite.name : " color=" + image.color) + (image.enabled ? "" : " (hidden)") + (image.color.a < 1f ? " alpha=" + image.color.a.ToString("0.00", CultureInfo.InvariantCulture) : "");
             var sprite = t.GetComponent<SpriteRenderer>();
             if (sprite != null && sprite.sprite != null)
                 line += " sprite=" + sprite.sprite.name + (sprite.enabled ? "" : " (hidden)");

@@ -46,7 +46,10 @@ namespace Flutter.Play
             var head = go.Child("Main Camera");
             head.tag = "MainCamera";
             camera = head.With<Camera>(c => c.fieldOfView = 60f);
-            head.With<FadeToBlack>();
+            // The full-view image that the fade draws black, clear until it fades.
+            var view = Canvas(head, "FadeCanvas", 0.001f, 0f, 0f, 0.31f);
+            var image = Ui<Image>(view, "FadeImage", i => i.color = Color.clear);
+            head.With<FadeToBlack>(f => f.FadeImage = image);
             return player;
         }
 

@@ -111,20 +111,27 @@ namespace Flutter.Play
             knife.With<SoundCollisionObject>(s => s.ObjectMaterial = ObjectMaterial.Metal);
         }
 
-        // The lantern: hung on the hanger from day 2; picked up, it goes out, hung up, it is lit again.
+        // The lantern: hung on the hanger from day 2; picked up by its base, it goes out, hung up, it is lit again. Its lamp
+        // (the child "Lantern" above the base, a trigger that the pointer's ray finds) is clicked to light it or put it out.
         private static LanternDragable BuildLantern(GameObject startPosition)
         {
             var go = startPosition.Child("Lantern");
             Body(go, 0.5f);
-            Box(go, 0.2f, 0.3f, 0.2f);
-            Look(go, "Lantern").sharedMaterial.SetColor("_EmissionColor", new Color(0.2f, 0.2f, 0.2f));
-            go.Child<Light>("Point light", l =>
+            Box(go, 0.2f, 0.15f, 0.2f);
+            var lamp = go.Child("Lantern", 0f, 0.225f, 0f);
+            lamp.With<BoxCollider>(b =>
+            {
+                b.size = new Vector3(0.16f, 0.15f, 0.16f);
+                b.isTrigger = true;
+            });
+            Look(lamp, "Lantern").sharedMaterial.SetColor("_EmissionColor", new Color(0.2f, 0.2f, 0.2f));
+            lamp.Child<Light>("Point light", l =>
             {
                 l.color = new Color(1f, 0.8f, 0.5f);
                 l.intensity = 0.75f;
                 l.enabled = false;
-            }, 0f, 0.15f, 0f);
-            go.Child<ParticleSystem>("Lantern_glow", null, 0f, 0.15f, 0f);
+            });
+            lamp.Child<ParticleSystem>("Lantern_glow");
             var sound = go.Child("LanternCollision", 0f, 0.15f, 0f);
             sound.With<BoxCollider>(b =>
             {
@@ -132,7 +139,7 @@ namespace Flutter.Play
                 b.isTrigger = true;
             });
             sound.With<LanternSoundCollisionObject>(s => s.ObjectMaterial = ObjectMaterial.Metal);
-            go.With<Lantern>();
+            lamp.With<Lantern>();
             return go.With<LanternDragable>(d => d.RotateOnPickup = true);
         }
 

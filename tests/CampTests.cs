@@ -78,7 +78,7 @@ namespace Flutter.Tests
                 Assert.Null(Game.Find("FireRockLarge").transform.parent);
                 Assert.Equal(pit.transform, Game.Find("FireRockSmall (2)").transform.parent);
                 Assert.True(Drop(hanger, "Lantern"));
-                Assert.True(Game.Find("Lantern").GetComponent<Lantern>().IsLit);
+                Assert.True(Game.Find("Lantern").GetComponent<LanternDragable>().Lantern.IsLit);
                 Assert.Contains("FMOD: start event:/SFX/World Sounds/LightLanternFlame", s.Log);
             }
         }

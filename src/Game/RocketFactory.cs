@@ -120,6 +120,9 @@ namespace Flutter.Quest
 		{
 			_sceneSettings.MissionFireplaceBuilder.IsFireBurning = false;
 			_journalManager.ResetBookToIntro();
+			_worldData.MainCameraData.ResetPhotoList();
+			_journalManager.CurrentDayPhotoCount = 0;
+			_worldData.SaveState();
 
 			
 			yield return new WaitForSeconds(0.25f);

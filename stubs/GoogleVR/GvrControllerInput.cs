@@ -19,9 +19,14 @@ public static class GvrControllerInput
     public static bool TouchDown { get; private set; }
     public static bool TouchUp { get; private set; }
 
-    /// <summary>play/: the buttons held from now on; a change makes this frame's Down/Up edge.</summary>
+    /// <summary>play/: the buttons held from now on; a change makes this frame's Down/Up edge. A click presses the pad
+    /// under the thumb: with no touch, at its centre.</summary>
     public static void SetButtons(bool click, bool app)
     {
+        if (click && !IsTouching)
+        {
+            _touchPos = new Vector2(0.5f, 0.5f);
+        }
         ClickButtonDown |= click && !ClickButton;
         ClickButtonUp |= !click && ClickButton;
         AppButtonDown |= app && !AppButton;

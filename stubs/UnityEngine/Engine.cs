@@ -64,9 +64,6 @@ namespace UnityEngine
         // The key is down (GetKey and GetKeyDown) during the next frame.
         public static void PressKey(KeyCode key) => Input.Press(key);
 
-        // OnApplicationPause(paused) to every script, as when the app goes to or comes back from the background.
-        public static void ApplicationPause(bool paused) => SendToAll("OnApplicationPause", paused);
-
         // One frame of the loop.
         public static void Frame(float deltaTime)
         {

@@ -24,12 +24,5 @@ namespace UnityEngine
         }
 
         public void SetPosition(int index, Vector3 position) => _positions[index] = position;
-
-        public Vector3 GetPosition(int index) => _positions[index];
-
-        public void SetPositions(Vector3[] positions)
-        {
-            Array.Copy(positions, _positions, Math.Min(positions.Length, _positions.Length));
-        }
     }
 }

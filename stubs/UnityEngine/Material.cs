@@ -6,7 +6,6 @@ namespace UnityEngine
     public class Material : Object
     {
         private static readonly int ColorId = Shader.PropertyToID("_Color");
-        private static readonly int MainTexId = Shader.PropertyToID("_MainTex");
 
         private readonly Dictionary<int, Color> _colors = new Dictionary<int, Color>();
         private readonly Dictionary<int, float> _floats = new Dictionary<int, float>();
@@ -44,12 +43,6 @@ namespace UnityEngine
         {
             get => GetColor(ColorId);
             set => SetColor(ColorId, value);
-        }
-
-        public Texture mainTexture
-        {
-            get => GetTexture(MainTexId);
-            set => SetTexture(MainTexId, value);
         }
 
         // No shader source to read: a material has the properties that were set on it.

@@ -65,13 +65,6 @@ namespace UnityEngine
             }
         }
 
-        public static void DestroyImmediate(Object obj)
-        {
-            if (obj != null)
-            {
-                Engine.DestroyNow(obj);
-            }
-        }
 
         public static T FindObjectOfType<T>() where T : Object
         {

@@ -1,7 +1,7 @@
 // Stand-in for Unity (UnityEngine): Physics, RaycastHit, QueryTriggerInteraction - ray, sphere and box casts against the live
 // colliders' shapes (layer masks and triggers honoured, nearest first); Simulate moves the Rigidbodies by their velocity, holds
-// and breaks joints, and sends OnTriggerEnter/Exit and OnCollisionEnter/Exit by overlap. No collision response, but for falling
-// bodies coming to rest on static colliders (the ground).
+// and breaks joints, and sends OnTriggerEnter/Exit and OnCollisionEnter/Exit by overlap. No collision response, but for bodies
+// stopping at the static colliders (those without a Rigidbody) that they meet, and falling bodies coming to rest on them.
 // Written from what the game's scripts call.
 using System;
 using System.Collections.Generic;
@@ -124,6 +124,7 @@ namespace UnityEngine
                 }
             }
             UpdateJoints(step);
+            List<Collider> statics = null;
             foreach (Rigidbody body in bodies)
             {
                 if (body != null)
@@ -135,7 +136,7 @@ namespace UnityEngine
                     {
                         body.velocity = new Vector3(body.velocity.x, 0f, body.velocity.z);
                     }
-                    body.Move(step);
+                    MoveToStatics(body, step, ref statics);
                     if (resting)
                     {
                         body.velocity = Vector3.zero;
@@ -143,6 +144,121 @@ namespace UnityEngine
                 }
             }
             UpdateContacts();
+        }
+
+        // The body moves by its velocity, but it stops where one of its colliders first meets a static collider, and only
+        // slides along one that it touches, losing its velocity either way.
+        private static void MoveToStatics(Rigidbody body, float step, ref List<Collider> statics)
+        {
+            Vector3 move = body.velocity * step;
+            if (body.isKinematic || move == Vector3.zero)
+            {
+                body.Move(step);
+                return;
+            }
+            if (statics == null)
+            {
+                statics = new List<Collider>();
+                foreach (Collider collider in Object.FindObjectsOfType<Collider>())
+                {
+                    if (collider.IsLive && !collider.isTrigger && collider.attachedRigidbody == null)
+                    {
+                        statics.Add(collider);
+                    }
+                }
+            }
+            var shapes = new List<(Collider, Shape)>();
+            foreach (Collider collider in body.GetComponentsInChildren<Collider>())
+            {
+                if (collider.IsLive && !collider.isTrigger && collider.attachedRigidbody == body)
+                {
+                    shapes.Add((collider, collider.WorldShape()));
+                }
+            }
+            var ahead = new List<(Shape, Shape)>();
+            bool halted = false;
+            foreach ((Collider own, Shape shape) in shapes)
+            {
+                foreach (Collider other in statics)
+                {
+                    if (_ignored.Contains((own, other)) || _ignored.Contains((other, own)))
+                    {
+                        continue;
+                    }
+                    Shape target = other.WorldShape();
+                    if (Shape.Overlap(shape, target))
+                    {
+                        Shape.Contact(shape, target, out _, out _, out Vector3 normal);
+                        if (Vector3.Dot(move, normal) < 0f)
+                        {
+                            move -= normal * Vector3.Dot(move, normal);
+                            halted = true;
+                        }
+                    }
+                    else
+                    {
+                        ahead.Add((shape, target));
+                    }
+                }
+            }
+            float length = move.magnitude;
+            float stop = length;
+            foreach ((Shape shape, Shape target) in ahead)
+            {
+                Bounds sweep = shape.Bounds;
+                sweep.Encapsulate(shape.Moved(move).Bounds.min);
+                sweep.Encapsulate(shape.Moved(move).Bounds.max);
+                if (stop > 0f && sweep.Intersects(target.Bounds))
+                {
+                    stop = Math.Min(stop, FirstTouch(shape, move / length, stop, target));
+                }
+            }
+            if (halted || stop < length)
+            {
+                body.velocity = length > 0f ? move * (stop / length / step) : Vector3.zero;
+                body.Move(step);
+                body.velocity = Vector3.zero;
+                body.angularVelocity = Vector3.zero;
+                return;
+            }
+            body.Move(step);
+        }
+
+        // How far the shape goes along the unit direction d, at most length, until it touches target: tried every 2 cm (a
+        // thinner collider may be passed), then halved down to the touch. length if it doesn't touch it.
+        private static float FirstTouch(Shape shape, Vector3 d, float length, Shape target)
+        {
+            float lo = 0f;
+            for (float hi = Math.Min(0.02f, length); ; hi = Math.Min(hi + 0.02f, length))
+            {
+                if (Shape.Overlap(shape.Moved(d * hi), target))
+                {
+                    return Halve(lo, hi, mid => Shape.Overlap(shape.Moved(d * mid), target));
+                }
+                if (hi >= length)
+                {
+                    return length;
+                }
+                lo = hi;
+            }
+        }
+
+        // The least distance in (lo, hi] at which touches holds, given that it holds at hi and not at lo.
+        private static float Halve(float lo, float hi, Func<float, bool> touches)
+        {
+            for (int i = 0; i < 24 && hi - lo > 1e-5f; i++)
+            {
+                float mid = (lo + hi) * 0.5f;
+                if (touches(mid))
+                {
+                    hi = mid;
+                }
+                else
+                {
+                    lo = mid;
+                }
+            }
+            return hi;
         }
 
         // Whether one of the body's colliders touched a collider without a Rigidbody after the last step.
@@ -228,20 +344,7 @@ namespace UnityEngine
                     continue;
                 }
                 // The sweep only grows with its length: halve towards the first touch.
-                float lo = 0f;
-                float hi = length;
-                for (int i = 0; i < 24 && hi - lo > 1e-5f; i++)
-                {
-                    float mid = (lo + hi) * 0.5f;
-                    if (Shape.Overlap(shape.Swept(d, mid), target))
-                    {
-                        hi = mid;
-                    }
-                    else
-                    {
-                        lo = mid;
-                    }
-                }
+                float hi = Halve(0f, length, mid => Shape.Overlap(shape.Swept(d, mid), target));
                 Shape.Contact(shape.Moved(d * hi), target, out _, out Vector3 point, out Vector3 normal);
                 hits.Add(new RaycastHit { point = point, normal = normal, distance = hi, collider = collider });
             }

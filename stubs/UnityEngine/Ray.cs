@@ -26,7 +26,5 @@ namespace UnityEngine
             get => _direction;
             set => _direction = value.normalized;
         }
-
-        public Vector3 GetPoint(float distance) => _origin + _direction * distance;
     }
 }

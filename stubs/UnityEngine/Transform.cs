@@ -30,8 +30,6 @@ namespace UnityEngine
 
         public IEnumerator GetEnumerator() => _children.ToArray().GetEnumerator();
 
-        public int GetSiblingIndex() => _parent != null ? _parent._children.IndexOf(this) : Engine.RootList(gameObject).IndexOf(gameObject);
-
         public void SetSiblingIndex(int index)
         {
             if (_parent != null)
@@ -198,12 +196,6 @@ namespace UnityEngine
             set => rotation = Quaternion.Euler(value);
         }
 
-        public Vector3 localEulerAngles
-        {
-            get => _localRotation.eulerAngles;
-            set => _localRotation = Quaternion.Euler(value);
-        }
-
         public Vector3 forward
         {
             get => rotation * Vector3.forward;
@@ -233,10 +225,6 @@ namespace UnityEngine
             return new Vector3(Divide(unrotated.x, _localScale.x), Divide(unrotated.y, _localScale.y), Divide(unrotated.z, _localScale.z));
         }
 
-        public Vector3 TransformDirection(Vector3 direction) => rotation * direction;
-
-        public Vector3 InverseTransformDirection(Vector3 direction) => Quaternion.Inverse(rotation) * direction;
-
         public void LookAt(Transform target) => LookAt(target.position, Vector3.up);
 
         public void LookAt(Vector3 worldPosition) => LookAt(worldPosition, Vector3.up);
@@ -251,8 +239,6 @@ namespace UnityEngine
         }
 
         public void Rotate(Vector3 eulers) => _localRotation = _localRotation * Quaternion.Euler(eulers);
-
-        public void Translate(Vector3 translation) => position += rotation * translation;
 
         private static float Divide(float a, float b) => b == 0f ? 0f : a / b;
     }

@@ -65,6 +65,8 @@ namespace Flutter.UI
             {
                 StopAllCoroutines();
                 EnableAllElements(false);
+                _isFading = false;
+                _displayingHint = false;
 
                 return;
             }

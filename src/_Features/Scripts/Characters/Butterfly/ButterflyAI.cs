@@ -521,7 +521,6 @@ namespace Flutter.Characters.Butterfly
         // This function can't be a state of action, it must be determined using Triggers and external functions
         public IEnumerator RunSharedIdleAction(float exitTime = 0f)
         {
-            _controller.SetVelocity(0f);
             _postureHandler.SetIdleSpeed(_controller.ButterflyData.IdleSpeed);
             _postureHandler.SetIsMoth(_controller.ButterflyData.IsMoth);
             bool idleOpen = UnityEngine.Random.Range(0f, 1f) <= _controller.ButterflyData.RestingOpenChance;
