@@ -41,6 +41,7 @@ namespace Flutter.Tests
                 Assert.Equal("NEW SPECIES!", TopText);
 
                 s.Run("click", "wait 1");
+                JournalTests.WaitForThePhotoWriter(s);
                 Assert.True(Saved(s, 1));
                 Assert.Equal(Discovered | Photographed | PhotoRecorded, Morpho.DocumentationState & (Discovered | Photographed | PhotoRecorded));
                 Assert.Equal("SavedImage_BlueMorpho1", Morpho.ImageID);
@@ -53,6 +54,7 @@ namespace Flutter.Tests
                 s.Run("click", "wait 1", "click", "wait 7");
                 var choice = Resolve<PhotoSelectionUI>();
                 Assert.True(choice.CanChoose);
+                JournalTests.WaitForThePhotoWriter(s);
                 Assert.True(Saved(s, 2));
                 Assert.False(Saved(s, 3));
 
@@ -63,6 +65,7 @@ namespace Flutter.Tests
 
                 // A third photo is taken; this time the journal's photo is kept and the new one goes to today's photos
                 s.Run("look " + MorphoName, "wait 1", "click", "wait 8", "aim PhotoSelectionUI/ExistingPhoto", "click", "wait 4");
+                JournalTests.WaitForThePhotoWriter(s);
                 Assert.True(Saved(s, 3));
                 Assert.Equal("SavedImage_BlueMorpho2", Morpho.ImageID);
                 Assert.Contains("SavedImage_BlueMorpho3", Resolve<WorldData>().MainCameraData._todaysPhotoNames);
@@ -97,6 +100,7 @@ namespace Flutter.Tests
                     if (name != null)
                         Assert.Equal(name, TopText);
                     s.Run("click", "wait 1");
+                    JournalTests.WaitForThePhotoWriter(s);
                     Assert.True(done == item.IsComplete, $"{toDo} on day {day} at {time}: {item.IsComplete}");
                 }
             }

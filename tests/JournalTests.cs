@@ -1,6 +1,8 @@
 using System;
+using System.ComponentModel;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using Flutter.Data;
 using Flutter.Enums;
 using Flutter.Managers;
@@ -40,15 +42,35 @@ namespace Flutter.Tests
             s.Game.Start();
             s.Run("wait 3", "click");
             Until(s, () => s.Log.Contains("Activating Quest Quest:SwipePage"));
-            var world = Resolve<WorldData>();
             for (int i = 0; i < photos; i++)
-            {
-                world.AddPhotoToTodaysPhotos(world.MainCameraData.SaveNewImage("", new Texture2D(8, 8)));
-                s.Run("wait 0.2"); // the JPG is written in the background, one at a time
-            }
+                KeepPhoto(s);
             Until(s, () => Journal.CurrentPageID == "DiaryIntro1" && BookState == BookAnimationState.JournalOpen);
             s.Run("wait 1");
             return s;
+        }
+
+        /// <summary>Lets the game run, its frames paced as a player sees them, until the photo writer (CameraData's
+        /// BackgroundWorker, one JPG at a time) is free, for at most ten seconds of real time: it writes on another thread,
+        /// and the tests otherwise run unpaced.</summary>
+        internal static void WaitForThePhotoWriter(Session s)
+        {
+            var photos = Resolve<WorldData>().MainCameraData;
+            var writer = (BackgroundWorker)typeof(CameraData).GetField("_worker", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(photos);
+            var paced = s.Game.Paced;
+            s.Game.Paced = true;
+            var end = DateTime.Now.AddSeconds(10);
+            while (writer.IsBusy && DateTime.Now < end)
+                s.Game.Frames(1);
+            s.Game.Paced = paced;
+            Assert.False(writer.IsBusy);
+        }
+
+        /// <summary>A photo of nothing in particular, kept as CameraManager keeps it, once the last one is written.</summary>
+        internal static void KeepPhoto(Session s)
+        {
+            WaitForThePhotoWriter(s);
+            var world = Resolve<WorldData>();
+            world.AddPhotoToTodaysPhotos(world.MainCameraData.SaveNewImage("", new Texture2D(8, 8)));
         }
 
         /// <summary>Writes in the morning log, then waits until the tutorial lets pages be turned.</summary>

@@ -52,6 +52,7 @@ namespace Flutter.Tests
                 {
                     s.Run("click", "wait 1");
                     Until(s, () => !camera.ShowingPhoto);
+                    WaitForThePhotoWriter(s);
                 }
                 s.Run("app", "wait 1", "app", "wait 1", "touch 0.5 0.1", "click");
                 Until(s, () => BookState == BookAnimationState.JournalOpen);
@@ -76,9 +77,8 @@ namespace Flutter.Tests
                 Assert.DoesNotContain("SavedImage_GeneralPhoto2", save);
 
                 // The next photo (kept as CameraManager keeps it) gets a name of its own.
-                var photos = Resolve<WorldData>().MainCameraData;
-                Assert.True(photos.AddPhotoToTodaysPhotos(photos.SaveNewImage("", new Texture2D(8, 8))));
-                Assert.Equal(3, photos.TodaysPhotos.Select(p => p.name).Distinct().Count());
+                KeepPhoto(s);
+                Assert.Equal(3, Resolve<WorldData>().MainCameraData.TodaysPhotos.Select(p => p.name).Distinct().Count());
                 s.Run("app", "wait 2");
                 Assert.False(Pocket.PhotosBeingDisplayed);
             }
