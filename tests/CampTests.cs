@@ -34,20 +34,23 @@ namespace Flutter.Tests
         }
 
         [Fact]
-        public void ARockCarriedToThePitSnapsThereAndOneLetGoElsewhereGoesHome()
+        public void ARockCarriedToThePitSnapsThereAndOneLetGoElsewhereFallsAndGoesHome()
         {
             using (var s = new Session().StartMainScene())
             {
+                Assert.Contains("Firebase: LogEvent app_open", s.Log);
                 Resolve<ToolManager>().SetCurrentTool(UITool.Interact);
                 s.Run("aim FireRockSmall");
                 s.Run("press");
+                Assert.Contains("FMOD: start event:/UI/Pickup", s.Log);
                 s.Run("aim FirePit", "wait 0.3");
                 s.Run("release");
-                Assert.Contains("FMOD: start event:/UI/Pickup", s.Log);
+                Assert.Contains("FMOD: start event:/UI/Drop", s.Log);
+                Assert.Contains("Firebase: LogEvent ItemDragDropped (DragObject=FireRockSmall, DropObject=FirePit)", s.Log);
                 Assert.Contains("FMOD: start event:/UI/QuestProgress", s.Log);
                 Assert.Equal("FirePit", Game.Find("FireRockSmall").transform.parent.name);
 
-                // Let go elsewhere, caught again on its way home and let go again: it still goes home.
+                // Let go elsewhere (it falls on the ground), caught again on its way home and let go again: it still goes home.
                 var rock = Game.Find("FireRockLarge (2)").transform;
                 var home = rock.position;
                 for (int i = 0; i < 2; i++)
@@ -61,6 +64,9 @@ namespace Flutter.Tests
                 }
                 s.Run("wait 1.5");
                 Assert.Equal(home, rock.position);
+                Assert.Contains("FMOD: start event:/SFX/World Sounds/RockHitGround", s.Log);
+                s.Run("quit");
+                Assert.Contains("Firebase: LogEvent Quit", s.Log);
             }
         }
 

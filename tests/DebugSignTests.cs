@@ -76,11 +76,12 @@ namespace Flutter.Tests
             }
         }
 
-        /// <summary>The day starts over with the quests before it done and later ones not begun; day 1 takes the camera back.</summary>
+        /// <summary>The day starts over with the quests before it done, its first quests (its time of day, its to-do list)
+        /// begun and later ones not; day 1 takes the camera back.</summary>
         [Theory]
-        [InlineData(1, "DayIntro1", "EndOfDay1", false)]
-        [InlineData(4, "EndOfDay3", "EndOfDay4", true)]
-        public void ChangingTheDayResetsQuestsAndToolsToThatDay(int day, string done, string notBegun, bool allTools)
+        [InlineData(1, "DayIntro1", "EndOfDay1", "ToDoItemsDay1", false)]
+        [InlineData(4, "EndOfDay3", "EndOfDay4", "ToDoDay4", true)]
+        public void ChangingTheDayResetsQuestsAndToolsToThatDay(int day, string done, string notBegun, string toDos, bool allTools)
         {
             using (var s = StartPointing())
             {
@@ -90,11 +91,14 @@ namespace Flutter.Tests
                 var reset = s.Log.IndexOf("Removed journal entries to day " + day);
                 Assert.True(reset > 0);
                 Assert.Contains("Activating Quest Quest:DayIntro" + day, s.Log.Substring(reset));
+                Assert.Contains("Activating Quest Quest:" + toDos, s.Log.Substring(reset));
+                Assert.DoesNotContain("A Quest ID has not been set correctly", s.Log);
                 var quests = Resolve<QuestManager>();
                 Assert.Equal(day, Resolve<WorldData>().CurrentDay);
                 Assert.Equal("Day " + day, Game.Find("StartOfDayScreen/Header").GetComponent<Text>().text);
                 Assert.True(quests.FindQuest(done).IsComplete);
                 Assert.False(quests.FindQuest(notBegun).IsStarted);
+                Assert.True(quests.FindQuest("Day" + day + "Daytime").IsStarted);
                 var tools = Resolve<ToolManager>().AvailableTools;
                 Assert.Contains(UITool.Book, tools);
                 Assert.Equal(allTools, tools.Contains(UITool.Camera));

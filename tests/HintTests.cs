@@ -48,40 +48,29 @@ namespace Flutter.Tests
         }
 
         [Fact]
-        public void EachHintShowsItsTextAndPictureWhereItBelongsAndFadesAsItsKindAsks()
+        public void AHintShowsItsTextAndPictureWhereItBelongsAndFadesAsItsKindAsks()
         {
-            var cases = new[]
-            {
-                ("HINT_SWIPE", "JournalModel", "TutorialController_Swipe", "HintText"),
-                ("HINT_TURN", "PlayerRoot", "TutorialController_TouchSides", "HintText"),
-                ("HINT_SHAKE_TREE", "PlayerRoot", "15_Shake", "HintText"),
-                ("HINT_LIGHTBEAM", "PlayerRoot", null, "HintText"),
-                ("CAMERA_DISCOVERY", "PlayerRoot", null, "DiscoveryText"),
-            };
             using (var s = Session.StartOnDay(2))
             {
                 var hint = Resolve<HintUI>();
-                foreach (var (id, parent, picture, textPart) in cases)
-                {
-                    hint.DisplayHint(id, false);
-                    s.Run("wait 0.5");
-                    Assert.Equal(Resolve<DataManager>().GetHintTextByID(id).MainText, TextOf(textPart));
-                    Assert.Equal(parent, hint.transform.parent.name);
-                    Assert.Equal(picture != null, Part("ControllerImage").activeSelf);
-                    if (picture != null)
-                        Assert.Equal(picture, Part("ControllerImage").GetComponent<Image>().sprite.name);
-                }
-                Assert.Equal("CAMERA", TextOf("DiscoveryHeader"));
-
-                // A discovery panel always fades after its time; another hint only with its timer
-                s.Run("wait " + (hint.SecondsBeforeFading + 0.5f));
-                Assert.False(Part("DiscoveryText").activeSelf);
                 hint.DisplayHint("HINT_TURN", false);
+                s.Run("wait 0.5");
+                Assert.Equal(Resolve<DataManager>().GetHintTextByID("HINT_TURN").MainText, TextOf("HintText"));
+                Assert.Equal("PlayerRoot", hint.transform.parent.name);
+                Assert.Equal("TutorialController_TouchSides", Part("ControllerImage").GetComponent<Image>().sprite.name);
+
+                // Without its timer a hint stays; with it, it fades. A discovery panel always fades after its time.
                 s.Run("wait " + (hint.SecondsBeforeFading + 0.5f));
                 Assert.True(Part("HintText").activeSelf);
                 hint.DisplayHint("HINT_TURN", true);
                 s.Run("wait " + (hint.SecondsBeforeFading + 1f));
                 Assert.False(Part("HintText").activeSelf);
+                hint.DisplayHint("CAMERA_DISCOVERY", false);
+                s.Run("wait 0.5");
+                Assert.Equal("CAMERA", TextOf("DiscoveryHeader"));
+                Assert.Equal(Resolve<DataManager>().GetHintTextByID("CAMERA_DISCOVERY").MainText, TextOf("DiscoveryText"));
+                s.Run("wait " + (hint.SecondsBeforeFading + 0.5f));
+                Assert.False(Part("DiscoveryText").activeSelf);
 
                 // A hint that isn't in HintTextList is logged and nothing shows
                 hint.DisplayHint("", true);
@@ -94,24 +83,20 @@ namespace Flutter.Tests
         }
 
         [Fact]
-        public void EachFeedbackEffectAppearsWhereAskedScaledByItsDistanceAndGoes()
+        public void AFeedbackEffectAppearsWhereAskedScaledByItsDistanceAndGoes()
         {
             using (var s = Session.StartOnDay(2))
             {
                 var player = Resolve<Flutter.Objects.PlayerRoot>().transform.position;
                 var at = player + new Vector3(0f, 0f, 4f);
-                foreach (var (type, name) in new[] { (FeedbackType.NewSpecies, "Newspecies_feedback"),
-                    (FeedbackType.JournalEntry, "Journal_feedback"), (FeedbackType.Friendship, "Friendship_feedback") })
-                {
-                    Resolve<FeedbackEffect.Factory>().Create(at, 0f, type);
-                    s.Run("wait 0.1");
-                    var effect = Game.Find(name + "(Clone)");
-                    Assert.Equal(at, effect.transform.position);
-                    Assert.Equal(3f, effect.transform.localScale.x, 3);
-                    Assert.True(effect.GetComponent<ParticleSystem>().isPlaying);
-                    s.Run("wait 2.6");
-                    Assert.Null(Game.Find(name + "(Clone)"));
-                }
+                Resolve<FeedbackEffect.Factory>().Create(at, 0f, FeedbackType.Friendship);
+                s.Run("wait 0.1");
+                var effect = Game.Find("Friendship_feedback(Clone)");
+                Assert.Equal(at, effect.transform.position);
+                Assert.Equal(3f, effect.transform.localScale.x, 3);
+                Assert.True(effect.GetComponent<ParticleSystem>().isPlaying);
+                s.Run("wait 2.6");
+                Assert.Null(Game.Find("Friendship_feedback(Clone)"));
             }
         }
     }

@@ -5,7 +5,6 @@ using Flutter.Data;
 using Flutter.Enums;
 using Flutter.Managers;
 using Flutter.Play;
-using Flutter.Quest;
 using Flutter.UI;
 using UnityEngine;
 using UnityEngine.UI;
@@ -111,35 +110,6 @@ namespace Flutter.Tests
                 s.Run("aim JournalPhotoSelectionUI", "click", "wait 2");
                 Assert.False(Pocket.PhotosBeingDisplayed);
                 Assert.Equal(BookAnimationState.CoverOpen, BookState);
-            }
-        }
-
-        [Fact]
-        public void FavouritePhotoOfTheDayGoesIntoTheDiaryAndOntoItsPage()
-        {
-            using (var s = Opened(3))
-            {
-                // The day's objectives done at night: the tent ends the day and opens the journal on the night log.
-                WriteFirstField(s);
-                FinishTutorial(s);
-                Resolve<WeatherManager>().ChangeTimeOfDay(TimeOfDay.Night, true);
-                Resolve<QuestManager>().CompleteQuest("Day1ObjectivesComplete");
-                s.Run("aim CampTentAnimation", "click");
-                Until(s, () => Journal.CurrentPageID == "DiaryEndOfDay1" && BookState == BookAnimationState.JournalOpen);
-                s.Run("wait 1", "aim RightPage/Image1/ClickableText", "click");
-                Until(s, () => Pocket.PhotosBeingDisplayed && !Pocket.PhotosAnimating);
-
-                s.Run("aim Photo1", "click");
-                Assert.Equal("Click one more time to add to journal", Game.Find("InstructionText").GetComponent<Text>().text);
-                s.Run("click");
-                Until(s, () => BookState == BookAnimationState.JournalOpen);
-                s.Run("wait 1");
-                var diary = Resolve<WorldData>().MainJournalData.GetDiaryData("DiaryEndOfDay1");
-                Assert.Equal("SavedImage_GeneralPhoto2", diary.PhotoID);
-                Assert.True((diary.EntryState & DiaryEntryState.PhotoEntered) != 0);
-                var page = Game.Find("RightPage").GetComponentsInChildren<Image>().Select(i => i.sprite?.name).ToArray();
-                Assert.Contains("SavedImage_GeneralPhoto2", page);
-                Assert.Contains("FavePhoto_Illustration_Day1", page);
             }
         }
     }

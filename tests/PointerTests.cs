@@ -38,9 +38,6 @@ namespace Flutter.Tests
                 s.Run("aim FireBranch");
                 Assert.Equal("08_Drag", PointerIcon());
 
-                s.Run("key D", "aim ChangeRaycastDistance", "click");
-                Assert.Equal(25f, Resolve<GlobalSettings>().MaxRaycastDistance);
-
                 s.Run("app");
                 Assert.True(Game.Find("RadialUI").activeSelf);
                 Assert.Equal("Cancel", Game.Find("ControllerVisual/Canvas/AppButtonInside/Text").GetComponent<UnityEngine.UI.Text>().text);

@@ -6,6 +6,7 @@ using Flutter.Managers;
 using Flutter.Play;
 using Flutter.UI;
 using UnityEngine.SceneManagement;
+using UnityEngine.UI;
 using Xunit;
 using Zenject;
 using Object = UnityEngine.Object;
@@ -66,24 +67,6 @@ namespace Flutter.Tests
         }
 
         [Theory]
-        [InlineData(3)]
-        [InlineData(5)]
-        public void ResetToADayCompletesTheDaysBeforeAndStartsItsFirstQuests(int day)
-        {
-            using (var s = Session.StartOnDay(day))
-            {
-                Until(s, () => Quests.FindQuest("Day" + day + "Start").IsComplete);
-                Assert.Equal(day, Resolve<WorldData>().CurrentDay);
-                Assert.True(Quests.FindQuest("EndOfDay" + (day - 1)).IsComplete);
-                Assert.False(Quests.FindQuest("EndOfDay" + day).IsStarted);
-                Assert.True(Quests.FindQuest("Day" + day + "Daytime").IsStarted);
-                Assert.Contains("Activating Quest Quest:ToDo" + (day == 3 ? "Day3" : "Day5"), s.Log);
-                Assert.DoesNotContain("A Quest ID has not been set correctly", s.Log);
-                Assert.NotNull(Game.Find("QuestDay" + day + "Root"));
-            }
-        }
-
-        [Theory]
         [InlineData(4, "PetCapybaraToSleep", "ToDoNight4")]
         [InlineData(5, "UnlockWhiteWitch", "NightToDoItems5")]
         public void TheEndOfADayLeadsIntoTheNextOrOnDayFiveToTheExitScene(int day, string lastQuest, string nightToDos)
@@ -91,8 +74,8 @@ namespace Flutter.Tests
             using (var s = Session.StartOnDay(day))
             {
                 s.Run("app", "wait 2");
-                var world = Resolve<WorldData>();
-                world.AddPhotoToTodaysPhotos(world.MainCameraData.SaveNewImage("", new UnityEngine.Texture2D(8, 8)));
+                JournalTests.KeepPhoto(s);
+                JournalTests.KeepPhoto(s);
                 Resolve<WeatherManager>().ChangeTimeOfDay(TimeOfDay.Night, true);
                 Quests.CompleteQuest(lastQuest);
                 Quests.CompleteQuest(nightToDos);
@@ -103,9 +86,19 @@ namespace Flutter.Tests
                 Until(s, () => Resolve<JournalManager>().CurrentPageID == "DiaryEndOfDay" + day && Object.FindObjectOfType<JournalModel>().BookState == BookAnimationState.JournalOpen);
                 s.Run("wait 1", "aim RightPage/Image1/ClickableText", "click");
                 Until(s, () => Resolve<JournalPhotoSelectionUI>().PhotosBeingDisplayed && !Resolve<JournalPhotoSelectionUI>().PhotosAnimating);
-                s.Run("aim Photo0", "click", "click");
+                // The favourite photo of the day (the pocket shows the newest first) goes into the diary and onto its page.
+                s.Run("aim Photo1", "click");
+                Assert.Equal("Click one more time to add to journal", Game.Find("InstructionText").GetComponent<Text>().text);
+                s.Run("click");
                 Until(s, () => Object.FindObjectOfType<JournalModel>().BookState == BookAnimationState.JournalOpen);
-                s.Run("wait 1", "app");
+                s.Run("wait 1");
+                var diary = Resolve<WorldData>().MainJournalData.GetDiaryData("DiaryEndOfDay" + day);
+                Assert.Equal("SavedImage_GeneralPhoto1", diary.PhotoID);
+                Assert.True((diary.EntryState & DiaryEntryState.PhotoEntered) != 0);
+                var page = Game.Find("RightPage").GetComponentsInChildren<Image>().Select(i => i.sprite?.name).ToArray();
+                Assert.Contains("SavedImage_GeneralPhoto1", page);
+                Assert.Contains("FavePhoto_Illustration_Day" + day, page);
+                s.Run("app");
                 Assert.Contains("ENDOFDAY: Tent Clicked", s.Log);
                 if (day == 5)
                 {

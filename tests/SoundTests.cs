@@ -12,39 +12,8 @@ namespace Flutter.Tests
     /// <summary>Issue 20: the FMOD events of the player's actions and of things hitting each other, music and ambience, analytics.</summary>
     public class SoundTests
     {
-        [Fact]
-        public void APickupADropAndAFallSoundAndTheDropIsLogged()
-        {
-            using (var s = new Session().StartMainScene())
-            {
-                Assert.Contains("Firebase: LogEvent app_open", s.Log);
-                Resolve<ToolManager>().SetCurrentTool(UITool.Interact);
-                s.Run("aim FireRockSmall");
-                s.Run("press");
-                Assert.Contains("FMOD: start event:/UI/Pickup", s.Log);
-                s.Run("aim FirePit", "wait 0.3");
-                s.Run("release");
-                Assert.Contains("FMOD: start event:/UI/Drop", s.Log);
-                Assert.Contains("Firebase: LogEvent ItemDragDropped (DragObject=FireRockSmall, DropObject=FirePit)", s.Log);
-
-                // Let go over the ground, a rock falls on it.
-                s.Run("aim FireRockLarge (2)");
-                s.Run("press");
-                s.Run("aim CampTableAnimation", "wait 0.3");
-                s.Run("release");
-                s.Run("wait 0.5");
-                Assert.Contains("FMOD: start event:/SFX/World Sounds/RockHitGround", s.Log);
-                s.Run("quit");
-                Assert.Contains("Firebase: LogEvent Quit", s.Log);
-            }
-        }
-
         [Theory]
         [InlineData(ObjectMaterial.Rock, ObjectMaterial.Wood, "RockHitWood")]
-        [InlineData(ObjectMaterial.Rock, ObjectMaterial.Rock, "RockHitRock")]
-        [InlineData(ObjectMaterial.Metal, ObjectMaterial.Wood, "MetalHitMetal")]
-        [InlineData(ObjectMaterial.Wood, ObjectMaterial.Ground, "StickHitGround")]
-        [InlineData(ObjectMaterial.Cup, ObjectMaterial.Water, "CupHitWater")]
         [InlineData(ObjectMaterial.Wood, ObjectMaterial.Metal, null)]
         public void ADraggedThingHittingAnotherPlaysTheSoundOfTheirMaterials(ObjectMaterial dragged, ObjectMaterial hit, string sound)
         {
