@@ -111,12 +111,10 @@ namespace Flutter.Tests
                 s.Run("wait 3");
                 Assert.True(In("Idle_Sit"));
 
-                // What the pointer does when the click is held on the capybara, and let go.
-                var hand = Capybara.GetComponent<CapybaraClickTarget>();
-                hand.OnTargetLongPress(TimeSpan.FromSeconds(1));
-                s.Run("wait " + seconds);
-                hand.OnTargetLongPressEnd(TimeSpan.FromSeconds(1 + seconds));
-                s.Run("wait 0.5");
+                // The click held on the capybara, and let go: the long press is timed by the clock (DateTime.Now), so in real time.
+                s.Game.Paced = true;
+                s.Run("aim CapybaraRoot/CapybaraController", "press", "wait " + seconds, "release", "wait 0.5");
+                Assert.Contains("FMOD: start event:/SFX/World Sounds/CapyHappy", s.Log);
                 Assert.Equal(asleep, petToSleep);
                 Assert.Equal(asleep, In("Sleep"));
                 Assert.Equal(!asleep, In("Idle_Sit"));

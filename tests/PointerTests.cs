@@ -1,6 +1,3 @@
-using System.Reflection;
-using Flutter.Characters;
-using Flutter.Characters.Toucan;
 using Flutter.Enums;
 using Flutter.Managers;
 using Flutter.Play;
@@ -75,25 +72,6 @@ namespace Flutter.Tests
                 Assert.Equal("00_NoTool", PointerIcon());
                 s.Run("click");
                 Assert.Equal(UITool.Interact, Resolve<ToolManager>().CurrentTool);
-            }
-        }
-
-        [Fact]
-        public void HoldingOnAnAnimalLongPressesItUntilReleased()
-        {
-            using (var s = StartInteracting())
-            {
-                var toucan = Game.Find("ToucanController").GetComponent<ToucanClickTarget>();
-                var stroking = typeof(AnimalClickTarget<ToucanController>).GetField("_isStroking", BindingFlags.NonPublic | BindingFlags.Instance);
-                s.Run("aim ToucanController");
-                // the long press is timed by the clock (DateTime.Now): hold in real time
-                s.Game.Paced = true;
-                GvrControllerInput.SetButtons(true, false);
-                s.Game.Wait(0.7f);
-                Assert.True((bool)stroking.GetValue(toucan));
-                GvrControllerInput.SetButtons(false, false);
-                s.Game.Frames(1);
-                Assert.False((bool)stroking.GetValue(toucan));
             }
         }
 

@@ -4,7 +4,6 @@ using Flutter.Objects;
 using Flutter.Play;
 using UnityEngine;
 using Xunit;
-using Zenject;
 
 namespace Flutter.Tests
 {
@@ -33,27 +32,28 @@ namespace Flutter.Tests
         }
 
         [Fact]
-        public void FirstDuskQuestBlendsSkySunMusicAndButterfliesToDusk()
+        public void DayFoursStormQuestBlendsSkySunMusicRainAndButterfliesToTheStorm()
         {
-            using (var s = Start())
+            // Day 2 with the book put away: the debug sign changes the day to 4, whose daytime quest brings the storm.
+            using (var s = Session.StartOnDay(2))
             {
-                var sky = RenderSettings.skybox;
-                Assert.Equal("Day", sky.GetTexture("_Skybox1").name);
-                var quests = Object.FindObjectOfType<SceneContext>().Container.Resolve<QuestManager>();
-                foreach (var id in new[] { "Day1UnlockCapybara", "UnlockDido", "ToDoItemsDay1" })
-                    quests.CompleteQuest(id);
-                Assert.Contains("Activating Quest Quest:FirstDusk", s.Log);
+                s.Run("app", "wait 2", "key D", "aim ChangeCurrentDay4", "click");
+                RunUntil(s, () => s.Log.Contains("Activating Quest Quest:Day4Daytime"));
+                Assert.Equal(TimeOfDay.StormDay, Weather.TransitioningTimeOfDay);
+                Assert.NotEqual(TimeOfDay.StormDay, Weather.CurrentTimeOfDay);
 
-                RunUntil(s, () => s.Log.Contains("Completing Quest:FirstDusk"));
-                Assert.Contains("Completing Quest:FirstDusk", s.Log);
-                Assert.Contains("Updating butterfly behaviors from Day to Dusk", s.Log);
-                Assert.Contains("Elias: RunActionPreset Day to Dusk", s.Log);
-                Assert.Contains("FMOD: start event:/AMB/AMB_jungle_dusk", s.Log);
-                Assert.Equal("Dusk", sky.GetTexture("_Skybox1").name);
-                Assert.Equal(Weather.DuskSettings.SkyBoxExposure, sky.GetFloat("_Exposure"), 3);
-                AssertColor(Weather.DuskSettings.DirectionalLightColor, Weather.SunLight.color);
-                AssertColor(Weather.DuskSettings.SkyColor, RenderSettings.ambientSkyColor);
-                Assert.True(Game.Find("WeatherManager/Fireflies").activeSelf);
+                RunUntil(s, () => s.Log.Contains("Completing Quest:Day4Daytime"));
+                Assert.Contains("Completing Quest:Day4Daytime", s.Log);
+                Assert.Contains("Updating butterfly behaviors from CloudyNight to StormDay", s.Log);
+                Assert.Contains("Elias: RunActionPreset Cloudy Night to Stormy Day", s.Log);
+                Assert.Contains("FMOD: start event:/AMB/AMB_rain_day", s.Log);
+                var sky = RenderSettings.skybox;
+                Assert.Equal("StormDay", sky.GetTexture("_Skybox1").name);
+                Assert.Equal(Weather.StormSettings.SkyBoxExposure, sky.GetFloat("_Exposure"), 3);
+                AssertColor(Weather.StormSettings.DirectionalLightColor, Weather.SunLight.color);
+                AssertColor(Weather.StormSettings.SkyColor, RenderSettings.ambientSkyColor);
+                Assert.True(Game.Find("Rain_particles").activeSelf);
+                Assert.False(Game.Find("WeatherManager/Fireflies").activeSelf);
                 Assert.False(Game.Find("WeatherManager/Rays").activeSelf);
             }
         }
