@@ -72,6 +72,16 @@ namespace Flutter.Tests
                 s.Run("wait " + (hint.SecondsBeforeFading + 0.5f));
                 Assert.False(Part("DiscoveryText").activeSelf);
 
+                // Put away at once while it fades (as the quests do), the panel still takes the next hint.
+                hint.DisplayHint("HINT_TURN", false);
+                s.Run("wait 0.5");
+                hint.FadeOut();
+                s.Run("wait 0.1");
+                hint.FadeOut(true);
+                hint.DisplayHint("HINT_TURN", false);
+                s.Run("wait 0.5");
+                Assert.True(Part("HintText").activeSelf);
+
                 // A hint that isn't in HintTextList is logged and nothing shows
                 hint.DisplayHint("", true);
                 hint.DisplayHint("HINT_NONE", true);

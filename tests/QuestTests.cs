@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using Flutter.Data;
 using Flutter.Enums;
@@ -113,6 +114,12 @@ namespace Flutter.Tests
                 Until(s, () => Quests.FindQuest("Day" + (day + 1) + "Start").IsComplete);
                 Assert.Equal(day + 1, Resolve<WorldData>().CurrentDay);
                 Assert.False(Game.Find("EndOfDayScreen").activeSelf);
+
+                // The new day's photo pocket starts empty, and the save says so.
+                Until(s, () => Quests.FindQuest("Day" + (day + 1) + "Daytime").IsStarted);
+                Assert.Empty(Resolve<WorldData>().MainCameraData.TodaysPhotos);
+                Assert.Equal(0, Resolve<JournalManager>().CurrentDayPhotoCount);
+                Assert.Contains("\"_todaysPhotoNames\": []", File.ReadAllText(Path.Combine(s.DataPath, "WorldData.json")));
             }
         }
     }
