@@ -124,7 +124,7 @@ namespace UnityEngine
                 }
             }
             UpdateJoints(step);
-            List<Collider> statics = null;
+            List<(Collider, Shape)> statics = null;
             foreach (Rigidbody body in bodies)
             {
                 if (body != null)
@@ -148,7 +148,7 @@ namespace UnityEngine
 
         // The body moves by its velocity, but it stops where one of its colliders first meets a static collider, and only
         // slides along one that it touches, losing its velocity either way.
-        private static void MoveToStatics(Rigidbody body, float step, ref List<Collider> statics)
+        private static void MoveToStatics(Rigidbody body, float step, ref List<(Collider, Shape)> statics)
         {
             Vector3 move = body.velocity * step;
             if (body.isKinematic || move == Vector3.zero)
@@ -158,12 +158,13 @@ namespace UnityEngine
             }
             if (statics == null)
             {
-                statics = new List<Collider>();
+                // Found once a step (they don't move), when the first body moves.
+                statics = new List<(Collider, Shape)>();
                 foreach (Collider collider in Object.FindObjectsOfType<Collider>())
                 {
                     if (collider.IsLive && !collider.isTrigger && collider.attachedRigidbody == null)
                     {
-                        statics.Add(collider);
+                        statics.Add((collider, collider.WorldShape()));
                     }
                 }
             }
@@ -179,13 +180,12 @@ namespace UnityEngine
             bool halted = false;
             foreach ((Collider own, Shape shape) in shapes)
             {
-                foreach (Collider other in statics)
+                foreach ((Collider other, Shape target) in statics)
                 {
                     if (_ignored.Contains((own, other)) || _ignored.Contains((other, own)))
                     {
                         continue;
                     }
-                    Shape target = other.WorldShape();
                     if (Shape.Overlap(shape, target))
                     {
                         Shape.Contact(shape, target, out _, out _, out Vector3 normal);
@@ -206,8 +206,9 @@ namespace UnityEngine
             foreach ((Shape shape, Shape target) in ahead)
             {
                 Bounds sweep = shape.Bounds;
-                sweep.Encapsulate(shape.Moved(move).Bounds.min);
-                sweep.Encapsulate(shape.Moved(move).Bounds.max);
+                Bounds moved = shape.Moved(move).Bounds;
+                sweep.Encapsulate(moved.min);
+                sweep.Encapsulate(moved.max);
                 if (stop > 0f && sweep.Intersects(target.Bounds))
                 {
                     stop = Math.Min(stop, FirstTouch(shape, move / length, stop, target));
