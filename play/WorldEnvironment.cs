@@ -32,7 +32,11 @@ namespace Flutter.Play
         private static void PathingQuad(GameObject root, MapLocations location, float x, float y, float z, float width, float depth)
         {
             var go = root.Child("PathingQuad" + location, x, y, z);
-            go.With<BoxCollider>(b => b.size = new Vector3(width, 0.02f, depth));
+            go.With<BoxCollider>(b =>
+            {
+                b.size = new Vector3(width, 0.02f, depth);
+                b.isTrigger = true;
+            });
             Look(go, "PathingQuad");
             go.With<PathingQuad>(q => q.MapLocation = location);
         }

@@ -86,6 +86,9 @@ namespace Flutter.Tests
             };
             using (var s = Session.StartOnDay(2))
             {
+                // From the day's start spot by the tent the hanging clothes stand in front of the waterfall: into the camp first
+                Resolve<ToolManager>().SetCurrentTool(UITool.Teleport);
+                s.Run("wait 1", "aim PathingQuadCamp", "click", "wait 1");
                 Resolve<ToolManager>().SetCurrentTool(UITool.Camera);
                 s.Run("wait 1");
                 foreach (var (day, time, subject, name, toDo, done) in cases)

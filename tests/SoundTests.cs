@@ -25,7 +25,7 @@ namespace Flutter.Tests
                 rock.ObjectMaterial = dragged;
                 branch.ObjectMaterial = hit;
 
-                // Well above the ground, the rock is dragged slowly through the branch.
+                // Well above the ground, the rock is dragged slowly down onto the branch and stays against it.
                 branch.transform.position += Vector3.up;
                 rock.transform.position = branch.transform.position + Vector3.up * 0.3f;
                 var drag = rock.GetComponent<Flutter.Interaction.DragableObject>();

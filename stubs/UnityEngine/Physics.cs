@@ -1,7 +1,8 @@
 // Stand-in for Unity (UnityEngine): Physics, RaycastHit, QueryTriggerInteraction - ray, sphere and box casts against the live
 // colliders' shapes (layer masks and triggers honoured, nearest first); Simulate moves the Rigidbodies by their velocity, holds
-// and breaks joints, and sends OnTriggerEnter/Exit and OnCollisionEnter/Exit by overlap. No collision response, but for bodies
-// stopping at the static colliders (those without a Rigidbody) that they meet, and falling bodies coming to rest on them.
+// and breaks joints, and sends OnTriggerEnter/Exit and OnCollisionEnter/Exit by overlap. No collision response, but for
+// moving bodies stopping at the colliders that don't move in the step (static ones, without a Rigidbody, and those of
+// kinematic or still bodies), and falling bodies coming to rest on a static collider under them.
 // Written from what the game's scripts call.
 using System;
 using System.Collections.Generic;
@@ -124,34 +125,44 @@ namespace UnityEngine
                 }
             }
             UpdateJoints(step);
-            List<(Collider, Shape)> statics = null;
+            // A body under gravity on a collider without a Rigidbody (the ground) rests on it: it doesn't fall into it, and
+            // friction stops it once it has moved.
+            var resting = new HashSet<Rigidbody>();
+            var moving = new HashSet<Rigidbody>();
             foreach (Rigidbody body in bodies)
             {
-                if (body != null)
+                if (body != null && body.useGravity && RestsOnStatic(body))
                 {
-                    // A body under gravity that touches a collider without a Rigidbody (the ground) rests on it: it doesn't
-                    // fall into it, and friction stops it once it has moved.
-                    bool resting = body.useGravity && TouchesStatic(body);
-                    if (resting && body.velocity.y < 0f)
+                    resting.Add(body);
+                    if (body.velocity.y < 0f)
                     {
                         body.velocity = new Vector3(body.velocity.x, 0f, body.velocity.z);
                     }
-                    MoveToStatics(body, step, ref statics);
-                    if (resting)
-                    {
-                        body.velocity = Vector3.zero;
-                    }
+                }
+                if (body != null && !body.isKinematic && (body.velocity != Vector3.zero || body.angularVelocity != Vector3.zero))
+                {
+                    moving.Add(body);
+                }
+            }
+            List<(Collider, Shape)> statics = null;
+            foreach (Rigidbody body in moving)
+            {
+                MoveToStatics(body, step, moving, ref statics);
+                if (resting.Contains(body))
+                {
+                    body.velocity = Vector3.zero;
                 }
             }
             UpdateContacts();
         }
 
-        // The body moves by its velocity, but it stops where one of its colliders first meets a static collider, and only
-        // slides along one that it touches, losing its velocity either way.
-        private static void MoveToStatics(Rigidbody body, float step, ref List<(Collider, Shape)> statics)
+        // The body moves by its velocity, but it stops where one of its colliders first meets a collider that doesn't move in
+        // this step (static, or on a kinematic or still body), and only slides along one that it touches, losing its velocity
+        // either way.
+        private static void MoveToStatics(Rigidbody body, float step, HashSet<Rigidbody> moving, ref List<(Collider, Shape)> statics)
         {
             Vector3 move = body.velocity * step;
-            if (body.isKinematic || move == Vector3.zero)
+            if (move == Vector3.zero)
             {
                 body.Move(step);
                 return;
@@ -162,7 +173,7 @@ namespace UnityEngine
                 statics = new List<(Collider, Shape)>();
                 foreach (Collider collider in Object.FindObjectsOfType<Collider>())
                 {
-                    if (collider.IsLive && !collider.isTrigger && collider.attachedRigidbody == null)
+                    if (collider.IsLive && !collider.isTrigger && !moving.Contains(collider.attachedRigidbody))
                     {
                         statics.Add((collider, collider.WorldShape()));
                     }
@@ -262,16 +273,24 @@ namespace UnityEngine
             return hi;
         }
 
-        // Whether one of the body's colliders touched a collider without a Rigidbody after the last step.
-        private static bool TouchesStatic(Rigidbody body)
+        // Whether one of the body's colliders touched a collider without a Rigidbody under it after the last step (the
+        // contact's normal pointing up; one at its side doesn't hold it).
+        private static bool RestsOnStatic(Rigidbody body)
         {
             foreach (KeyValuePair<(Collider, Collider), bool> pair in _touching)
             {
                 (Collider a, Collider b) = pair.Key;
-                if (!pair.Value && a != null && b != null && a.IsLive && b.IsLive
-                    && ((a.attachedRigidbody == body && b.attachedRigidbody == null) || (b.attachedRigidbody == body && a.attachedRigidbody == null)))
+                if (!pair.Value && a != null && b != null && a.IsLive && b.IsLive && (a.attachedRigidbody == null) != (b.attachedRigidbody == null))
                 {
-                    return true;
+                    (Collider own, Collider other) = a.attachedRigidbody == null ? (b, a) : (a, b);
+                    if (own.attachedRigidbody == body)
+                    {
+                        Shape.Contact(own.WorldShape(), other.WorldShape(), out _, out _, out Vector3 normal);
+                        if (normal.y > 0.5f)
+                        {
+                            return true;
+                        }
+                    }
                 }
             }
             return false;

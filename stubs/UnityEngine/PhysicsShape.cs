@@ -251,6 +251,97 @@ namespace UnityEngine
                 }
                 distance = next;
             }
+            // Where a face meets the other core at a slant, the projections crawl and stop short. If the cores' shadows on the
+            // line between the two points found are still within stopAt, a segment is searched along its length, and two
+            // boxes edge by edge.
+            if (distance > stopAt && a.Core != ShapeCore.Point && b.Core != ShapeCore.Point)
+            {
+                Vector3 n = (onA - onB) / distance;
+                if (Vector3.Dot(n, a.Center - b.Center) - a.HalfWidth(n) - b.HalfWidth(n) <= stopAt)
+                {
+                    return a.Core == ShapeCore.Segment ? SegmentDistance(a, b, stopAt, out onA, out onB)
+                        : b.Core == ShapeCore.Segment ? SegmentDistance(b, a, stopAt, out onB, out onA)
+                        : BoxDistance(a, b, stopAt, out onA, out onB);
+                }
+            }
+            return distance;
+        }
+
+        // Half the length of a segment's or a box's shadow on the unit direction n.
+        private float HalfWidth(Vector3 n)
+        {
+            if (Core == ShapeCore.Segment)
+            {
+                return Math.Abs(Vector3.Dot(n, B - A)) * 0.5f;
+            }
+            Vector3[] axes = HalfAxes;
+            return Math.Abs(Vector3.Dot(n, axes[0])) + Math.Abs(Vector3.Dot(n, axes[1])) + Math.Abs(Vector3.Dot(n, axes[2]));
+        }
+
+        // The box's half sizes along its axes, in the world.
+        private Vector3[] HalfAxes => new[]
+        {
+            Rotation * new Vector3(Extents.x, 0f, 0f), Rotation * new Vector3(0f, Extents.y, 0f),
+            Rotation * new Vector3(0f, 0f, Extents.z),
+        };
+
+        // The distance from a point running along a's segment to b's core is convex in where the point is: the third of the
+        // segment past the farther of two inner points is cut off, again and again, down to the nearest point.
+        private static float SegmentDistance(Shape a, Shape b, float stopAt, out Vector3 onA, out Vector3 onB)
+        {
+            float lo = 0f;
+            float hi = 1f;
+            float distance = float.MaxValue;
+            onA = a.A;
+            onB = b.CoreClosest(onA);
+            for (int i = 0; i < 40 && distance > stopAt; i++)
+            {
+                Vector3 p1 = Vector3.Lerp(a.A, a.B, lo + (hi - lo) / 3f);
+                Vector3 p2 = Vector3.Lerp(a.A, a.B, hi - (hi - lo) / 3f);
+                Vector3 q1 = b.CoreClosest(p1);
+                Vector3 q2 = b.CoreClosest(p2);
+                float d1 = (p1 - q1).magnitude;
+                float d2 = (p2 - q2).magnitude;
+                if (d1 < d2)
+                {
+                    hi -= (hi - lo) / 3f;
+                    (distance, onA, onB) = (d1, p1, q1);
+                }
+                else
+                {
+                    lo += (hi - lo) / 3f;
+                    (distance, onA, onB) = (d2, p2, q2);
+                }
+            }
+            return distance;
+        }
+
+        // Two boxes' nearest points: one of them lies on an edge of one box (if the boxes meet, an edge of one meets the
+        // other, or one holds the other and its edges are inside).
+        private static float BoxDistance(Shape a, Shape b, float stopAt, out Vector3 onA, out Vector3 onB)
+        {
+            float distance = float.MaxValue;
+            onA = a.A;
+            onB = b.A;
+            for (int side = 0; side < 2 && distance > stopAt; side++)
+            {
+                Shape from = side == 0 ? a : b;
+                Shape to = side == 0 ? b : a;
+                Vector3[] axes = from.HalfAxes;
+                for (int edge = 0; edge < 12 && distance > stopAt; edge++)
+                {
+                    int axis = edge / 4;
+                    Vector3 middle = from.A + axes[(axis + 1) % 3] * (edge % 2 == 0 ? 1f : -1f)
+                        + axes[(axis + 2) % 3] * (edge % 4 < 2 ? 1f : -1f);
+                    Shape line = Capsule(middle - axes[axis], middle + axes[axis], 0f);
+                    float d = SegmentDistance(line, to, stopAt, out Vector3 onEdge, out Vector3 onTo);
+                    if (d < distance)
+                    {
+                        distance = d;
+                        (onA, onB) = side == 0 ? (onEdge, onTo) : (onTo, onEdge);
+                    }
+                }
+            }
             return distance;
         }
 

@@ -1,5 +1,6 @@
 // Stand-in for Unity (UnityEngine): Rigidbody and ForceMode - the body moves by its velocity in Physics.Simulate (gravity when
-// useGravity); no collision response but for resting on static colliders (Physics). Written from what the game's scripts call.
+// useGravity); no collision response but for stopping at colliders and resting on static ones (Physics). Written from what
+// the game's scripts call.
 namespace UnityEngine
 {
     public enum ForceMode
