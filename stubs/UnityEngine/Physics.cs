@@ -131,7 +131,11 @@ namespace UnityEngine
             var moving = new HashSet<Rigidbody>();
             foreach (Rigidbody body in bodies)
             {
-                if (body != null && body.useGravity && RestsOnStatic(body))
+                if (body == null)
+                {
+                    continue;
+                }
+                if (body.useGravity && RestsOnStatic(body))
                 {
                     resting.Add(body);
                     if (body.velocity.y < 0f)
@@ -139,7 +143,7 @@ namespace UnityEngine
                         body.velocity = new Vector3(body.velocity.x, 0f, body.velocity.z);
                     }
                 }
-                if (body != null && !body.isKinematic && (body.velocity != Vector3.zero || body.angularVelocity != Vector3.zero))
+                if (!body.isKinematic && (body.velocity != Vector3.zero || body.angularVelocity != Vector3.zero))
                 {
                     moving.Add(body);
                 }
@@ -280,7 +284,8 @@ namespace UnityEngine
             foreach (KeyValuePair<(Collider, Collider), bool> pair in _touching)
             {
                 (Collider a, Collider b) = pair.Key;
-                if (!pair.Value && a != null && b != null && a.IsLive && b.IsLive && (a.attachedRigidbody == null) != (b.attachedRigidbody == null))
+                if (!pair.Value && a != null && b != null && a.IsLive && b.IsLive
+                    && (a.attachedRigidbody == null) != (b.attachedRigidbody == null))
                 {
                     (Collider own, Collider other) = a.attachedRigidbody == null ? (b, a) : (a, b);
                     if (own.attachedRigidbody == body)

@@ -49,9 +49,7 @@ namespace UnityEngine
                 }
                 else if (Core == ShapeCore.Box)
                 {
-                    Vector3 x = Rotation * new Vector3(Extents.x, 0f, 0f);
-                    Vector3 y = Rotation * new Vector3(0f, Extents.y, 0f);
-                    Vector3 z = Rotation * new Vector3(0f, 0f, Extents.z);
+                    (Vector3 x, Vector3 y, Vector3 z) = HalfAxes;
                     bounds.extents = new Vector3(Math.Abs(x.x) + Math.Abs(y.x) + Math.Abs(z.x),
                         Math.Abs(x.y) + Math.Abs(y.y) + Math.Abs(z.y), Math.Abs(x.z) + Math.Abs(y.z) + Math.Abs(z.z));
                 }
@@ -274,16 +272,13 @@ namespace UnityEngine
             {
                 return Math.Abs(Vector3.Dot(n, B - A)) * 0.5f;
             }
-            Vector3[] axes = HalfAxes;
-            return Math.Abs(Vector3.Dot(n, axes[0])) + Math.Abs(Vector3.Dot(n, axes[1])) + Math.Abs(Vector3.Dot(n, axes[2]));
+            (Vector3 x, Vector3 y, Vector3 z) = HalfAxes;
+            return Math.Abs(Vector3.Dot(n, x)) + Math.Abs(Vector3.Dot(n, y)) + Math.Abs(Vector3.Dot(n, z));
         }
 
         // The box's half sizes along its axes, in the world.
-        private Vector3[] HalfAxes => new[]
-        {
-            Rotation * new Vector3(Extents.x, 0f, 0f), Rotation * new Vector3(0f, Extents.y, 0f),
-            Rotation * new Vector3(0f, 0f, Extents.z),
-        };
+        private (Vector3, Vector3, Vector3) HalfAxes => (Rotation * new Vector3(Extents.x, 0f, 0f),
+            Rotation * new Vector3(0f, Extents.y, 0f), Rotation * new Vector3(0f, 0f, Extents.z));
 
         // The distance from a point running along a's segment to b's core is convex in where the point is: the third of the
         // segment past the farther of two inner points is cut off, again and again, down to the nearest point.
@@ -292,8 +287,7 @@ namespace UnityEngine
             float lo = 0f;
             float hi = 1f;
             float distance = float.MaxValue;
-            onA = a.A;
-            onB = b.CoreClosest(onA);
+            onA = onB = a.A;
             for (int i = 0; i < 40 && distance > stopAt; i++)
             {
                 Vector3 p1 = Vector3.Lerp(a.A, a.B, lo + (hi - lo) / 3f);
@@ -327,7 +321,8 @@ namespace UnityEngine
             {
                 Shape from = side == 0 ? a : b;
                 Shape to = side == 0 ? b : a;
-                Vector3[] axes = from.HalfAxes;
+                (Vector3 x, Vector3 y, Vector3 z) = from.HalfAxes;
+                Vector3[] axes = { x, y, z };
                 for (int edge = 0; edge < 12 && distance > stopAt; edge++)
                 {
                     int axis = edge / 4;
