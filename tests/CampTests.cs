@@ -151,5 +151,53 @@ namespace Flutter.Tests
                 Assert.Contains("FMOD: start event:/SFX/World Sounds/TentSetup", s.Log);
             }
         }
+
+        // A plant's stem, all of it above its root: from 1 to 3 up, its leaves about 2 up.
+        private static readonly Vector3[] Stem =
+        {
+            new Vector3(0f, 1f, 0f), new Vector3(0f, 3f, 0f), new Vector3(-0.5f, 2.8f, 0.1f),
+            new Vector3(0.5f, 2.8f, -0.1f), new Vector3(-0.3f, 2f, 0.2f), new Vector3(0.3f, 2f, -0.2f),
+        };
+
+        // What the pointer does with a plant set with that core and turned so: grabbed at the tip, carried by `move`.
+        private static Vector3[] Bend(DeformationCore core, Vector3 corePoint, Quaternion rotation, Vector3 move)
+        {
+            var go = new GameObject("BentPlant");
+            go.SetActive(false);
+            go.transform.SetPositionAndRotation(new Vector3(0f, 0f, 4f), rotation);
+            go.AddComponent<MeshFilter>().sharedMesh = new Mesh { vertices = Stem };
+            var plant = go.With<DeformableObject>(d => { d.DeformationCore = core; d.DeformationCorePoint = corePoint; });
+            go.SetActive(true);
+            var tip = go.transform.position + rotation * Stem[1];
+            plant.OnTargetDragStart(Quaternion.identity, tip);
+            plant.OnTargetDrag(tip + move, Vector3.zero, Quaternion.identity);
+            return go.GetComponent<MeshFilter>().sharedMesh.vertices;
+        }
+
+        [Theory]
+        [InlineData(DeformationCore.Calculated, 2f)]   // the middle of the stem
+        [InlineData(DeformationCore.Explicit, 1f)]     // its root, set
+        public void ABentPlantTurnsAboutItsCore(DeformationCore core, float coreHeight)
+        {
+            using (var s = InMainScene())
+            {
+                var at = new Vector3(0f, coreHeight, 0f);
+                var bent = Bend(core, at, Quaternion.identity, Vector3.right);
+                Assert.True((bent[1] - Stem[1]).magnitude > 0.1f);
+                for (int i = 0; i < Stem.Length; i++)
+                    Assert.Equal((Stem[i] - at).magnitude, (bent[i] - at).magnitude, 3);
+            }
+        }
+
+        [Fact]
+        public void ALyingPlantHeldStillDoesNotBend()
+        {
+            using (var s = InMainScene())
+            {
+                var bent = Bend(DeformationCore.Calculated, Vector3.zero, Quaternion.Euler(0f, 0f, 90f), Vector3.zero);
+                for (int i = 0; i < Stem.Length; i++)
+                    Assert.True((bent[i] - Stem[i]).magnitude < 0.01f);
+            }
+        }
     }
 }

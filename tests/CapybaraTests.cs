@@ -145,5 +145,21 @@ namespace Flutter.Tests
                 Assert.Equal(friendship == 0, s.Log.Contains("CapyBark1Placeholder"));
             }
         }
+
+        [Fact]
+        public void LettingGoEndsThePettingOfATargetThatKeepsItsPressWhenLookedAway()
+        {
+            using (var s = OnCavePath(4, MapLocations.CavePath))
+            {
+                Capybara.AI.SetSitting(true, false);
+                Capybara.GetComponent<CapybaraClickTarget>().CancelPressOnLostFocus = false;
+                s.Run("wait 3");
+                s.Game.Paced = true;
+                s.Run("aim CapybaraRoot/CapybaraController", "press", "wait 1");
+                Assert.Contains("FMOD: start event:/SFX/World Sounds/CapyHappy", s.Log);
+                s.Run("release");
+                Assert.True(Until(s, () => s.Log.Contains("FMOD: stop event:/SFX/World Sounds/CapyHappy"), 3f));
+            }
+        }
     }
 }

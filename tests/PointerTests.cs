@@ -103,5 +103,22 @@ namespace Flutter.Tests
                 Assert.Equal(UITool.InspectStick, tools.CurrentTool);
             }
         }
+
+        [Fact]
+        public void TheToolInHandTakenAwayIsPutAway()
+        {
+            using (var s = StartInteracting())
+            {
+                var tools = Resolve<ToolManager>();
+                s.Run("app", "touch 0.76 0.65", "click", "wait 1");
+                Assert.True(Game.Find("CameraUI").activeSelf);
+                tools.RemoveTool(UITool.Camera);
+                Assert.Equal(UITool.Interact, tools.CurrentTool);
+                Assert.Equal(UITool.Interact, tools.CurrentToolManager.ToolType);
+                for (int i = 0; i < 50 && Game.Find("CameraUI").activeSelf; i++)
+                    s.Run("wait 0.1");
+                Assert.False(Game.Find("CameraUI").activeSelf);
+            }
+        }
     }
 }

@@ -38,7 +38,7 @@ namespace Flutter.Interaction
         {
             get
             {
-                return _objectCore + transform.position;
+                return transform.rotation * _objectCore + transform.position;
             }
         }
 
@@ -105,8 +105,8 @@ namespace Flutter.Interaction
             }
             
             // Calculate the center of the object.
-            float xMin = 0, yMin = 0, zMin = 0;
-            float xMax = 0, yMax = 0, zMax = 0;
+            float xMin = float.MaxValue, yMin = float.MaxValue, zMin = float.MaxValue;
+            float xMax = float.MinValue, yMax = float.MinValue, zMax = float.MinValue;
 
             foreach (var vert in _baseVertices)
             {
@@ -155,6 +155,7 @@ namespace Flutter.Interaction
                     _objectCore = new Vector3((xMax + xMin) * 0.5f, (yMax + yMin) * 0.5f, (zMax + zMin) * 0.5f);
                     break;
                 case DeformationCore.Explicit:
+                    _objectCore = DeformationCorePoint;
                     break;
                 default:
                     _objectCore = Vector3.zero;

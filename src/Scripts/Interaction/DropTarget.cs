@@ -31,7 +31,7 @@ namespace Flutter.Interaction
             }
 
             _attachRotation = Quaternion.Euler(AttachRotationVector);
-            PointerColor = new Color(255, 69, 0);
+            PointerColor = new Color(1f, 69 / 255f, 0f);
         }
 
         private void UpdateAttachPoint()
@@ -62,7 +62,7 @@ namespace Flutter.Interaction
             if (IsValidObject(dragObject))
             {
                 Vector3 newPos = transform.position + transform.rotation * AttachPointDelta;
-                dragObject.MoveToPosition(newPos, _attachRotation, _settings.DragObjectSnapForce, false);
+                dragObject.MoveToPosition(newPos, transform.rotation * _attachRotation, _settings.DragObjectSnapForce, false);
 
                 if(AttachImmediate)
                 {

@@ -12,7 +12,7 @@ namespace Flutter.Interaction
         protected override void Start()
         {
             base.Start();
-            PointerColor = new Color(204, 153, 255);
+            PointerColor = new Color(0.8f, 0.6f, 1f);
             _startRotation = transform.rotation;
             _meshRenderer = GetComponent<MeshRenderer>();
         }

@@ -81,6 +81,7 @@ namespace Flutter.Interaction
             if (FadeOnReturn)
             {
                 _hasFadedOut = true;
+                iTween.ColorTo(gameObject, new Color(_startingColor.r, _startingColor.g, _startingColor.b, 0f), _globalSettings.ObjectFadeTimer);
                 yield return new WaitForSeconds(_globalSettings.ObjectFadeTimer + 0.1f);
             }
 
@@ -89,6 +90,7 @@ namespace Flutter.Interaction
             if (FadeOnReturn)
             {
                 _hasFadedOut = false;
+                iTween.ColorTo(gameObject, _startingColor, _globalSettings.ObjectFadeTimer);
                 yield return new WaitForSeconds(_globalSettings.ObjectFadeTimer + 0.1f);
             }
 

@@ -94,6 +94,7 @@ namespace Flutter.Managers
             if (!_tools.Contains(tool))
             {
                 _tools.Add(tool);
+                _cachedTarget = null;
 
                 if (_activeTool == null || _activeTool == UITool.None)
                     SetCurrentTool(tool);
@@ -225,7 +226,7 @@ namespace Flutter.Managers
                 _tools.Remove(tool);
 
                 if (_currentTool == tool)
-                    _currentTool = UITool.Interact;
+                    SetCurrentTool(UITool.Interact);
             }
 
             if (tool == UITool.Teleport)

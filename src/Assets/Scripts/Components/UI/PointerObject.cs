@@ -52,7 +52,7 @@ namespace Flutter.UI
                     _isVisible = true;
                     _sprite.enabled = true;
                     _highlightSprite.transform.localScale = Vector3.zero;
-                    _highlightSprite.enabled = true;
+                    _highlightSprite.enabled = _currentPointer != UIPointerType.NoTool;
                 }
 
                 var targetPosition = pointerCenterPoint + pointerAngle * Vector3.forward * pointerDistance;
@@ -166,7 +166,7 @@ namespace Flutter.UI
         public void ShowPointer(bool enabled)
         {
             _hidePointer = !enabled;
-            _highlightSprite.enabled = enabled;
+            _highlightSprite.enabled = enabled && _currentPointer != UIPointerType.NoTool;
             _sprite.enabled = enabled;
         }
     }

@@ -657,7 +657,7 @@ namespace Flutter.Managers
             // Raycast hit doesn't matter here, we do it on all options
             if (GvrControllerInput.ClickButtonUp || force)
             {
-                if (_clickedObject != null && _clickedObject.CancelPressOnLostFocus)
+                if (_clickedObject != null && (GvrControllerInput.ClickButtonUp || _clickedObject.CancelPressOnLostFocus))
                 {
                     _clickedObject.OnTargetLongPressEnd(DateTime.Now - _clickedTimeStart);
                     _clickedObject = null;

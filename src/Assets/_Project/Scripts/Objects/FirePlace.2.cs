@@ -74,7 +74,7 @@ namespace Flutter.Objects.Custom
                 _currentAttachPoint = attachPoint;
 
                 AttachPointDelta = attachPoint.AttachPosition;
-                _attachRotation = transform.rotation * attachPoint.AttachRotation;
+                _attachRotation = attachPoint.AttachRotation;
 
                 return base.OnTargetDragOver(dragObject);
             }
