@@ -165,5 +165,43 @@ namespace Flutter.Tests
                 Assert.True(pile.IsAvailable);
             }
         }
+    
+
+        [Fact]
+        public void AnAttractionWithoutLandingPointsTakesButterfliesOnItsSurface()
+        {
+            using (var s = StartWorld())
+            {
+                var plant = Game.Find("FruitPile").GetComponent<MeshCollider>().sharedMesh;
+                var bush = new GameObject("BareFruitBush");
+                bush.transform.position = new Vector3(-8f, 0f, -8f);
+                bush.AddComponent<MeshFilter>().sharedMesh = plant;
+                bush.AddComponent<MeshCollider>().sharedMesh = plant;
+                var bare = bush.AddComponent<AttractionObject>();
+                bare.AttractionName = "Fruit";
+                bare.HoverTime = 0f;
+                Object.FindObjectOfType<AttractionObjectsRoot>().RegisterAttractionObject(bare);
+                s.Run("wait 0.1");
+                var butterfly = Spawn("BlueMorpho", new Vector3(-8f, 1.5f, -6.5f));
+                WaitFor(s, 20f, () => butterfly.AI.CurrentAction == Actions.RestingAttraction && butterfly.transform.parent == bush.transform ? butterfly : null);
+                Assert.DoesNotContain("Object not initialised", s.Log);
+            }
+        }
+
+        [Fact]
+        public void ForcedToTakeOffInRandomFlightItKeepsChoosingItsWay()
+        {
+            using (var s = StartWorld())
+            {
+                foreach (var attraction in Object.FindObjectsOfType<AttractionObject>())
+                    attraction.IsAttracting = false;
+                var butterfly = Spawn("BlueMorpho", new Vector3(-8f, 2.5f, -8f));
+                WaitFor(s, 10f, () => butterfly.AI.CurrentAction == Actions.FlyingRandom ? butterfly : null);
+                s.Run("wait 1");
+                butterfly.AI.ForceTakeoff();
+                var heading = butterfly.transform.rotation;
+                WaitFor(s, 5f, () => Quaternion.Angle(butterfly.transform.rotation, heading) > 1f ? butterfly : null);
+            }
+        }
     }
 }

@@ -109,5 +109,20 @@ namespace Flutter.Tests
                 Assert.Null(Game.Find("Friendship_feedback(Clone)"));
             }
         }
+
+        [Fact]
+        public void ADiscoveryPanelWaitingOutItsDelayShowsAfterTheHintShownMeanwhile()
+        {
+            using (var s = Session.StartOnDay(2))
+            {
+                var hint = Resolve<HintUI>();
+                hint.DisplayHint("CAMERA_DISCOVERY", true, null, 1f);
+                hint.DisplayHint("HINT_TURN", false);
+                for (var until = System.DateTime.Now.AddSeconds(60); !Part("DiscoveryText").activeSelf && System.DateTime.Now < until;)
+                    s.Run("wait 0.5");
+                Assert.Equal("CAMERA", TextOf("DiscoveryHeader"));
+                Assert.True(Part("DiscoveryText").activeSelf);
+            }
+        }
     }
 }

@@ -48,6 +48,7 @@ namespace Flutter.Objects
 
         private void Start()
         {
+            UpdateLandingPoints();
             if (FullSurfaceAttraction)
             {
                 Debug.LogFormat(@"<color=red>Attraction object running in slow FullSurfaceAttraction mode:{0}</color>", name);
@@ -58,7 +59,6 @@ namespace Flutter.Objects
             }
 
             UpdatePositionDetails();
-            UpdateLandingPoints();
         }
 
         public void UpdatePositionDetails()

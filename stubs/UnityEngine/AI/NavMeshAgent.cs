@@ -14,6 +14,9 @@ namespace UnityEngine.AI
 
         public bool hasPath => _corners != null;
 
+        // Paths are worked out at once: none is ever pending.
+        public bool pathPending => false;
+
         // Follows a copy of the given path.
         public NavMeshPath path
         {

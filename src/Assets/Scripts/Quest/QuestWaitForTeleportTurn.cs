@@ -22,6 +22,12 @@ namespace Flutter.Quest
             hasTeleportTurned = true;
         }
 
+        public override void OnActive()
+        {
+            hasTeleportTurned = false;
+            base.OnActive();
+        }
+
         public override bool CheckCompleted()
         {
             return hasTeleportTurned;

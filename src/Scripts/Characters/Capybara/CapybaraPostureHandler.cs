@@ -584,7 +584,7 @@ namespace Flutter.Characters.Capybara
 
             Debug.LogFormat( $"AnimatorState({expectedPosture}) c={currentState.fullPathHash}/{currentState.shortNameHash}, n={nextState.fullPathHash}/{nextState.shortNameHash}, Expected={expectedHashState}" );
 
-            return expectedHashState == nextState.shortNameHash;
+            return expectedHashState == nextState.fullPathHash;
         }
 
         private void DebugCheckTriggers( int excludeHash )

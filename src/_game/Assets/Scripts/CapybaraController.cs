@@ -127,7 +127,7 @@ namespace Flutter.Characters.Capybara
       _navMeshAgent.CalculatePath(closestDest, path);
       _navMeshAgent.path = path;
       _navMeshAgent.isStopped = false;
-      while ( path.status != NavMeshPathStatus.PathComplete )
+      while ( _navMeshAgent.pathPending )
       {
         yield return new WaitForSeconds(0.0f);
       }

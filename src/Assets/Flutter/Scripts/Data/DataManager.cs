@@ -58,7 +58,8 @@ namespace Flutter.Data
         {
             try
             {
-                return LoadDataBlob<ButterflyData>($"ButterfliesList-{timeOfDay.ToString()}");
+                var butterflies = LoadDataBlob<ButterflyData>($"ButterfliesList-{timeOfDay.ToString()}");
+                return butterflies.Any() ? butterflies : LoadDataBlob<ButterflyData>("ButterfliesList-Day");
             }
             catch
             {

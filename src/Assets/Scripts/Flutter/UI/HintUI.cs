@@ -207,6 +207,8 @@ namespace Flutter.UI
             if (_displayingHint && !_isFading)
             {
                 FadeOut();
+                StartCoroutine(DisplayUnlockTool(hintTextData, startFadeTimer, 0f));
+                yield break;
             }
 
             var waitTime = new WaitForSeconds(.1f);

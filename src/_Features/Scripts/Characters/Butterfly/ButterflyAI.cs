@@ -733,6 +733,10 @@ namespace Flutter.Characters.Butterfly
         {
             _controller.StopAllCoroutines();
             // Force takeoff, it will find a new landing spot after landing
+            if (CurrentAction == ButterflyActions.FlyingRandom)
+            {
+                _controller.StartCoroutine(RunFlyRandomAction());
+            }
             SetCurrentAction(ButterflyActions.FlyingRandom);
         }
 

@@ -141,7 +141,7 @@ namespace Flutter.Quest
             while (!_toolManager.AvailableTools.Contains(tool))
             {
                 yield return new WaitForSeconds(0.05f);
-                t += 0.1f;
+                t += 0.05f;
 
                 if (_pickupHint != null && !showingHint && t > 2.5f)
                 {

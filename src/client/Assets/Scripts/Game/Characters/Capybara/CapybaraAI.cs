@@ -161,6 +161,8 @@ namespace Flutter.Characters.Capybara {
           LastAction = CurrentAction;
         }
         DebugLog("Boom - Capybara StopAllCoroutines while setting current action = {0}", action);
+        _pointerManager.OnPickupObject -= HandleOnPickupObject;
+        _pointerManager.OnDropObject -= HandleOnDropObject;
         _controller.StopAllCoroutines();
         _controller.SetMaxRunSpeed(1f);
         DebugLog("Setting Action={0} (was {1})", action.ToString(), LastAction);
