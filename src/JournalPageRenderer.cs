@@ -358,6 +358,14 @@ namespace Flutter.UI.Journal
         private Image GenerateNewImageField()
         {
             var newImage = Instantiate(_pageImageItems[0]);
+            foreach (var b in newImage.GetComponentsInChildren<Bookmark>(true))
+            {
+                Destroy(b.gameObject);
+            }
+            foreach (var c in newImage.GetComponentsInChildren<ClickableJournalField>(true))
+            {
+                Destroy(c.gameObject);
+            }
             newImage.transform.SetParent(transform);
             newImage.transform.localScale = Vector3.one;
             newImage.transform.localRotation = Quaternion.Euler(new Vector3(0, 180, 0));

@@ -59,6 +59,7 @@ public class JournalPhoto : ClickableObject
     private void Awake()
     {
         _photo = GetComponent<Image>();
+        _collider = GetComponent<Collider>();
         _startingRotation = Quaternion.identity;
     }
 

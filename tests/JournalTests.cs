@@ -182,5 +182,34 @@ namespace Flutter.Tests
                 Assert.Equal("EntryScene", SceneManager.GetActiveScene().name);
             }
         }
+
+        [Fact]
+        public void TheEndOfDaySequenceDiscoversTheNightLogAndLeavesTheIndexAlone()
+        {
+            using (var s = new Session().StartMainScene())
+            {
+                var index = Journal.GetDiaryState("DiaryIndex1");
+                Journal.SetEndOfDaySequence(true);
+                Assert.Equal(index, Journal.GetDiaryState("DiaryIndex1"));
+                var discovered = DiaryEntryState.FirstPageDiscovered | DiaryEntryState.SecondPageDiscovered;
+                Assert.Equal(discovered, Journal.GetDiaryState("DiaryEndOfDay1") & discovered);
+            }
+        }
+
+        [Fact]
+        public void ThePutAwayBookIsClosedOnlyOnceItsCaseHasClosed()
+        {
+            using (var s = Opened())
+            {
+                var book = Resolve<JournalModel>();
+                bool? caseClosed = null;
+                book.OnCoverClosed += () => caseClosed = book.GetComponent<Flutter.UI.Journal.JournalAnimator>().CaseIsClosed();
+                WriteFirstField(s);
+                FinishTutorial(s);
+                Until(s, () => caseClosed != null);
+                Assert.True(caseClosed);
+                Assert.False(book.gameObject.activeSelf);
+            }
+        }
     }
 }

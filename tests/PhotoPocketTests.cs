@@ -112,5 +112,35 @@ namespace Flutter.Tests
                 Assert.Equal(BookAnimationState.CoverOpen, BookState);
             }
         }
+
+        [Fact]
+        public void ThePocketPutAwayOnItsSecondPageOpensAgainOnItsFirst()
+        {
+            using (var s = Opened(7))
+            {
+                WriteFirstField(s);
+                FinishTutorial(s);
+                Action openPocketFromBelt = () =>
+                {
+                    Resolve<ToolManager>().SetCurrentTool(UITool.Book);
+                    Until(s, () => BookState == BookAnimationState.JournalOpen);
+                    s.Run("wait 1", "swipe right", "wait 1", "swipe right");
+                    Until(s, () => BookState == BookAnimationState.CoverOpen);
+                    OpenPocket(s);
+                };
+                openPocketFromBelt();
+                s.Run("swipe left");
+                Until(s, () => !Pocket.PhotosAnimating);
+                Assert.Equal(new[] { "SavedImage_GeneralPhoto1" }, Shown);
+
+                // Photos back in the pocket, the book put away and taken again: the pocket opens on its first page
+                s.Run("app");
+                Until(s, () => !Pocket.PhotosBeingDisplayed);
+                s.Run("app");
+                Until(s, () => BookState == BookAnimationState.CoverClosed);
+                openPocketFromBelt();
+                Assert.Equal(Enumerable.Range(2, 6).Reverse().Select(n => "SavedImage_GeneralPhoto" + n), Shown);
+            }
+        }
     }
 }

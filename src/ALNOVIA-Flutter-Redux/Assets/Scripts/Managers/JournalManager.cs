@@ -351,6 +351,7 @@ namespace Flutter.Managers
             if (IsEndOfDay)
             {
                 _currentPageID = "DiaryEndOfDay" + _worldData.CurrentDay.ToString();
+                _diarySubsection = DiarySubsection.EndOfDay;
                 PhotoSelected = false;
                 //when the photo is facing player player we shouldnt be able to peek at the book anymore
                 _collider.enabled = false;

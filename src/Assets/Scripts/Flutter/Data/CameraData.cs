@@ -167,6 +167,11 @@ public class CameraData
 		imageData.FileLocation = GetScreenShotDataPath(imageData.FullID);		
 		imageData.Height = texData.height;
 		imageData.Width = texData.width;
+		if (_worker.IsBusy)
+		{
+			_worker = new BackgroundWorker();
+			_worker.DoWork += new DoWorkEventHandler(SaveImage);
+		}
 		_worker.RunWorkerAsync(new SaveTexData(imageData.FileLocation, texData.EncodeToJPG(100)));
 		if (imageData != null)
 		{
@@ -247,7 +252,8 @@ public class CameraData
         //Load IMage Data
         for (int i = 0; i < SavedImages.Count; i++) {
             var tempTex = new Texture2D(SavedImages[i].Width, SavedImages[i].Height);
-            ImageConversion.LoadImage(tempTex, File.ReadAllBytes(SavedImages[i].FileLocation));
+            if (File.Exists(SavedImages[i].FileLocation))
+                ImageConversion.LoadImage(tempTex, File.ReadAllBytes(SavedImages[i].FileLocation));
             AddSpriteData(tempTex, SavedImages[i].FullID);
         }
         for (int i = 0; i < _todaysPhotoNames.Count; i++)

@@ -304,7 +304,7 @@ namespace Flutter.UI
             _journalAnimator.CloseAll();
             DisablePages();
             _audioManager.PlayOneShot("event:/SFX/Book Sounds/CloseJournal", transform.position);
-            if (!_journalAnimator.CaseIsClosed())
+            while (!_journalAnimator.CaseIsClosed())
             {
                 yield return new WaitForEndOfFrame();
             }

@@ -456,7 +456,7 @@ namespace Flutter.UI.Journal
                 creditPos -= 50f;
                 for (var j = 0; j < sectionCreditData[i].Names.Length; j++)
                 {
-                    creditPos += (j * -80f);
+                    creditPos += (j == 0 ? 0f : -80f);
                     nextPage.AddJournalPageItem(new Rect(0f, creditPos, 800f, 120f), null, ItemEntryState.DrawnInBook, new CustomTextEntry(80, (0.7f), TextAnchor.MiddleCenter, settings.JournalInkColor, sectionCreditData[i].Names[j]));
                 }
                 creditPos -= 150f;
@@ -486,7 +486,7 @@ namespace Flutter.UI.Journal
                 firstPos -= 50f;
                 for (var j = 0; j < sectionCreditData[i].Names.Length; j++)
                 {
-                    firstPos += (j * -80f);
+                    firstPos += (j == 0 ? 0f : -80f);
                     firstPage.AddJournalPageItem(new Rect(0f, firstPos, 800f, 120f), null, ItemEntryState.DrawnInBook, new CustomTextEntry(80, (0.7f), TextAnchor.MiddleCenter, settings.JournalInkColor, sectionCreditData[i].Names[j]));
                 }
                 firstPos -= 150f;
@@ -504,7 +504,7 @@ namespace Flutter.UI.Journal
             firstPos -= 50f;
             for (var j = 0; j < sectionCreditData[i].Names.Length; j++)
             {
-                firstPos += (j * -80f);
+                firstPos += (j == 0 ? 0f : -80f);
                 secondPage.AddJournalPageItem(new Rect(0f, firstPos, 800f, 120f), null, ItemEntryState.DrawnInBook, new CustomTextEntry(80, (0.7f), TextAnchor.MiddleCenter, settings.JournalInkColor, sectionCreditData[i].Names[j]));
             }
             firstPos -= 250f;
@@ -513,7 +513,7 @@ namespace Flutter.UI.Journal
             i++;
             for (var j = 0; j < sectionCreditData[i].Names.Length; j++)
             {
-                firstPos += (j * -80f);
+                firstPos += (j == 0 ? 0f : -80f);
                 secondPage.AddJournalPageItem(new Rect(0f, firstPos, 800f, 120f), null, ItemEntryState.DrawnInBook, new CustomTextEntry(80, (0.7f), TextAnchor.MiddleCenter, settings.JournalInkColor, sectionCreditData[i].Names[j]));
             }
             secondPage.AddJournalPageItem(new Rect(0f, -425f, 450f, 300f), "EliasLogo");
@@ -541,7 +541,7 @@ namespace Flutter.UI.Journal
                 firstPos -= 50f;
                 for (var j = 0; j < sectionCreditData[i].Names.Length; j++)
                 {
-                    firstPos += (j * -80f);
+                    firstPos += (j == 0 ? 0f : -80f);
                     firstPage.AddJournalPageItem(new Rect(0f, firstPos, 800f, 120f), null, ItemEntryState.DrawnInBook, new CustomTextEntry(80, (0.7f), TextAnchor.MiddleCenter, settings.JournalInkColor, sectionCreditData[i].Names[j]));
                 }
                 firstPos -= i == 1 ? 200f : 150f;
@@ -560,7 +560,7 @@ namespace Flutter.UI.Journal
                 firstPos -= 50f;
                 for (var j = 0; j < sectionCreditData[i].Names.Length; j++)
                 {
-                    firstPos += (j * -100f);
+                    firstPos += (j == 0 ? 0f : -100f);
                     secondPage.AddJournalPageItem(new Rect(0f, firstPos, 800f, 300f), null, ItemEntryState.DrawnInBook, new CustomTextEntry(80, (0.7f), TextAnchor.MiddleCenter, settings.JournalInkColor, sectionCreditData[i].Names[j]));
                 }
                 firstPos -= 150f;

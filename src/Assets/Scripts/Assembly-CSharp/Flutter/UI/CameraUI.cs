@@ -165,6 +165,7 @@ namespace Flutter.UI
             if (_photoSubjectController != candidateTarget)
             {
                 _topCameraText.text = string.Empty;
+                _previousPhotoSubjects = CameraSubject.None;
                 _photoSubjectController = candidateTarget;
             }
 
@@ -172,6 +173,7 @@ namespace Flutter.UI
             {
                 Vector3 direction = _photoSubjectController.transform.position - centrePoint;
                 float distanceScalar = (SquaredMaxRaycastDistance - direction.sqrMagnitude) / SquaredMaxRaycastDistance;
+                _targetReticleImage.gameObject.SetActive(true);
                 _targetReticleTransform.position = _photoSubjectController.transform.position;
                 _targetReticleTransform.sizeDelta = new Vector2(_maxReticleSize.x * distanceScalar, _maxReticleSize.y * distanceScalar);
 

@@ -70,6 +70,7 @@ namespace Flutter.Utilities
             RenderTexture.active = null;
             _camera.targetTexture = null;
             target.Release();
+            Destroy(target);
             return photo;
         }
     }

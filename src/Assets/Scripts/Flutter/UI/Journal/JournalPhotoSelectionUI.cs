@@ -125,6 +125,7 @@ public class JournalPhotoSelectionUI : ClickableObject
         var number = (_todaysPhotos.Length / _numPhotosPerPage) + ((_todaysPhotos.Length % _numPhotosPerPage) == 0 ? 0 : 1);
         Debug.LogFormat("ActivePages = {0}, recalc = {1}, {2}", _numberOfActivePages, number, _todaysPhotos.Length);
         _activePage = 0;
+        _currentIndexPosition = 0;
     }
 
     public void SetJournalPhotoData(bool enablePhotos = false)

@@ -31,9 +31,9 @@ namespace Flutter.UI.Journal
 					clickableField.transform.localScale = Vector3.one;
 					clickableField.transform.localRotation = Quaternion.identity;
 					clickableField.transform.localPosition = Vector3.zero;
-					clickableField._isImage = image;
 				}
 
+				clickableField._isImage = image;
 				clickableField.SetActionOnClick(actionOnClick);
 				clickableField.SetColliderDimensions(colliderDimensions);
 				clickableField.AddHintText(hintText);

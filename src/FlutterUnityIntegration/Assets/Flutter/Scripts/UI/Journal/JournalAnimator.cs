@@ -140,6 +140,7 @@ namespace Flutter.UI.Journal
 			_animator.ResetTrigger(_pageFlipLeft2);
 			_animator.ResetTrigger(_pageFlipRight1);
 			_animator.ResetTrigger(_pageFlipRight2);
+			_animator.ResetTrigger(_closeAll);
 		}
 		
 	}
