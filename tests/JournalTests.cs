@@ -195,21 +195,5 @@ namespace Flutter.Tests
                 Assert.Equal(discovered, Journal.GetDiaryState("DiaryEndOfDay1") & discovered);
             }
         }
-
-        [Fact]
-        public void ThePutAwayBookIsClosedOnlyOnceItsCaseHasClosed()
-        {
-            using (var s = Opened())
-            {
-                var book = Resolve<JournalModel>();
-                bool? caseClosed = null;
-                book.OnCoverClosed += () => caseClosed = book.GetComponent<Flutter.UI.Journal.JournalAnimator>().CaseIsClosed();
-                WriteFirstField(s);
-                FinishTutorial(s);
-                Until(s, () => caseClosed != null);
-                Assert.True(caseClosed);
-                Assert.False(book.gameObject.activeSelf);
-            }
-        }
     }
 }

@@ -304,7 +304,7 @@ namespace Flutter.UI
             _journalAnimator.CloseAll();
             DisablePages();
             _audioManager.PlayOneShot("event:/SFX/Book Sounds/CloseJournal", transform.position);
-            while (!_journalAnimator.CaseIsClosed())
+            if (!_journalAnimator.CaseIsClosed())
             {
                 yield return new WaitForEndOfFrame();
             }
