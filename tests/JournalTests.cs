@@ -182,5 +182,18 @@ namespace Flutter.Tests
                 Assert.Equal("EntryScene", SceneManager.GetActiveScene().name);
             }
         }
+
+        [Fact]
+        public void TheEndOfDaySequenceDiscoversTheNightLogAndLeavesTheIndexAlone()
+        {
+            using (var s = new Session().StartMainScene())
+            {
+                var index = Journal.GetDiaryState("DiaryIndex1");
+                Journal.SetEndOfDaySequence(true);
+                Assert.Equal(index, Journal.GetDiaryState("DiaryIndex1"));
+                var discovered = DiaryEntryState.FirstPageDiscovered | DiaryEntryState.SecondPageDiscovered;
+                Assert.Equal(discovered, Journal.GetDiaryState("DiaryEndOfDay1") & discovered);
+            }
+        }
     }
 }
