@@ -145,5 +145,15 @@ namespace Flutter.Tests
                 Assert.Equal(friendship == 0, s.Log.Contains("CapyBark1Placeholder"));
             }
         }
+
+        // Its next action is drawn by weight: one weighted zero (running from a player who isn't there) is never drawn.
+        [Fact]
+        public void AnActionWeightedZeroIsNeverDrawn()
+        {
+            for (int i = 0; i < 100; i++)
+                Assert.Equal("Sit", Runaway.RandomExtensions.RandomWeightedAction(
+                    new Runaway.RandomExtensions.WeightedAction<string>(0, () => "RunFromPlayer"),
+                    new Runaway.RandomExtensions.WeightedAction<string>(1, () => "Sit"))());
+        }
     }
 }

@@ -104,5 +104,18 @@ namespace Flutter.Tests
                 Assert.True(tools.Contains(UITool.Book) && tools.Contains(UITool.Camera) && tools.Contains(UITool.InspectStick));
             }
         }
+
+        [Fact]
+        public void TheDayIsWrittenToTheSave()
+        {
+            using (var first = new Session(_data).StartMainScene())
+            {
+                Game.Find("ChangeCurrentDay3").GetComponent<ChangeCurrentDay>().OnTargetClick();
+                first.Run("wait 1", "quit");
+            }
+            var written = new WorldData();
+            JsonUtility.FromJsonOverwrite(File.ReadAllText(Path.Combine(_data, "WorldData.json")), written);
+            Assert.Equal(3, written.CurrentDay);
+        }
     }
 }

@@ -150,5 +150,20 @@ namespace Flutter.Tests
                 Assert.Contains("ThunderClapLoudPlaceholder", s.Log);
             }
         }
+
+        // A reload's immediate change in the middle of a blend leaves the next blend free to run.
+        [Fact]
+        public void ABlendAfterAnImmediateChangeMidBlendStillRuns()
+        {
+            using (var s = Start())
+            {
+                Weather.ChangeTimeOfDay(TimeOfDay.Dusk);
+                s.Run("wait 0.5");
+                Weather.ChangeTimeOfDay(TimeOfDay.Night, true);
+                Weather.ChangeTimeOfDay(TimeOfDay.Day);
+                RunUntil(s, () => Weather.CurrentTimeOfDay == TimeOfDay.Day);
+                Assert.Equal(TimeOfDay.Day, Weather.CurrentTimeOfDay);
+            }
+        }
     }
 }

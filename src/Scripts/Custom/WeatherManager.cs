@@ -271,6 +271,7 @@ namespace Flutter.Managers
             }
 
             StopAllCoroutines();
+            _isTransitioning = false;
 
             // Update Skybox(es)
             if (RenderSettings.skybox != null)

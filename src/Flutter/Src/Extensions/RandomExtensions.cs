@@ -92,7 +92,7 @@ namespace Runaway
             }
 
             //roll 
-            int roll = Random.Range(0, total + 1);
+            int roll = Random.Range(1, total + 1);
 
             //take the weight into account and find the function to call
             for (int i = 0; i < args.Length; i++)

@@ -34,7 +34,7 @@ namespace Flutter.Data
             CurrentDay = 1;
         }
 
-        public int CurrentDay { get; set; }
+        public int CurrentDay;
 
         #endregion
 
