@@ -133,7 +133,7 @@ namespace Flutter.Managers
         {
             if(_currentTimeOfDay != timeOfDay)
             {
-                if((int)_currentTimeOfDay == -1)
+                if((int)_currentTimeOfDay == -1 && timeOfDay != TimeOfDay.Day)
                 {
                     _audioManager.PlayEliasPreset("Day lvl 1 from Silence", true);
                     _currentTimeOfDay = TimeOfDay.Day;
@@ -464,7 +464,7 @@ namespace Flutter.Managers
                 while (elapsedTime < fadeTime)
                 {
                     elapsedTime += Time.deltaTime;
-                    var lerp = (elapsedTime / fadeTime);
+                    var lerp = Mathf.Clamp01(elapsedTime / fadeTime);
                     var value = startVolume + (lerp * (toVolume - startVolume));
 
                     eventInstance.setVolume(value);

@@ -163,6 +163,7 @@ namespace Flutter.Managers
         public void Initialise(SkyboxBlender skyboxBlender, GodRayParticleManager godRayManager, PlayerRoot player, AudioManager audioManager, AudioController audioController, TentObject tent)
         {
             _skyboxBlender = skyboxBlender;
+            _tintColorIndex = Shader.PropertyToID("_TintColor");
             _mushroomEmissiveManager = transform.SearchForNamedChild<MushroomEmissiveManager>("Mushrooms");
             DayNumber = 1;
             _tentObject = tent;
@@ -293,6 +294,7 @@ namespace Flutter.Managers
                 SunLight.color = newLightingSettings.DirectionalLightColor;
             }
 
+            var fromTimeOfDay = _currentTimeOfDay;
             _currentTimeOfDay = timeOfDay;
             if (_dataManager != null)
             {
@@ -301,7 +303,7 @@ namespace Flutter.Managers
 
             if (OnTimeOfDayTransition != null)
             {
-                OnTimeOfDayTransition(CurrentTimeOfDay, timeOfDay, 1);
+                OnTimeOfDayTransition(fromTimeOfDay, timeOfDay, 1);
             }
 
             if (timeOfDay == TimeOfDay.StormNight)

@@ -17,7 +17,8 @@ public static class StringExtensions
         newText.Append(text[0]);
         for (var i = 1; i < text.Length; i++)
         {
-            if (char.IsUpper(text[i]) && text[i - 1] != ' ' && !char.IsUpper(text[i - 1]))
+            if (char.IsUpper(text[i]) && text[i - 1] != ' ' && (!char.IsUpper(text[i - 1]) || !preserveAcronyms
+                || (i < text.Length - 1 && char.IsLower(text[i + 1]))))
                 newText.Append(' ');
             newText.Append(text[i]);
         }

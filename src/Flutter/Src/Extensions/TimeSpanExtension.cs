@@ -6,9 +6,9 @@ namespace Flutter.Extensions
     {
         public static string ToPrettyString(this TimeSpan timeSpan)
         {
-            if (timeSpan.Hours > 0)
+            if (timeSpan.TotalHours >= 1)
             {
-                return $"{timeSpan.Hours:00}:{timeSpan.Minutes:00}:{timeSpan.Seconds:00}";
+                return $"{(int)timeSpan.TotalHours:00}:{timeSpan.Minutes:00}:{timeSpan.Seconds:00}";
             }
 
             return $"{timeSpan.Minutes:00}:{timeSpan.Seconds:00}";
@@ -16,12 +16,12 @@ namespace Flutter.Extensions
 
         public static string ToHourString(this TimeSpan timeSpan)
         {
-            if (timeSpan.Hours > 1)
+            if (timeSpan.TotalHours >= 2)
             {
-                return $"{timeSpan.Hours} hours";
+                return $"{(int)timeSpan.TotalHours} hours";
             }
 
-            if (timeSpan.Hours == 1)
+            if ((int)timeSpan.TotalHours == 1)
             {
                 return $"1 hour";
             }

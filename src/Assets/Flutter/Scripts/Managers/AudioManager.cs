@@ -39,7 +39,7 @@ namespace Flutter.Managers
             {
                 try
                 {
-                    var instance = PlayEvent(eventName, position);
+                    EventInstance? instance = RuntimeManager.CreateInstance(eventName);
                     if (instance != null)
                     {
                         var eventInstance = (EventInstance)instance;
