@@ -16,7 +16,7 @@ namespace Flutter.Extensions
             {
                 T tmp = newDeck[i];
 
-                int r = Random.Range(i, newDeck.Length);
+                int r = Random.Range(0, newDeck.Length);
                 newDeck[i] = newDeck[r];
                 newDeck[r] = tmp;
             }
