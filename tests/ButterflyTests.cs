@@ -165,7 +165,6 @@ namespace Flutter.Tests
                 Assert.True(pile.IsAvailable);
             }
         }
-    
 
         [Fact]
         public void AnAttractionWithoutLandingPointsTakesButterfliesOnItsSurface()

@@ -118,10 +118,8 @@ namespace Flutter.Tests
                 var hint = Resolve<HintUI>();
                 hint.DisplayHint("CAMERA_DISCOVERY", true, null, 1f);
                 hint.DisplayHint("HINT_TURN", false);
-                for (var until = System.DateTime.Now.AddSeconds(60); !Part("DiscoveryText").activeSelf && System.DateTime.Now < until;)
-                    s.Run("wait 0.5");
+                JournalTests.Until(s, () => Part("DiscoveryText").activeSelf);
                 Assert.Equal("CAMERA", TextOf("DiscoveryHeader"));
-                Assert.True(Part("DiscoveryText").activeSelf);
             }
         }
     }

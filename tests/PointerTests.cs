@@ -115,9 +115,7 @@ namespace Flutter.Tests
                 tools.RemoveTool(UITool.Camera);
                 Assert.Equal(UITool.Interact, tools.CurrentTool);
                 Assert.Equal(UITool.Interact, tools.CurrentToolManager.ToolType);
-                for (int i = 0; i < 50 && Game.Find("CameraUI").activeSelf; i++)
-                    s.Run("wait 0.1");
-                Assert.False(Game.Find("CameraUI").activeSelf);
+                JournalTests.Until(s, () => !Game.Find("CameraUI").activeSelf);
             }
         }
     }
