@@ -199,7 +199,7 @@ namespace Flutter.Managers
             Vector3 pointDirection = fullAngle * Vector3.forward;
 
             // Check for anything in the game we can interact with by firing a 3D ray!
-            int rayHitCount = Physics.RaycastNonAlloc(rotationCentrePoint, pointDirection, _rayHits, _toolManager.GetRaycastDistance(), (int)_toolManager.GetRaycastMask());
+            int rayHitCount = Physics.RaycastNonAlloc(rotationCentrePoint, pointDirection, _rayHits, _toolManager.GetRaycastDistance(), _toolManager.GetRaycastMask());
 
             // We need to process in order of distance as the terminating distances may be different per object, therefore we can't assume they're ordered properly
             _rayHitsOrdered.Clear();

@@ -142,7 +142,7 @@ namespace Flutter.Managers
             //go through each segment of the arc to see if the cast ray hits something.
             for (int i = 0; i < SegmentCount; ++i)
             {
-                float percent = (float)i * slope;
+                float percent = i * slope;
                 nextPos = start + Vector3.Lerp(d * percent, end * percent, percent);
                 ArcPoints.Add(nextPos);
                 currentPos = nextPos;

@@ -132,7 +132,7 @@ namespace Flutter.Objects.Custom
 		/// </summary>
 		private bool IsNight()
 		{
-			return (int) _weatherManager.TransitioningTimeOfDay >= (int) TimeOfDay.Dusk;
+			return _weatherManager.TransitioningTimeOfDay >= TimeOfDay.Dusk;
 		}
 
 		/// <summary>
