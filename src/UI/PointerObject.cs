@@ -142,7 +142,7 @@ namespace Flutter.UI
                 case UIPointerType.Butterfly:
                     return _pointerSprites[(int)pointerType];
                 case UIPointerType.Walk:
-                    return _pointerSprites[13];
+                    return _pointerSprites[(int)UIPointerType.Walk];
                 case UIPointerType.Hidden:
                     return null;
                 default:
