@@ -80,9 +80,8 @@ namespace Flutter.Managers
 
         public float GetViewAngle(Vector3 target)
         {
-            var angle = Quaternion.Angle(_mainCamera.transform.rotation,
+            return Quaternion.Angle(_mainCamera.transform.rotation,
                 Quaternion.LookRotation(target - _mainCamera.transform.position));
-            return angle;
         }
     }
 }

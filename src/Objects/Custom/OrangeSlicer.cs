@@ -58,8 +58,7 @@ namespace Flutter.Objects.Custom
 		private void CutOrange(DragableObject knife)
 		{
 			//Instantiate the Orange halves
-			var trans = transform;
-			var position = trans.position;
+			var position = transform.position;
 
 			var halfOrange = _halfOrangeFactory.Create();
 			halfOrange.transform.SetPositionAndRotation(position, Quaternion.identity);
