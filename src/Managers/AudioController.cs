@@ -49,7 +49,7 @@ namespace Flutter.Managers
         public void PlayEndGameStinger(float delay = 0f)
         {
             FadeMusicLevel(delay, 6.0f);
-            _audioManager.PlayOneShot("event:/Music/Stingers/GameFinish", (delay + 0.5f));
+            _audioManager.PlayOneShot("event:/Music/Stingers/GameFinish", (delay + MusicFadeTime));
         }
         public void PlayDiscoveryStinger(bool isComplete = false, float delay = 0.0f)
         {
