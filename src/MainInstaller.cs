@@ -170,11 +170,11 @@ namespace Flutter
             {
                 if (obj.name.Contains("Elias"))
                 {
-                    EliasPlayer temp = obj.GetComponent<EliasPlayer>();
+                    EliasPlayer eliasPlayer = obj.GetComponent<EliasPlayer>();
 
-                    if (temp != null)
+                    if (eliasPlayer != null)
                     {
-                        Container.BindInstance(temp);
+                        Container.BindInstance(eliasPlayer);
                     }
                 }
             }

@@ -6,8 +6,7 @@ namespace Flutter.Extensions
     {
         public static float LimitExtreme(this float value, float maximum)
         {
-            var limited = maximum * (1.0f - Mathf.Pow(10.0f, -.5f * value));
-            return limited;
+            return maximum * (1.0f - Mathf.Pow(10.0f, -.5f * value));
         }
 
         public static Vector2 RadianToVector2(float radian)

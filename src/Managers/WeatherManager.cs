@@ -464,7 +464,7 @@ namespace Flutter.Managers
 
                 percent += percentPerTick;
 
-                yield return new WaitForSeconds((float)tickTime);
+                yield return new WaitForSeconds(tickTime);
 
                 if (OnTimeOfDayTransition != null)
                 {
@@ -475,7 +475,7 @@ namespace Flutter.Managers
             // Need to wait until skyboxes have finished blending
             while (_skyboxBlender.IsBlending)
             {
-                yield return new WaitForSeconds((float)tickTime);
+                yield return new WaitForSeconds(tickTime);
             }
 
             _currentTimeOfDay = newTimeOfDay;
