@@ -157,13 +157,13 @@ namespace Flutter.Managers
 
             if (!string.IsNullOrEmpty(id))
             {
-                ButterflyData bystanderData = _dataManager.GetButterflyByJournalID(id);
+                ButterflyData butterflyData = _dataManager.GetButterflyByJournalID(id);
 
                 // I know, this is very confusing. It needs to be at least partially resolved when supporting more than one character / location
-                if (bystanderData != null)
+                if (butterflyData != null)
                 {
-                    _currentTargetID = bystanderData.JournalID;
-                    var success = _journalManager.AddButterflyPhotoToJournal(bystanderData.JournalID, photoSprite, animalController != null ? animalController.transform.position : Vector3.zero);
+                    _currentTargetID = butterflyData.JournalID;
+                    var success = _journalManager.AddButterflyPhotoToJournal(butterflyData.JournalID, photoSprite, animalController != null ? animalController.transform.position : Vector3.zero);
                     if (success)
                     {
                         // wasn't in the journal already, they can enjoy their picture
