@@ -102,8 +102,7 @@ namespace Flutter.Managers
             {
                 DiaryEntryState required = DiaryEntryState.FirstPageEntered | DiaryEntryState.PhotoEntered;
                 DiaryEntryState entryState = _worldData.MainJournalData.GetDiaryEntryState(_worldData.CurrentDay, DiarySubsection.EndOfDay);
-                DiaryEntryState f = entryState & required;
-                return f == required;
+                return (entryState & required) == required;
             }
         }
 
