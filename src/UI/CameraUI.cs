@@ -321,7 +321,7 @@ namespace Flutter.UI
             if (_cameraPhotoCount != _journalManager.CurrentDayPhotoCount)
             {
                 _cameraPhotoCount = _journalManager.CurrentDayPhotoCount;
-                if (_cameraPhotoCount >= 10)
+                if (_cameraPhotoCount >= _journalManager.MaxPhotoCount)
                 {
                     _photoCountText.color = _fullPhotosColor;
                 }
