@@ -189,10 +189,8 @@ namespace Flutter.UI.Journal
                         }
                         else
                         {
-                            const int startIndex = 0;
                             var underscoreIndex = pageData.ImageFileIDs[i].IndexOf('_');
-                            var length = underscoreIndex - startIndex;
-                            var bookmarkId = pageData.ImageFileIDs[i].Substring(startIndex, length);
+                            var bookmarkId = pageData.ImageFileIDs[i].Substring(0, underscoreIndex);
                             var bookmark =
                                 _bookmarkFactory.Create(imageEntry.rectTransform.sizeDelta, imageEntry.transform, bookmarkId);
 
