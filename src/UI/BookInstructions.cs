@@ -144,14 +144,14 @@ namespace Flutter.UI
             yield return waitTimer;
         }
 
-        IEnumerator FadeIn (InstructionType image)
+        IEnumerator FadeIn (InstructionType instruction)
         {
             float t = 0;
             Image background = null;
             Image icon = null;
             Text text = null;
 
-            GetInstructionObjects(image, out background, out icon, out text);
+            GetInstructionObjects(instruction, out background, out icon, out text);
 
             var frameWait = new WaitForEndOfFrame();
 
