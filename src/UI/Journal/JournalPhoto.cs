@@ -224,10 +224,10 @@ public class JournalPhoto : ClickableObject
         _photo.enabled = forceDisplay ? true : !_usingPlaceholderPhoto;
     }
 
-    public void MovePhotoIntoPosition(Vector3 vector3)
+    public void MovePhotoIntoPosition(Vector3 displayPosition)
     {
         _photosBeingDisplayed = true;
-        StartCoroutine(MoveIntoDisplayPositionCoroutine(vector3));
+        StartCoroutine(MoveIntoDisplayPositionCoroutine(displayPosition));
     }
 
     public void MoveOffScreen(bool left, float time = 0.25f)
