@@ -244,8 +244,8 @@ namespace Flutter.UI.Journal
             var secondPage = new JournalPageRenderingInfo() { ID = diaryID };
             if (firstPageDiscovered) 
             {
-                var imageData = "Capybara_Day" + day + "_Illustration";
-                secondPage.AddJournalPageItem(dataManager.GetCustomImagePositionData(imageData), imageData, ItemEntryState.DrawnInBook, null, false, null, !firstPageEntered == firstPageDiscovered);
+                var illustrationID = "Capybara_Day" + day + "_Illustration";
+                secondPage.AddJournalPageItem(dataManager.GetCustomImagePositionData(illustrationID), illustrationID, ItemEntryState.DrawnInBook, null, false, null, !firstPageEntered == firstPageDiscovered);
             }
            
             pagesToRender.Add(secondPage);
@@ -290,9 +290,9 @@ namespace Flutter.UI.Journal
 
             if (photoEntered)
             {
-                var imageData = "FavePhoto_Illustration_Day" + day;
+                var illustrationID = "FavePhoto_Illustration_Day" + day;
                 secondPage.AddJournalPageItem(new Rect(0f, -124f, 724f, 723f), diaryData.PhotoID);
-                secondPage.AddJournalPageItem(dataManager.GetCustomImagePositionData(imageData), imageData);
+                secondPage.AddJournalPageItem(dataManager.GetCustomImagePositionData(illustrationID), illustrationID);
             }
             else
             {
