@@ -45,8 +45,8 @@ namespace Flutter.Managers
                 _capybaraRoot.Baby2.WarpToPointOfInterest(PointsOfInterest.CapybaraBaby2Start);
                 _capybaraRoot.Baby1.EnableInteraction(false);
                 _capybaraRoot.Baby2.EnableInteraction(false);
-                ((CapybaraBabyAI)_capybaraRoot.Baby1.AI).SetSleeping(true);
-                ((CapybaraBabyAI)_capybaraRoot.Baby2.AI).SetSleeping(true);
+                _capybaraRoot.Baby1.AI.SetSleeping(true);
+                _capybaraRoot.Baby2.AI.SetSleeping(true);
             }
         }
     }

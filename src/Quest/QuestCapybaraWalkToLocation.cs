@@ -19,7 +19,7 @@ namespace Flutter.Quest
 		{
 			_capybaraRoot = capybaraRoot;
 			_capybara = controller;
-			_capybaraAI = (CapybaraAI)_capybara.AI;
+			_capybaraAI = _capybara.AI;
 			_delay = delay;
 			_destination = destination;
 			_run = run;

@@ -66,7 +66,7 @@ namespace Flutter.Quest
 			_capybaraRoot = capybaraRoot;
 			_toucanRoot = toucanRoot;
 			_hintUI = hintUI;
-			_capybaraAI = (CapybaraAI) capybaraRoot.Capybara.AI;
+			_capybaraAI = capybaraRoot.Capybara.AI;
 			_characterManager = characterManager;
 			_teleportManager = teleportManager;
 			_pointerManager = pointerManager;
@@ -1018,8 +1018,8 @@ namespace Flutter.Quest
 			var day5CapybaraCampTrigger2Delay = _questManager.AddQuest(new QuestWaitTime("Day5CapybaraBabyCampDelay", 5, delayTime))
 				.AddPrerequisite(day5CapybaraNestOpened);
 			
-			var baby1AI = (CapybaraBabyAI)_capybaraRoot.Baby1.AI;
-			var baby2AI = (CapybaraBabyAI)_capybaraRoot.Baby2.AI;
+			var baby1AI = _capybaraRoot.Baby1.AI;
+			var baby2AI = _capybaraRoot.Baby2.AI;
 
 			var day5CapybaraCampTrigger2 = _questManager.AddQuest(new QuestCapybaraWalkToLocation("Day5CapybaraWalkToCamp2", 5, _capybaraRoot, _capybaraRoot.Baby1, PointsOfInterest.CampsiteTentBaby1, false, 0f))
 				.AddPrerequisite(day5CapybaraCampTrigger2Delay)
@@ -1305,7 +1305,7 @@ namespace Flutter.Quest
 			
 			var touchMorpho = _questManager.AddQuest(new QuestWaitForButterflyClick("MorphoHasBeenClicked", 1, GetMainMorpho)).AddPrerequisite(showPerch)
 				.RegisterOnActivateAction(() => {
-					if ( (bool)_hintUI) {
+					if ( _hintUI ) {
 						_hintUI.DisplayHint("HINT_PERCH_USE", false);
 					}
 					
@@ -1314,7 +1314,7 @@ namespace Flutter.Quest
 					}
 				})
 				.RegisterOnCompleteAction(() => {
-					if ( (bool)_hintUI ) {
+					if ( _hintUI ) {
 						_hintUI.FadeOut(true);
 						_hintUI.DisplayHint("HINT_PERCH_RELEASE", false, null, 8f);
 					}
