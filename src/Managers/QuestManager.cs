@@ -135,16 +135,8 @@ namespace Flutter.Managers
             {
                 if (quest.IsComplete == false && quest.IsStarted == false)
                 {
-                    bool start = (quest.RequireAllPrerequisitesToStart) ? quest.PreRequistes.All(i =>
-                                     {
-                                         var result = true;
-                                         return i.IsComplete == result;
-                                     })
-                                     : quest.PreRequistes.Any(i =>
-                                     {
-                                         var result = true;
-                                         return i.IsComplete == result;
-                                     });
+                    bool start = (quest.RequireAllPrerequisitesToStart) ? quest.PreRequistes.All(i => i.IsComplete)
+                                     : quest.PreRequistes.Any(i => i.IsComplete);
                     if (start)
                     {
                         Debug.LogFormat("Activating Quest {0}", quest);
