@@ -4,6 +4,7 @@ using UnityEngine.UI;
 using System.Collections;
 using Flutter.UI;
 using Flutter.Objects.Custom;
+using Flutter.Extensions;
 
 namespace Flutter.Quest
 {
@@ -20,7 +21,7 @@ namespace Flutter.Quest
 		public QuestDisplayDayIntro(string id, int day, Objects.PlayerRoot player, FadeToBlack screenFade, TeleportManager teleportManager, Transform teleportPoint, TentObject tent) : base(id, day)
 		{
 			this._player = player;
-			this._startOfDayText = Flutter.Extensions.GameObjectExtension.SearchForNamedChild<Text>(Flutter.Extensions.GameObjectExtension.SearchForNamedChild(this._player.transform, "StartOfDayScreen", false), "Header", false);
+			this._startOfDayText = this._player.transform.SearchForNamedChild("StartOfDayScreen", false).SearchForNamedChild<Text>("Header", false);
 			this._startOfDayText.text = string.Empty;
 			this._screenFade = screenFade;
 			this._teleportManager = teleportManager;
