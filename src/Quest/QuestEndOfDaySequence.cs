@@ -1,5 +1,4 @@
 #region usings
-#region usings
 using Flutter.Managers;
 using Flutter.Enums;
 using System.Collections;
@@ -8,7 +7,6 @@ using Flutter.Objects.Custom;
 using Flutter.UI;
 using Flutter.Objects;
 using Firebase.Analytics;
-#endregion
 #endregion
 
 namespace Flutter.Quest
