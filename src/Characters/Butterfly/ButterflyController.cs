@@ -457,15 +457,15 @@ namespace Flutter.Characters.Butterfly
             _rigidBody.angularVelocity = Vector3.zero;
 
             Collider col = collision.collider;
-            Vector3 contactPoint = collision.contacts[0].normal;
+            Vector3 contactNormal = collision.contacts[0].normal;
 
             // If the collided with a repulsor force, bounce off it
             if (col.GetComponent<ButterflyRepulsor>() != null)
             {
-                SetRotation(contactPoint);
+                SetRotation(contactNormal);
 
                 // Bounce off repulsor, BUT also put us outside of the repulsor so that we dont continually collide with it!
-                this.transform.position += contactPoint * ColliderSize;
+                this.transform.position += contactNormal * ColliderSize;
                 return;
             }
 
@@ -473,7 +473,7 @@ namespace Flutter.Characters.Butterfly
             {
                 transform.SetParent(col.transform);
 
-                CollisionNormal = contactPoint;
+                CollisionNormal = contactNormal;
                 CollisionPoint = collision.contacts[0].point;
 
                 var originalForward = transform.rotation * Vector3.forward;
