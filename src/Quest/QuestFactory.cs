@@ -565,8 +565,8 @@ namespace Flutter.Quest
 			var passionFlowerQuest = _questManager.AddQuest(new QuestPhotoSubjectCaptured("PhotographPassion", 3, CameraSubject.PassionFlower, _cameraManager))
 				.AddPrerequisite(day3StartExtras);
 			
-			var longWingRoot = day3Root.SearchForNamedChild("QuestBigTreePathRoot");
-			var bigTreePathUnlocked = _questManager.AddQuest(new QuestUnlockPath("BigTreePath", 3, true, _audioManager, _pathing, _player, _viewportManager, longWingRoot, new MapLocations[]{MapLocations.BigTree, MapLocations.BigTreePath}, _hintFactory, false))
+			var bigTreePathRoot = day3Root.SearchForNamedChild("QuestBigTreePathRoot");
+			var bigTreePathUnlocked = _questManager.AddQuest(new QuestUnlockPath("BigTreePath", 3, true, _audioManager, _pathing, _player, _viewportManager, bigTreePathRoot, new MapLocations[]{MapLocations.BigTree, MapLocations.BigTreePath}, _hintFactory, false))
 				.AddPrerequisite(unlockQueenButterfly)
 				.AddPrerequisite(unlockCramers88Quest)
 				.AddPrerequisite(passionFlowerQuest)
@@ -678,7 +678,7 @@ namespace Flutter.Quest
 				.AddPrerequisite(bigTreePathUnlocked)
 				.AddPrerequisite(day3ToDoComplete);
 
-			var day4NightToDo = _questManager.AddQuest(new QuestToDoItemsCompleted("NightToDo3", 3, _journalManager, false))
+			var day3NightToDo = _questManager.AddQuest(new QuestToDoItemsCompleted("NightToDo3", 3, _journalManager, false))
 				.AddPrerequisite(setDarkQuestDay3);
 
 			var day3StartChair = _questManager.AddQuest(new QuestSitOnChair("SitOnChair3", 3, _chairMove, _journalManager, _weatherManager))
@@ -686,7 +686,7 @@ namespace Flutter.Quest
 			
 			var day3QuestEnd = _questManager.AddQuest(new QuestEndOfDaySequence("EndOfDay3", 3, _tent, _screenFade, _player, _journalManager, _pointerManager, _toolManager, _endOfDayCanvas, _journalModel, _audioManager, _camera, _sceneChanger))
 				.AddPrerequisite(unlockHornedDevil)
-				.AddPrerequisite(day4NightToDo)
+				.AddPrerequisite(day3NightToDo)
 				.RegisterOnCompleteAction(()=> {
 					_questManager.CompleteQuest(setDarkQuestDay3);
 				})
