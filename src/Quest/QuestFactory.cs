@@ -66,7 +66,7 @@ namespace Flutter.Quest
 			_capybaraRoot = capybaraRoot;
 			_toucanRoot = toucanRoot;
 			_hintUI = hintUI;
-			_capybaraAI = (CapybaraAI) capybaraRoot.Capybara.AI;
+			_capybaraAI = capybaraRoot.Capybara.AI;
 			_characterManager = characterManager;
 			_teleportManager = teleportManager;
 			_pointerManager = pointerManager;
@@ -565,8 +565,8 @@ namespace Flutter.Quest
 			var passionFlowerQuest = _questManager.AddQuest(new QuestPhotoSubjectCaptured("PhotographPassion", 3, CameraSubject.PassionFlower, _cameraManager))
 				.AddPrerequisite(day3StartExtras);
 			
-			var longWingRoot = day3Root.SearchForNamedChild("QuestBigTreePathRoot");
-			var bigTreePathUnlocked = _questManager.AddQuest(new QuestUnlockPath("BigTreePath", 3, true, _audioManager, _pathing, _player, _viewportManager, longWingRoot, new MapLocations[]{MapLocations.BigTree, MapLocations.BigTreePath}, _hintFactory, false))
+			var bigTreePathRoot = day3Root.SearchForNamedChild("QuestBigTreePathRoot");
+			var bigTreePathUnlocked = _questManager.AddQuest(new QuestUnlockPath("BigTreePath", 3, true, _audioManager, _pathing, _player, _viewportManager, bigTreePathRoot, new MapLocations[]{MapLocations.BigTree, MapLocations.BigTreePath}, _hintFactory, false))
 				.AddPrerequisite(unlockQueenButterfly)
 				.AddPrerequisite(unlockCramers88Quest)
 				.AddPrerequisite(passionFlowerQuest)
@@ -678,7 +678,7 @@ namespace Flutter.Quest
 				.AddPrerequisite(bigTreePathUnlocked)
 				.AddPrerequisite(day3ToDoComplete);
 
-			var day4NightToDo = _questManager.AddQuest(new QuestToDoItemsCompleted("NightToDo3", 3, _journalManager, false))
+			var day3NightToDo = _questManager.AddQuest(new QuestToDoItemsCompleted("NightToDo3", 3, _journalManager, false))
 				.AddPrerequisite(setDarkQuestDay3);
 
 			var day3StartChair = _questManager.AddQuest(new QuestSitOnChair("SitOnChair3", 3, _chairMove, _journalManager, _weatherManager))
@@ -686,7 +686,7 @@ namespace Flutter.Quest
 			
 			var day3QuestEnd = _questManager.AddQuest(new QuestEndOfDaySequence("EndOfDay3", 3, _tent, _screenFade, _player, _journalManager, _pointerManager, _toolManager, _endOfDayCanvas, _journalModel, _audioManager, _camera, _sceneChanger))
 				.AddPrerequisite(unlockHornedDevil)
-				.AddPrerequisite(day4NightToDo)
+				.AddPrerequisite(day3NightToDo)
 				.RegisterOnCompleteAction(()=> {
 					_questManager.CompleteQuest(setDarkQuestDay3);
 				})
@@ -1018,8 +1018,8 @@ namespace Flutter.Quest
 			var day5CapybaraCampTrigger2Delay = _questManager.AddQuest(new QuestWaitTime("Day5CapybaraBabyCampDelay", 5, delayTime))
 				.AddPrerequisite(day5CapybaraNestOpened);
 			
-			var baby1AI = (CapybaraBabyAI)_capybaraRoot.Baby1.AI;
-			var baby2AI = (CapybaraBabyAI)_capybaraRoot.Baby2.AI;
+			var baby1AI = _capybaraRoot.Baby1.AI;
+			var baby2AI = _capybaraRoot.Baby2.AI;
 
 			var day5CapybaraCampTrigger2 = _questManager.AddQuest(new QuestCapybaraWalkToLocation("Day5CapybaraWalkToCamp2", 5, _capybaraRoot, _capybaraRoot.Baby1, PointsOfInterest.CampsiteTentBaby1, false, 0f))
 				.AddPrerequisite(day5CapybaraCampTrigger2Delay)
@@ -1305,7 +1305,7 @@ namespace Flutter.Quest
 			
 			var touchMorpho = _questManager.AddQuest(new QuestWaitForButterflyClick("MorphoHasBeenClicked", 1, GetMainMorpho)).AddPrerequisite(showPerch)
 				.RegisterOnActivateAction(() => {
-					if ( (bool)_hintUI) {
+					if ( _hintUI ) {
 						_hintUI.DisplayHint("HINT_PERCH_USE", false);
 					}
 					
@@ -1314,7 +1314,7 @@ namespace Flutter.Quest
 					}
 				})
 				.RegisterOnCompleteAction(() => {
-					if ( (bool)_hintUI ) {
+					if ( _hintUI ) {
 						_hintUI.FadeOut(true);
 						_hintUI.DisplayHint("HINT_PERCH_RELEASE", false, null, 8f);
 					}
