@@ -16,7 +16,7 @@ using static Flutter.Tests.Session;
 
 namespace Flutter.Tests
 {
-    /// <summary>Issue 13: butterflies fly to what they like, land, rest, give up; the inspect stick calls them.</summary>
+    /// <summary>Butterflies fly to what they like, land, rest, give up; the inspect stick calls them.</summary>
     public class ButterflyTests
     {
         private static ButterflyController[] Butterflies() => Object.FindObjectsOfType<ButterflyController>();

@@ -15,7 +15,7 @@ using static Flutter.Tests.Session;
 
 namespace Flutter.Tests
 {
-    /// <summary>Issue 11: the camera, its photos, the keep-old-or-new choice and the to-dos of photo subjects.</summary>
+    /// <summary>The camera, its photos, the keep-old-or-new choice and the to-dos of photo subjects.</summary>
     public class CameraTests
     {
         private static string TopText => Game.Find("CameraUI/TopText").GetComponent<Text>().text;

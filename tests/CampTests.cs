@@ -11,7 +11,7 @@ using static Flutter.Tests.Session;
 
 namespace Flutter.Tests
 {
-    /// <summary>Issue 15: dragging, dropping and returning the camp's things, the fire pit, the wrecked camp.</summary>
+    /// <summary>Dragging, dropping and returning the camp's things, the fire pit, the wrecked camp.</summary>
     public class CampTests
     {
         // MainScene straight away, for the rules: its objects, not the way to them.

@@ -16,7 +16,7 @@ using static Flutter.Tests.Session;
 
 namespace Flutter.Tests
 {
-    /// <summary>Issue 14: the capybara's walks, clicks, petting and feeding by its friendship.</summary>
+    /// <summary>The capybara's walks, clicks, petting and feeding by its friendship.</summary>
     public class CapybaraTests
     {
         private static CapybaraController Capybara => Object.FindObjectOfType<CapybaraRoot>().Capybara;

@@ -12,7 +12,7 @@ using static Flutter.Tests.Session;
 
 namespace Flutter.Tests
 {
-    /// <summary>Issue 21: the debug signs, shown and hidden with the D key.</summary>
+    /// <summary>The debug signs, shown and hidden with the D key.</summary>
     public class DebugSignTests
     {
         private static string SignText(string sign) => Game.Find("Signposts/" + sign + "/Text").GetComponent<Text>().text;

@@ -11,7 +11,7 @@ using static Flutter.Tests.Session;
 
 namespace Flutter.Tests
 {
-    /// <summary>Issue 17: the hint panel, the god rays and the feedback effects.</summary>
+    /// <summary>The hint panel, the god rays and the feedback effects.</summary>
     public class HintTests
     {
         private static GameObject Part(string name) => Game.Find("HintUI/" + name);

@@ -8,7 +8,7 @@ using static Flutter.Tests.Session;
 
 namespace Flutter.Tests
 {
-    /// <summary>Issue 8: pointing, clicking and switching tools with the controller (day 2: the belt holds every tool).</summary>
+    /// <summary>Pointing, clicking and switching tools with the controller (day 2: the belt holds every tool).</summary>
     public class PointerTests
     {
         private static string PointerIcon()

@@ -15,7 +15,7 @@ using static Flutter.Tests.Session;
 
 namespace Flutter.Tests
 {
-    /// <summary>Issue 18: the quests of days 1 to 5 and the end of each day.</summary>
+    /// <summary>The quests of days 1 to 5 and the end of each day.</summary>
     public class QuestTests
     {
         private static QuestManager Quests => Resolve<QuestManager>();

@@ -13,7 +13,7 @@ using static Flutter.Tests.Session;
 
 namespace Flutter.Tests
 {
-    /// <summary>Issue 19: the game saves as it is played and a new start resumes it.</summary>
+    /// <summary>The game saves as it is played and a new start resumes it.</summary>
     public class SaveTests : IDisposable
     {
         private readonly string _data = Path.Combine(Path.GetTempPath(), "flutter-save-" + Guid.NewGuid().ToString("N"));

@@ -9,7 +9,7 @@ using static Flutter.Tests.Session;
 
 namespace Flutter.Tests
 {
-    /// <summary>Issue 20: the FMOD events of the player's actions and of things hitting each other, music and ambience, analytics.</summary>
+    /// <summary>The FMOD events of the player's actions and of things hitting each other, music and ambience, analytics.</summary>
     public class SoundTests
     {
         [Theory]

@@ -9,7 +9,7 @@ using static Flutter.Tests.Session;
 
 namespace Flutter.Tests
 {
-    /// <summary>Issue 9: teleporting along the paths, snap turns and move targets (day 2: the Teleport tool is held).</summary>
+    /// <summary>Teleporting along the paths, snap turns and move targets (day 2: the Teleport tool is held).</summary>
     public class TeleportTests
     {
         private static PlayerRoot Player => Object.FindObjectOfType<PlayerRoot>();
